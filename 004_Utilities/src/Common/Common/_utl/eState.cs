@@ -1,0 +1,10 @@
+namespace GARRETRA.EC.Utilities
+{
+    public enum eState
+    {
+        Idle,
+        InUse,
+        Expired,
+        Leased
+    }
+}

@@ -1,0 +1,7 @@
+namespace GARRETRA.EC.Utilities.WebDAV
+{
+    public interface IDavRequestBodyWriter
+    {
+        void Write(System.Net.HttpWebRequest request);
+    }
+}

@@ -1,0 +1,10 @@
+namespace GTL
+{
+    public class GTLGraphViewFactory
+    {
+        public GTLGraphViewFactory()
+            : base()
+        {
+        }
+    }
+}

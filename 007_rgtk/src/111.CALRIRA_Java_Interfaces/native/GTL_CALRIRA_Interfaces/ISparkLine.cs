@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using GTL_commons_Interfaces;
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface ISparkLine : ICellVisual
+    {
+        IDataDefinition dataDefinition { get; set; }
+        string categoryVariableName { get; set; }
+        string responseVariableName { get; set; }
+        SparkLineFillType fillType { get; set; }
+        double baseline { get; set; }
+        List<ICellVisualDataMapping> dataMappings { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using GTL_commons_Interfaces;
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IStringConstraint : IAbstractValueConstraintType
+    {
+        int minLength { get; set; }
+        int maxLength { get; set; }
+    }
+}

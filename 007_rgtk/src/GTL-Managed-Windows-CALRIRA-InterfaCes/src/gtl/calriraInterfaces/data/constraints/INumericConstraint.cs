@@ -1,0 +1,9 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface INumericConstraint : IAbstractValueConstraintType, IAbstractConstraintType, IBIRDModel, GTL_commons_Interfaces.IPropertyOwner, GTL_commons_Interfaces.IEventDispatcher
+    {
+        int maxDigits { get; set; }
+
+        bool integerOnly { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface ILinkBar : IPromptSpecialization, IBIRDModel, GTL_commons_Interfaces.IPropertyOwner, GTL_commons_Interfaces.IEventDispatcher
+    {
+        PromptOrientation orientation { get; set; }
+    }
+}

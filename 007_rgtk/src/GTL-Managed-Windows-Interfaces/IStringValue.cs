@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IStringValue : IAbstractValueType
+    {
+        string value { get; set; }
+    }
+}

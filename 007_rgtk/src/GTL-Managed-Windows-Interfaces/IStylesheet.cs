@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IStylesheet : IBIRDModel
+    {
+        string content { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IStylesheetFile : IBIRDModel
+    {
+        string file { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface ITiledLayout : ILayoutElement
+    {
+        LayoutElementOrientation orientation { get; set; }
+    }
+}

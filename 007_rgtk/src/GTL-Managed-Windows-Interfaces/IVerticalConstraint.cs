@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IVerticalConstraint : IBIRDModel
+    {
+        string offset { get; set; }
+    }
+}

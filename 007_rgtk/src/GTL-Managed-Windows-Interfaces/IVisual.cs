@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IVisual : IPositionedModel
+    {
+        IVisualElement visualElement { get; set; }
+    }
+}

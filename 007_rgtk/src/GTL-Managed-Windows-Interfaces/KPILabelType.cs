@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum KPILabelType
+    {
+        TITLE, VALUE
+    }
+}

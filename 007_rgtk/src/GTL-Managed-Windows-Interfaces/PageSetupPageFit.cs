@@ -1,0 +1,7 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum PageSetupPageFit
+    {
+        NONE, FITTOWIDTH, WRAP, ONEPAGE, AUTO
+    }
+}

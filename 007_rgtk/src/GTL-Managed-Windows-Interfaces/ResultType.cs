@@ -1,0 +1,9 @@
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum ResultType
+    {
+        NONE,
+        FLATTENEDMULTIDIMENSIONAL,
+        RELATIONAL
+    }
+}

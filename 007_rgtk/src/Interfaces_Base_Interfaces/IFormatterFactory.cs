@@ -1,0 +1,11 @@
+namespace GTL_commons_Interfaces { 
+  /**
+   * A class for handling information regarding GARRETRA formats. 
+   */
+  public interface IFormatterFactory {
+    void cleanup();
+    IFormatterFactory getSharedInstance();
+    IFormatter getFormatterForFormatName(string formatName);
+    IFormatter getDefaultNumericFormatter();
+  }
+}

@@ -1,0 +1,8 @@
+namespace GTL_commons_Interfaces { 
+  public enum IQDataType {
+    MULTIDIMENSIONAL,
+    TWODIMENSIONAL,
+    MULTIDIMENSIONALEMBEDDED,
+    TWODIMENSIONALEMBEDDED
+  };
+}

@@ -1,0 +1,5 @@
+namespace GTL_commons_Interfaces { 
+  public interface IRuleContext {
+    void cleanup();
+  };
+}

@@ -1,0 +1,9 @@
+namespace GTL_commons_Interfaces { 
+  public enum SortPreprocessing {
+    NONE,
+    RAW,
+    BINNED,
+    FORMATTED,
+    CUSTOM
+  };
+}

@@ -1,0 +1,7 @@
+namespace GTL_commons_Interfaces { 
+  public enum TextAlignment {
+    LEFT,
+    CENTER,
+    RIGHT
+  };
+}

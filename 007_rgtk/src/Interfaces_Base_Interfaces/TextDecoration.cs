@@ -1,0 +1,6 @@
+namespace GTL_commons_Interfaces { 
+  public enum TextDecoration {
+    NONE,
+    UNDERLINE
+  };
+}

@@ -1,0 +1,7 @@
+namespace GTL_commons_Interfaces { 
+  public enum TriState {
+    FALSE_STATE,
+    TRUE_STATE,
+    AUTOMATIC
+  };
+}

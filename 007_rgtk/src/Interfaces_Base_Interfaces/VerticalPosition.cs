@@ -1,0 +1,10 @@
+namespace GTL_commons_Interfaces { 
+  /**
+   * \ingroup ENUM
+   * A top or bottom vertical position
+   */
+  public enum VerticalPosition {
+    TOP,
+    BOTTOM
+  };
+}

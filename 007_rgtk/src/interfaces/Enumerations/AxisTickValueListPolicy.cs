@@ -1,0 +1,10 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum AxisTickValueListPolicy
+    {
+        LIST,
+        UNION,
+        INTERSECTION,
+        DATA
+    }
+}

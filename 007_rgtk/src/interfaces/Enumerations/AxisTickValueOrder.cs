@@ -1,0 +1,9 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum AxisTickValueOrder
+    {
+        DATA,
+        FORMATTED,
+        UNFORMATTED
+    }
+}

@@ -1,0 +1,9 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum BinnedValuesType
+    {
+        MIDPOINTS,
+        LEFTPOINTS,
+        RIGHTPOINTS
+    }
+}

@@ -1,0 +1,8 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum CurveLabelLocation
+    {
+        OUTSIDE,
+        INSIDE
+    }
+}

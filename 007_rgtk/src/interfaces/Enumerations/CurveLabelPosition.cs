@@ -1,0 +1,11 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum CurveLabelPosition
+    {
+        AUTO,
+        MAX,
+        MIN,
+        START,
+        END
+    }
+}

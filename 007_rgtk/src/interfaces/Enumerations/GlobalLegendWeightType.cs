@@ -1,0 +1,9 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum GlobalLegendWeightType
+    {
+        UNIFORM,
+        PREFERRED,
+        LIST
+    }
+}

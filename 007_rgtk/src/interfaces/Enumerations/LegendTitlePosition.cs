@@ -1,0 +1,8 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum LegendTitlePosition
+    {
+        LEFT,
+        TOP
+    }
+}

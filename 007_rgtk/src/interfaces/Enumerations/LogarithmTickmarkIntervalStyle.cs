@@ -1,0 +1,10 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum LogarithmTickmarkIntervalStyle
+    {
+        AUTO,
+        LOGEXPAND,
+        LOGEXPONENT,
+        LINEAR
+    }
+}

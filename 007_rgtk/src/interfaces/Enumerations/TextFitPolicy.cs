@@ -1,0 +1,9 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum TextFitPolicy
+    {
+        WRAP,
+        SHORT,
+        TRUNCATE
+    }
+}

@@ -1,0 +1,18 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum TimeInterval
+    {
+        AUTO,
+        SECOND,
+        MINUTE,
+        HOUR,
+        DAY,
+        TENDAY,
+        WEEK,
+        SEMIMONTH,
+        MONTH,
+        QUARTER,
+        SEMIYEAR,
+        YEAR
+    }
+}

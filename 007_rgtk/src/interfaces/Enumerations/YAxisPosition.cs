@@ -1,0 +1,8 @@
+namespace GTL_gtl_Interfaces
+{
+    public enum YAxisPosition
+    {
+        Y,
+        Y2
+    }
+}

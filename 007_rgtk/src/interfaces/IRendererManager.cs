@@ -1,0 +1,7 @@
+namespace GTL_gtl_Interfaces
+{
+    public interface IRendererManager
+    {
+        void cleanup();
+    }
+}

@@ -1,0 +1,11 @@
+// CALRIRA model CachedReportDataLevel enum
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum CachedReportDataLevel
+    {
+        BASELINE,
+        INTERACTIVE,
+        NODATA
+    }
+}

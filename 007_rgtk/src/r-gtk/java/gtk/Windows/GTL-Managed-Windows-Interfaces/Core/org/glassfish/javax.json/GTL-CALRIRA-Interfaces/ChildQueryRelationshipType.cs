@@ -1,0 +1,11 @@
+// CALRIRA model ChildQueryRelationshipType enum
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum ChildQueryRelationshipType
+    {
+        PLUGGABLE,
+        INDEPENDENT,
+        SPARK
+    }
+}

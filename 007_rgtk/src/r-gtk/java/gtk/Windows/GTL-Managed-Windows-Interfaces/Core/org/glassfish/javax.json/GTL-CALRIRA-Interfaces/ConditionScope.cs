@@ -1,0 +1,10 @@
+// CALRIRA model ConditionScope enum
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum ConditionScope
+    {
+        GLOBAL,
+        LOCAL
+    }
+}

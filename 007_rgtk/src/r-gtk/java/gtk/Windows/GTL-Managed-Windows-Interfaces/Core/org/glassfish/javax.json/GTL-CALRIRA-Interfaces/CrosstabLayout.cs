@@ -1,0 +1,11 @@
+// CALRIRA model CrosstabLayout enum
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum CrosstabLayout
+    {
+        LEVEL,
+        INDENTED,
+        ODSLEVEL
+    }
+}

@@ -1,0 +1,12 @@
+// CALRIRA model CrosstabReplicate enum
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum CrosstabReplicate
+    {
+        NONE,
+        ACROSS,
+        DOWN,
+        BOTH
+    }
+}

@@ -1,0 +1,10 @@
+// CALRIRA model CrosstabStylePrecedence enum
+
+namespace GTL_CALRIRA_Interfaces
+{
+    public enum CrosstabStylePrecedence
+    {
+        ROW,
+        COLUMN
+    }
+}
