@@ -68,7 +68,7 @@ namespace GARRETRA.EC
             {
                 return Quote.ToString() +
                     sbValidLiteral.ToString() + Quote.ToString() +
-                    (NoTrailingN ? Quote.ToString() : Quote.ToString() + 'n');
+                    (NoTrailingN ? String.Empty : "n");
             }
             else
             {

@@ -705,6 +705,10 @@ namespace GARRETRA.EC.Format
                 }
                 reader.ReadEndElement();
             }
+            else
+            {
+                reader.Read();
+            }
         }
 
         private static string GetBaseName(string formatOrInformat)

@@ -338,7 +338,7 @@ namespace GARRETRA.EC.Format
 						// Macedonian
 						case 1071:
 							dateFormat = "MACDFDE";
-							dateTimeFormat = "MACDFDE";
+							dateTimeFormat = "MACDFDT";
 							break;
 
 						// Dutch (Standard)

@@ -553,7 +553,7 @@ namespace GARRETRA.EC.Format
             string c = cachePath == null ? string.Empty : cachePath.Trim();
             if (c.Length != 0)
             {   // if cache path given, need the file path separator at the end
-                c += cachePath.EndsWith("\\") ? string.Empty : "\\";
+                c += cachePath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? string.Empty : Path.DirectorySeparatorChar.ToString();
             }
             return c + "FormatCache-" + sasws.UniqueIdentifier + ".dat";
         }

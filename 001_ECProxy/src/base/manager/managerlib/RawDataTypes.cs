@@ -1235,6 +1235,9 @@ namespace GARRETRA.EC
                 }
             }
 
+            for (; (curPos < valueLength) && ((value[curPos] == ' ') || (value[curPos] == '\t')); curPos++)
+            {
+            };
             // get am/pm if exists
             if ((curPos < valueLength) && ("aApP".IndexOf(value[curPos]) != -1))
             {
