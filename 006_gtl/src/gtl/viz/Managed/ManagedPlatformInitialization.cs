@@ -3,7 +3,7 @@ using GTL_Managed_Windows_Interfaces;
 
 namespace GTL
 {
-    public class ManagedPlatformInitialization : IManagedPlatformInitialization
+    public partial class ManagedPlatformInitialization : IManagedPlatformInitialization
     {        
         private ManagedDelegation mDelegation;
 

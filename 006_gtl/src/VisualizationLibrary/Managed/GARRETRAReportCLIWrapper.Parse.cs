@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using GTL_Managed_Windows_Interfaces;
+
+namespace GTL
+{
+    public partial class GARRETRAReportCLIWrapper
+    {
+        // A report directory stands for its report.xml.
+        private static List<IGTLGraphView> parseReportFile(String reportFilename, int imageWidth, int imageHeight)
+        {
+            if (Directory.Exists(reportFilename))
+            {
+                reportFilename = Path.Combine(reportFilename, defaultReportFilename);
+            }
+            return createViews(GTLGraphView.parse(reportFilename, null, imageWidth, imageHeight), imageWidth, imageHeight);
+        }
+
+        private static List<IGTLGraphView> parseDataAndView(String dataFilename, String viewFilename, int imageWidth, int imageHeight)
+        {
+            return createViews(GTLGraphView.parse(viewFilename, dataFilename, imageWidth, imageHeight), imageWidth, imageHeight);
+        }
+
+        private static List<IGTLGraphView> createViews(List<IntPtr> graphHolders, int imageWidth, int imageHeight)
+        {
+            List<IGTLGraphView> views = new List<IGTLGraphView>();
+            foreach (IntPtr graphHolder in graphHolders)
+            {
+                views.Add(createView(graphHolder, imageWidth, imageHeight));
+            }
+            return views;
+        }
+
+        // GraphView is WPF, so it is only loaded when there is a graph to show (Mono has no WPF).
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static unsafe IGTLGraphView createView(IntPtr graphHolder, int imageWidth, int imageHeight)
+        {
+            GraphView view = new GraphView();
+            view.setGTLModel(new Graph((GraphHolder*)graphHolder));
+            view.setUserControlSize(imageWidth, imageHeight);
+            return view;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// CALRIRA model IAbstractValueType interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IAbstractValueType
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// CALRIRA model IColumnSortItems interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IColumnSortItems
+    {
+    }
+}

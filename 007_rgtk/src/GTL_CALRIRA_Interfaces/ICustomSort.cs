@@ -1,0 +1,7 @@
+// CALRIRA model ICustomSort interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface ICustomSort
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// CALRIRA model IDrillLevel interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IDrillLevel
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// CALRIRA model ILayoutElement interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface ILayoutElement
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// CALRIRA model IPromptSpecialization interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IPromptSpecialization
+    {
+    }
+}

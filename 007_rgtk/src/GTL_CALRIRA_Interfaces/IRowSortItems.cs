@@ -1,0 +1,7 @@
+// CALRIRA model IRowSortItems interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IRowSortItems
+    {
+    }
+}

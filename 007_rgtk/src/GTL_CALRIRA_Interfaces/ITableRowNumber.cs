@@ -1,0 +1,7 @@
+// CALRIRA model ITableRowNumber interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface ITableRowNumber
+    {
+    }
+}

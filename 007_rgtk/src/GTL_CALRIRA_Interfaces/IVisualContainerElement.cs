@@ -1,0 +1,7 @@
+// CALRIRA model IVisualContainerElement interface
+namespace GTL_CALRIRA_Interfaces
+{
+    public interface IVisualContainerElement
+    {
+    }
+}

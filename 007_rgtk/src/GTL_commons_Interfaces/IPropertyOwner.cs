@@ -1,0 +1,6 @@
+namespace GTL_commons_Interfaces
+{
+    public interface IPropertyOwner
+    {
+    }
+}
