@@ -264,7 +264,7 @@ namespace GARRETRA.EC.Utilities {
             try {
                 IEnumerable<Pattern> patternList = from el in xd.Descendants("Pattern")
                                                    select new Pattern((string)el.Attribute("name"), (string)el.Attribute("label"));
-                m_Patterns = patternList.ToDictionary(k => k.Name);
+                m_Patterns = patternList.ToDictionary(k => k.Name, StringComparer.OrdinalIgnoreCase);
 
                 IEnumerable<Element> elementList = from el in xd.Descendants("Element")
                                                    select new Element((string)el.Attribute("label"), null, (string)el.Attribute("id"));

@@ -57,7 +57,7 @@ namespace GARRETRA.EC.Utilities.WebDAV
             }
 
             var uri = new Uri(path);
-            return Path.GetFileName(uri.AbsolutePath);
+            return Uri.UnescapeDataString(Path.GetFileName(uri.AbsolutePath));
         }
     }
 }

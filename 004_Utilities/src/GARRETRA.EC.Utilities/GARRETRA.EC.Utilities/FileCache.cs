@@ -26,7 +26,7 @@ namespace GARRETRA.EC.Utilities
 		private const string c_Filename = "Index.xml";
 		private const string c_Ringname = "FileCacheRing";	// Distributed message ring name
 		private const int c_UpdateMsg = 101;				// Distributed message ID to notify cache update
-		private static ReaderWriterLockSlim s_RWLock = new ReaderWriterLockSlim();
+		private static ReaderWriterLockSlim s_RWLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 		private static DMR s_DMR = new DMR(c_Ringname, DMR.eScope.Machine, true);
 
 		// Statics instantiated once per app domain

@@ -52,6 +52,7 @@ namespace GARRETRA.EC.Utilities
 			m_Updated = DateTime.FromBinary(long.Parse(element.Element("LastUpdated").Value, System.Globalization.CultureInfo.InvariantCulture.NumberFormat));
 			m_Filename = element.Element("Filename").Value;
 			m_Path = Path.Combine(m_Folder, m_Filename);
+			m_Retention = TimeSpan.FromTicks((long?)element.Element("Retention") ?? 0);
 		}
 
 		internal string GetFile()
@@ -78,7 +79,8 @@ namespace GARRETRA.EC.Utilities
 				new XElement("Filename", m_Filename),
 				new XElement("Expiration", m_Expiration.ToBinary()),
 				new XElement("LastUpdated", m_Updated.ToBinary()),
-				new XElement("Cost", m_Cost)
+				new XElement("Cost", m_Cost),
+				new XElement("Retention", m_Retention.Ticks)
 			);
 			return root;
 		}

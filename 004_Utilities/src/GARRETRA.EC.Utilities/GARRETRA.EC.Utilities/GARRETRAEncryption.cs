@@ -62,10 +62,6 @@ namespace GARRETRA.EC.Utilities.Misc
 			if (string.IsNullOrEmpty(inString))
 				return inString;
 
-			// verify input string is valid
-			if (inString.Length % 2 != 0)
-				throw new ArgumentException("Input string is not in valid format for decryption");
-
 			// default to v1.x password parameters
 			uint keyToUse = c_Key;
 
@@ -76,6 +72,10 @@ namespace GARRETRA.EC.Utilities.Misc
 				inString = inString.Remove(0, c_Prefix.Length);
 				keyToUse = c_002Key;
 			}
+
+			// verify input string is valid
+			if (inString.Length % 2 != 0)
+				throw new ArgumentException("Input string is not in valid format for decryption");
 
 			// convert the hex ascii string to a byte array
 			byte[] encryptedBytes = ConvertHexStringToByteArray(inString);
@@ -99,7 +99,7 @@ namespace GARRETRA.EC.Utilities.Misc
 			if (!completed)
 				throw new InvalidOperationException("Error converting string to byte array");
 
-			return new string(outString);
+			return new string(outString, 0, charsUsed);
 		}
 
 		/// <summary>

@@ -75,7 +75,7 @@ namespace GARRETRA.EC.Utilities.WebDAV
                 if (uri.AbsolutePath.Equals("\\")) {
                     return string.Empty;
                 }
-                return Path.GetFileName(uri.AbsolutePath);
+                return Uri.UnescapeDataString(Path.GetFileName(uri.AbsolutePath));
             }
         }
 

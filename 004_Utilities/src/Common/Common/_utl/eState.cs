@@ -5,6 +5,8 @@ namespace GARRETRA.EC.Utilities
         Idle,
         InUse,
         Expired,
-        Leased
+        Leased,
+        Active,
+        Terminating
     }
 }

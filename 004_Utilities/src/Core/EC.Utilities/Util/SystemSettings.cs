@@ -150,7 +150,7 @@ namespace GARRETRA.EC.Utilities
                     case Setting.eType.Boolean:
                         {
                             bool b;
-                            if (!Boolean.TryParse(value as string, out b))
+                            if (!Boolean.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), out b))
                                 throw new ArgumentNullException("value", "Value must be true or false.");
 
                             s.Value = b.ToString();

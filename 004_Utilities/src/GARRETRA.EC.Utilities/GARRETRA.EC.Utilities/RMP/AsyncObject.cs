@@ -11,7 +11,8 @@ namespace GARRETRA.EC.Utilities.RMP
 		{
 			Automatic,
 			NonBlocking,
-			Blocking
+			Blocking,
+			Synchronous = Blocking
 		}
 
 		private bool m_fDisposed;

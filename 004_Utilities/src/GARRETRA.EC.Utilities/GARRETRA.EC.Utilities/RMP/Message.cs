@@ -49,7 +49,7 @@ namespace GARRETRA.EC.Utilities.RMP
 		public XElement ToXML()
 		{
 			return new XElement ("Message",
-				new XAttribute("type", eType.User),
+				new XAttribute("type", m_Type),
 				new XElement("Sender", Sender),
 				new XElement("Payload", Payload)
 			);			

@@ -51,7 +51,7 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses
 			ColumnElement columnElement;
 			RESTLinkElement restDataLinkElement;
 
-			foreach (var subElement in libraryElementXmlElement.Descendants())
+			foreach (var subElement in libraryElementXmlElement.Descendants().Where(e => !e.Ancestors("column").Any()))
 			{
 				var subElementName = subElement.Name.LocalName;
 

@@ -55,6 +55,8 @@ public static class Invoker {
 				object argument = Decoder.GetObject(pi.ParameterType, part, null, false);			
 				values.SetValue(argument, iposition++);
             }
+			else
+				values.SetValue(pi.DefaultValue, iposition++);
 
 		}
 

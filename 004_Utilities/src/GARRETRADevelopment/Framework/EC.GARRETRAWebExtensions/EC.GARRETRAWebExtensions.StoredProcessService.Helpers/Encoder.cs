@@ -140,7 +140,7 @@ public static class Encoder {
 		}
 		else
             if (!Common.IsStandard(type))
-				return Convert(input);
+				return ConvertCustom(type, input);
 
 		// Complex system objects can't be interpreted, since we don't have our Get
 		// and Set methods available to us.  Return null here.

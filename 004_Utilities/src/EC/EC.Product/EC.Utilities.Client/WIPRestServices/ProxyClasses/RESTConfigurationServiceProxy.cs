@@ -43,13 +43,13 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
                                         case "key":
                                             if (valueElement.FirstNode != null)
                                             {
-                                                key = valueElement.FirstNode.ToString();
+                                                key = Util.UnescapeXML(valueElement.FirstNode.ToString());
                                             }
                                             break;
                                         case "value":
                                             if (valueElement.FirstNode != null)
                                             {
-                                                value = valueElement.FirstNode.ToString();
+                                                value = Util.UnescapeXML(valueElement.FirstNode.ToString());
                                             }
                                             break;
                                     }

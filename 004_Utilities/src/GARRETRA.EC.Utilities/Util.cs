@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Security.Cryptography;
+using GARRETRA.EC.Session;
+
+namespace GARRETRA.EC.Utilities
+{
+    /// <summary>
+    /// Shared helpers: the system folder, unique keys, the current session, XML unescaping and class loading.
+    /// </summary>
+    public static class Util
+    {
+        private const string c_Chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+        private static readonly RandomNumberGenerator s_Random = RandomNumberGenerator.Create();
+
+        /// <summary>Folder holding the settings, logs and file cache of this machine's user.</summary>
+        public static string SystemFolder
+        {
+            get
+            {
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GARRETRA", "EC");
+                Directory.CreateDirectory(folder);
+                return folder;
+            }
+        }
+
+        /// <summary>The session of the calling code.</summary>
+        public static ISession CurrentSession
+        {
+            get { return LocalSession.Instance; }
+        }
+
+        /// <summary>Returns a random key of letters and digits; fLowerCase keeps it to lower case letters and digits.</summary>
+        public static string GetUniqueKey(int length, bool fLowerCase = false)
+        {
+            byte[] bytes = new byte[length];
+            lock (s_Random)
+                s_Random.GetBytes(bytes);
+
+            int range = fLowerCase ? 36 : c_Chars.Length;
+            char[] key = new char[length];
+            for (int i = 0; i < length; i++)
+                key[i] = c_Chars[(fLowerCase ? 26 : 0) + bytes[i] % range];
+            return new string(key);
+        }
+
+        /// <summary>Decodes the character and entity references of escaped XML text.</summary>
+        public static string UnescapeXML(string text)
+        {
+            return WebUtility.HtmlDecode(text);
+        }
+
+        /// <summary>Loads a class from an assembly, taken from the folder path when one is given.</summary>
+        public static Type ClassLoader(string assemblyName, string className, string path)
+        {
+            Assembly assembly = String.IsNullOrEmpty(path)
+                ? Assembly.Load(assemblyName)
+                : Assembly.LoadFrom(Path.Combine(path, assemblyName + ".dll"));
+            return assembly.GetType(className, true);
+        }
+    }
+}
