@@ -14,10 +14,8 @@ using Microsoft.Web.Services3.Design;
 using Microsoft.Web.Services3.Security.Tokens;
 using GARRETRA.EC.Directory.WebServices;
 using GARRETRA.EC.Directory.WebServices.GARRETRATrust;
-using GARRETRA.EC.Directory.Types;
 using GARRETRA.EC.Utilities;
 using GARRETRACombridge;
-using EC.Base;
 
 
 namespace GARRETRA.EC.Directory.Metadata

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GARRETRA.EC.Directory.Metadata.OMSClasses;
 using Microsoft.Web.Services3;
 using Microsoft.Web.Services3.Design;
-using Microsoft.Web.Services3.Messaging;
-using Microsoft.Web.Services3.Addressing;
 using System.Xml;
 using System.Xml.Xsl;
 using System.Xml.XPath;
@@ -27,7 +24,7 @@ namespace GARRETRA.EC.Directory.Metadata
             {
                 OMSDictionary<string, string> attributes = prompt.Attributes;
                 VersionChecker versionChecker = new VersionChecker(prompt.Name, "Prompt", prompt.ID, (string)attributes["UsageVersion"]);
-                if (versionChecker.AccessAllowed == VersionChecker.eAccess.DontShow)
+                if (versionChecker.AccessAllowed == VersionChecker.eAccess.None)
                     return null;
                 var writer = new StringWriter(CultureInfo.InvariantCulture);
                 var xml = new XmlTextWriter(writer);
@@ -72,7 +69,7 @@ namespace GARRETRA.EC.Directory.Metadata
             {
                 OMSDictionary<string, string> attributes = promptgroup.Attributes;
                 VersionChecker versionChecker = new VersionChecker(promptgroup.Name, "PromptGroup", promptgroup.ID, (string)attributes["UsageVersion"]);
-                if (versionChecker.AccessAllowed == VersionChecker.eAccess.DontShow)
+                if (versionChecker.AccessAllowed == VersionChecker.eAccess.None)
                     return null;
                 var writer = new StringWriter(CultureInfo.InvariantCulture);
                 var xml = new XmlTextWriter(writer);
@@ -117,7 +114,7 @@ namespace GARRETRA.EC.Directory.Metadata
             {
                 OMSDictionary<string, string> attributes = dashboard.Attributes;
                 VersionChecker versionChecker = new VersionChecker(dashboard.Name, "Dashboard", dashboard.ID, (string)attributes["UsageVersion"]);
-                if (versionChecker.AccessAllowed == VersionChecker.eAccess.DontShow)
+                if (versionChecker.AccessAllowed == VersionChecker.eAccess.None)
                     return null;
                 var writer = new StringWriter(CultureInfo.InvariantCulture);
                 var xml = new XmlTextWriter(writer);
@@ -171,7 +168,7 @@ namespace GARRETRA.EC.Directory.Metadata
             {
                 OMSDictionary<string, string> attributes = indicator.Attributes;
                 VersionChecker versionChecker = new VersionChecker(indicator.Name, "Indicator", indicator.ID, (string)attributes["UsageVersion"]);
-                if (versionChecker.AccessAllowed == VersionChecker.eAccess.DontShow)
+                if (versionChecker.AccessAllowed == VersionChecker.eAccess.None)
                     return null;
                 var writer = new StringWriter(CultureInfo.InvariantCulture);
                 var xml = new XmlTextWriter(writer);

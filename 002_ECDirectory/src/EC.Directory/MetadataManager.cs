@@ -4,7 +4,6 @@ using System.Xml.Linq;
 
 using GARRETRA.EC.Directory.Metadata;
 
-using EC.Utilities;
 
 namespace GARRETRA.EC.Directory.Metadata
 {

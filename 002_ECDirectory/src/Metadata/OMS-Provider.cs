@@ -79,7 +79,7 @@ namespace GARRETRA.EC.Directory.Metadata
 					return GetMetadataObjects(className, options);
 				}
 
-				MetadataException mex = new MetadataException(MetadataException.eErrorCode.ProviderCall,"Call to GetMetadataObjects failed", ex);
+				MetadataException mex = new MetadataException(eErrorCode.ProviderCall,"Call to GetMetadataObjects failed", ex);
 				DumpConnectionInfo(mex);
 				mex.Data["className"] = className;
 				mex.Data["options"] = options;
@@ -121,7 +121,7 @@ namespace GARRETRA.EC.Directory.Metadata
 					return AddMetadata(repID, inXML, options);
 				}
 
-				MetadataException mex = new MetadataException(MetadataException.eErrorCode.ProviderCall,"Call to AddMetadata failed", ex);
+				MetadataException mex = new MetadataException(eErrorCode.ProviderCall,"Call to AddMetadata failed", ex);
 				DumpConnectionInfo(mex);
 				mex.Data["repID"] = repID;
 				mex.Data["inXML"] = inXML;
@@ -158,7 +158,7 @@ namespace GARRETRA.EC.Directory.Metadata
                     return;
 				}
 
-				MetadataException mex = new MetadataException(MetadataException.eErrorCode.ProviderCall,"Call to UpdateMetadata failed", ex);
+				MetadataException mex = new MetadataException(eErrorCode.ProviderCall,"Call to UpdateMetadata failed", ex);
 				DumpConnectionInfo(mex);
 				mex.Data["inXML"] = inXML;
 				mex.Data["options"] = options;
@@ -192,7 +192,7 @@ namespace GARRETRA.EC.Directory.Metadata
                     return;
 				}
 
-				MetadataException mex = new MetadataException(MetadataException.eErrorCode.ProviderCall,"Call to DeleteMetadata failed", ex);
+				MetadataException mex = new MetadataException(eErrorCode.ProviderCall,"Call to DeleteMetadata failed", ex);
 				DumpConnectionInfo(mex);
 				mex.Data["inXML"] = inXML;
 				mex.Data["options"] = options;
@@ -225,7 +225,7 @@ namespace GARRETRA.EC.Directory.Metadata
                     return DoRequest(inXML);
                 }
 
-                MetadataException mex = new MetadataException(MetadataException.eErrorCode.ProviderCall, "Call to DoRequest failed", ex);
+                MetadataException mex = new MetadataException(eErrorCode.ProviderCall, "Call to DoRequest failed", ex);
                 DumpConnectionInfo(mex);
                 mex.Data["inXML"] = inXML;
                 throw mex;
@@ -680,7 +680,7 @@ namespace GARRETRA.EC.Directory.Metadata
 
 			if ( softwareComp == null )
 			{
-				MetadataException ex = new MetadataException( MetadataException.eErrorCode.CorruptMetadata,"Software Component not defined in metadata");
+				MetadataException ex = new MetadataException( eErrorCode.CorruptMetadata,"Software Component not defined in metadata");
 				ex.Data["softwareComponentName"] = softwareComponentName;
 				throw ex;
 			}
@@ -699,12 +699,12 @@ namespace GARRETRA.EC.Directory.Metadata
 
 			if ( appActions == null )
 			{
-				MetadataException ex = new MetadataException( MetadataException.eErrorCode.CorruptMetadata,"Software Component not defined in metadata");
+				MetadataException ex = new MetadataException( eErrorCode.CorruptMetadata,"Software Component not defined in metadata");
 				ex.Data["softwareComponentName"] = softwareComponentName;
 				throw ex;
 			}
 
-			OMSAssociation subTrees = appActions.Associations["SubTrees"];
+			OMSAssociation subTrees = appActions.Associations.ContainsKey("SubTrees") ? appActions.Associations["SubTrees"] : new OMSAssociation("SubTrees");
 			foreach( OMSObject obj in subTrees.Objects )
 			{
 				if ( obj.Properties.Count == 1 && 

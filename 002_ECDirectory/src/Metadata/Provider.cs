@@ -7,9 +7,7 @@ using System.Xml;
 using System.Xml.Linq;
 
 using GARRETRA.EC.Directory.Metadata.Utilities;
-using GARRETRA.EC.Utilities.KrbTokenSecurity.Tgs;
 using GARRETRA.EC.Utilities.Misc;
-using GARRETRA.EC.Utilities.Misc.ECXml;
 
 namespace GARRETRA.EC.Directory.Metadata
 {

@@ -10,11 +10,8 @@ using System.Web.Services.Protocols;
 using System.Diagnostics;
 using System.IO;
 
-using GARRETRA.EC.SystemMonitoring;
-using GARRETRA.EC.Networks;
 using GARRETRA.EC.Directory.Metadata.Utilities;
 using GARRETRA.EC.Directory.WebServices;
-using GARRETRA.EC.Base.Security.Interop;
 
 using log4net;
 
@@ -70,7 +67,7 @@ namespace GARRETRA.EC.Directory.Metadata
             }
 
             // If there is userid information, override the default (ServerDef) authentication type.
-            m_AuthType = string.IsNullOrEmpty(userid) ? eAuthType.Default : eAuthType.UserPassword;
+            m_AuthType = string.IsNullOrEmpty(userid) ? eAuthType.IWA : eAuthType.UserPassword;
             m_Password = password;
         }
 
@@ -160,7 +157,7 @@ namespace GARRETRA.EC.Directory.Metadata
 
             if (m_iOMI != null)
             {
-                Marshal.FinalReleaseComObject(m_iOMI);
+                if (Marshal.IsComObject(m_iOMI)) Marshal.FinalReleaseComObject(m_iOMI);
                 m_iOMI = null;
             }
 
@@ -689,7 +686,7 @@ namespace GARRETRA.EC.Directory.Metadata
                 svrDef.Protocol = GARRETRAObjectManager.Protocols.ProtocolBridge;
 
                 // If not "Default", return value is username = null and password = (the serialized authtoken string)
-                if (m_AuthType == eAuthType.Default)
+                if (m_AuthType == eAuthType.IWA)
                 {
                     svrDef.BridgeSecurityPackage = m_SecurityPackage.ToString();
                     svrDef.BridgeServicePrincipalName = m_ServicePrincipalName;
@@ -709,7 +706,7 @@ namespace GARRETRA.EC.Directory.Metadata
                     throw;
                 }
 
-                if (m_iTrustOMI != null)
+                if (m_iTrustOMI != null && Marshal.IsComObject(m_iTrustOMI))
                 {
                     Marshal.FinalReleaseComObject(m_iTrustOMI);
                 }
@@ -721,7 +718,7 @@ namespace GARRETRA.EC.Directory.Metadata
                 s_Logger.Error("  " + e.Message);
 
                 COMException ce = e as COMException;
-                if (m_AuthType != eAuthType.Default
+                if (m_AuthType != eAuthType.IWA
                     && ((e is UnauthorizedAccessException)
                     || (ce != null && (ce.ErrorCode == -2147023570 || ce.ErrorCode == -2147217407))))
                 {

@@ -8,8 +8,6 @@ using log4net;
 
 using GARRETRA.EC.Directory.Metadata;
 using GARRETRA.EC.Directory.Metadata.Utilities;
-using GARRETRA.EC.Utilities.KrbTokenSecurity.Tgs;
-using GARRETRA.EC.Utilities.Metadata;
 using GARRETRA.EC.Utilities.Misc;
 using GARRETRA.EC.Utilities.RMP;
 
@@ -55,7 +53,7 @@ namespace GARRETRA.EC.Directory.Metadata
                         , userName);
                 }
                 var person = objs[0];
-                foreach (var login in person.Associations["Logins"].Objects)
+                foreach (var login in person.Associations.ContainsKey("Logins") ? person.Associations["Logins"].Objects : new Collection<OMSObject>())
                 {
                     var uid = login.Attributes["UserID"];
                     var domain = "";

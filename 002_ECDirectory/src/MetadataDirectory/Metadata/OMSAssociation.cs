@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Xml;
 
-using GARRETRA.EC.Utilities.Misc.ECXml;
 
 namespace GARRETRA.EC.Directory.Metadata
 {

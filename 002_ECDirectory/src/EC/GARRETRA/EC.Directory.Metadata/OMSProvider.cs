@@ -2,14 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text;
-using GARRETRA.SharedServices.Interop.Garretra;
-using GARRETRA.SharedServices.Interop.Tracking;
-using GARRETRA.EC.Base.Metadata;
 using System.Globalization;
 using System.Xml;
-using EC.Security;
-using EC.GARRETRA;
-using GARRETRA.EC.Directory.Metadata.ToObjbrokerInterop;
 using log4net;
 
 namespace GARRETRA.EC.Directory.Metadata

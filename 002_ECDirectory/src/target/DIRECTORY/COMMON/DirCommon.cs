@@ -8,13 +8,10 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using EC.Utilities;
 using GARRETRA;
-using GARRETRA.SDWPrompts;
 using System.Globalization;
 using System.Collections.Generic;
 using log4net;
-using EC.Directory;
 
 namespace GARRETRA.EC.Directory.Metadata
 {

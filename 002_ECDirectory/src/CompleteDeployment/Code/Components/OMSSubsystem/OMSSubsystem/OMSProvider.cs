@@ -9,7 +9,6 @@ using System.Xml;
 
 using GARRETRA.EC.Utilities;
 using GARRETRA.EC.Directory.Metadata;
-using GARRETRA.EC.Utilities.Platform;
 
 using SASOMI;
 
@@ -780,7 +779,7 @@ namespace GARRETRA.EC.Directory.Metadata
                     case "PROMPT": return "Prompt";
                     case "HOST":
                         {
-                            if (AuthenticationType.None == m_AuthType && 
+                            if (eAuthType.IWA == m_AuthType && 
                                 logicalServer.Properties.ContainsKey("SecurityPackage"))
                             {
                                 return "IWA";

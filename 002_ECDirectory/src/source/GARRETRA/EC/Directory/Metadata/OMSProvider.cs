@@ -130,7 +130,7 @@ namespace GARRETRA.EC.Directory.Metadata
                                 {
                                     if(string.IsNullOrWhiteSpace(line) == false )
                                     {
-                                        string[] keyAndValue = line.Split('=');
+                                        string[] keyAndValue = line.Split(new[] { '=' }, 2);
                                         if( m_WIPConfigurationProperties.ContainsKey(keyAndValue[0]) == false )
                                         {
                                             m_WIPConfigurationProperties.Add(keyAndValue[ 0 ], keyAndValue[ 1 ]);

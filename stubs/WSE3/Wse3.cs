@@ -1,0 +1,273 @@
+// Stand-in for WSE 3.0 (Microsoft.Web.Services3, not on NuGet): the members the metadata code calls.
+// A WebServicesClientProtocol sends document/bare SOAP 1.1 calls over HTTP itself (System.Web.Services
+// attributes describe the call); the output filters of its policy's assertions run on the envelope first,
+// and a send-security filter writes a WS-Security header holding its tokens (UsernameToken).
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Web.Services.Protocols;
+using System.Xml;
+using System.Xml.Serialization;
+using Microsoft.Web.Services3.Design;
+using Microsoft.Web.Services3.Security.Tokens;
+
+namespace Microsoft.Web.Services3
+{
+    public class SoapEnvelope : XmlDocument
+    {
+        public const string Namespace = "http://schemas.xmlsoap.org/soap/envelope/";
+
+        public SoapEnvelope()
+        {
+            AppendChild(CreateElement("soap", "Envelope", Namespace));
+            DocumentElement.AppendChild(CreateElement("soap", "Header", Namespace));
+            DocumentElement.AppendChild(CreateElement("soap", "Body", Namespace));
+        }
+
+        public XmlElement Header { get { return DocumentElement["Header", Namespace]; } }
+        public XmlElement Body { get { return DocumentElement["Body", Namespace]; } }
+    }
+
+    public enum SoapFilterResult { Continue, Terminate }
+
+    public abstract class SoapFilter
+    {
+        public abstract SoapFilterResult ProcessMessage(SoapEnvelope envelope);
+    }
+
+    public abstract class WebServicesClientProtocol : HttpWebClientProtocol
+    {
+        private SecurityToken m_Credential;
+        private Policy m_Policy;
+
+        public void SetClientCredential<TSecurityToken>(TSecurityToken token) where TSecurityToken : SecurityToken
+        {
+            m_Credential = token;
+        }
+
+        public void SetPolicy(Policy policy)
+        {
+            m_Policy = policy;
+        }
+
+        /// <summary>Calls the [SoapDocumentMethod] method of the proxy named methodName with one bare parameter.</summary>
+        protected object[] Invoke(string methodName, object[] parameters)
+        {
+            MethodInfo method = GetType().GetMethod(methodName);
+            var soap = (SoapDocumentMethodAttribute)method.GetCustomAttributes(typeof(SoapDocumentMethodAttribute), true).FirstOrDefault();
+            ParameterInfo parameter = method.GetParameters()[0];
+            var envelope = new SoapEnvelope();
+            var body = new StringWriter();
+            Serializer(parameter.ParameterType, parameter.GetCustomAttributes(typeof(XmlElementAttribute), true)).Serialize(body, parameters[0]);
+            var part = new XmlDocument();
+            part.LoadXml(body.ToString());
+            envelope.Body.AppendChild(envelope.ImportNode(part.DocumentElement, true));
+            var context = new FilterCreationContext { ClientCredential = m_Credential };
+            foreach (PolicyAssertion assertion in m_Policy == null ? Enumerable.Empty<PolicyAssertion>() : m_Policy.Assertions)
+            {
+                SoapFilter filter = assertion.CreateClientOutputFilter(context);
+                if (filter != null)
+                    filter.ProcessMessage(envelope);
+            }
+
+            var request = (HttpWebRequest)WebRequest.Create(Url);
+            request.Method = "POST";
+            request.ContentType = "text/xml; charset=utf-8";
+            request.Headers["SOAPAction"] = "\"" + (soap == null ? "" : soap.Action) + "\"";
+            using (Stream stream = request.GetRequestStream())
+                envelope.Save(stream);
+            var response = new SoapEnvelope();
+            try
+            {
+                using (WebResponse webResponse = request.GetResponse())
+                    response.Load(webResponse.GetResponseStream());
+            }
+            catch (WebException ex)
+            {
+                if (ex.Response == null)
+                    throw;
+                response.Load(ex.Response.GetResponseStream());
+            }
+            XmlElement result = response.Body.ChildNodes.OfType<XmlElement>().First();
+            if (result.LocalName == "Fault")
+                throw new SoapException(result["faultstring"] == null ? "SOAP fault" : result["faultstring"].InnerText, SoapException.ClientFaultCode);
+            return new[] { Serializer(method.ReturnType, method.ReturnTypeCustomAttributes.GetCustomAttributes(typeof(XmlElementAttribute), true))
+                .Deserialize(new XmlNodeReader(result)) };
+        }
+
+        private static XmlSerializer Serializer(Type type, object[] elementAttributes)
+        {
+            var element = elementAttributes.OfType<XmlElementAttribute>().FirstOrDefault();
+            return element == null ? new XmlSerializer(type) : new XmlSerializer(type, new XmlRootAttribute(element.ElementName) { Namespace = element.Namespace });
+        }
+    }
+}
+
+namespace Microsoft.Web.Services3.Design
+{
+    public class FilterCreationContext
+    {
+        /// <summary>The token the client protocol was given by SetClientCredential.</summary>
+        public SecurityToken ClientCredential { get; set; }
+    }
+
+    public abstract class PolicyAssertion
+    {
+        public abstract SoapFilter CreateClientOutputFilter(FilterCreationContext context);
+        public abstract SoapFilter CreateClientInputFilter(FilterCreationContext context);
+        public abstract SoapFilter CreateServiceInputFilter(FilterCreationContext context);
+        public abstract SoapFilter CreateServiceOutputFilter(FilterCreationContext context);
+    }
+
+    public abstract class SecurityPolicyAssertion : PolicyAssertion
+    {
+        private string m_ServiceActor = String.Empty;
+
+        public string ServiceActor
+        {
+            get { return m_ServiceActor; }
+            set { m_ServiceActor = value; }
+        }
+    }
+
+    /// <summary>Sends the client credential (a UsernameToken) in the security header; the transport protects it.</summary>
+    public class UsernameOverTransportAssertion : SecurityPolicyAssertion
+    {
+        public override SoapFilter CreateClientOutputFilter(FilterCreationContext context)
+        {
+            return new CredentialFilter(ServiceActor, context.ClientCredential);
+        }
+
+        public override SoapFilter CreateClientInputFilter(FilterCreationContext context) { return null; }
+        public override SoapFilter CreateServiceInputFilter(FilterCreationContext context) { return null; }
+        public override SoapFilter CreateServiceOutputFilter(FilterCreationContext context) { return null; }
+
+        private sealed class CredentialFilter : Security.SendSecurityFilter
+        {
+            private readonly SecurityToken m_Token;
+
+            public CredentialFilter(string actor, SecurityToken token) : base(actor, true)
+            {
+                m_Token = token;
+            }
+
+            public override void SecureMessage(SoapEnvelope envelope, Security.Security security)
+            {
+                if (m_Token == null)
+                    throw new InvalidOperationException("No client credential set");
+                security.Tokens.Add(m_Token);
+            }
+        }
+    }
+
+    public class Policy
+    {
+        private readonly Collection<PolicyAssertion> m_Assertions = new Collection<PolicyAssertion>();
+
+        public Collection<PolicyAssertion> Assertions { get { return m_Assertions; } }
+    }
+}
+
+namespace Microsoft.Web.Services3.Security
+{
+    public class Security
+    {
+        public const string Namespace = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd";
+        private readonly Collection<SecurityToken> m_Tokens = new Collection<SecurityToken>();
+
+        public Security()
+        {
+            MustUnderstand = true;
+        }
+
+        public bool MustUnderstand { get; set; }
+        public Collection<SecurityToken> Tokens { get { return m_Tokens; } }
+
+        public XmlElement GetXml(XmlDocument document)
+        {
+            XmlElement header = document.CreateElement("wsse", "Security", Namespace);
+            XmlAttribute mustUnderstand = document.CreateAttribute("soap", "mustUnderstand", SoapEnvelope.Namespace);
+            mustUnderstand.Value = MustUnderstand ? "1" : "0";
+            header.Attributes.Append(mustUnderstand);
+            foreach (SecurityToken token in m_Tokens)
+                header.AppendChild(token.GetXml(document));
+            return header;
+        }
+    }
+
+    /// <summary>Writes the security header that SecureMessage fills into the outgoing envelope.</summary>
+    public abstract class SendSecurityFilter : SoapFilter
+    {
+        protected SendSecurityFilter(string serviceActor, bool clientSide)
+        {
+            ServiceActor = serviceActor;
+        }
+
+        public string ServiceActor { get; private set; }
+
+        public abstract void SecureMessage(SoapEnvelope envelope, Security security);
+
+        public override SoapFilterResult ProcessMessage(SoapEnvelope envelope)
+        {
+            var security = new Security();
+            SecureMessage(envelope, security);
+            envelope.Header.AppendChild(security.GetXml(envelope));
+            return SoapFilterResult.Continue;
+        }
+    }
+}
+
+namespace Microsoft.Web.Services3.Security.Tokens
+{
+    public abstract class SecurityToken
+    {
+        public abstract XmlElement GetXml(XmlDocument document);
+    }
+
+    public enum PasswordOption { SendHashed, SendPlainText }
+
+    public class UsernameToken : SecurityToken
+    {
+        private const string c_Utility = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd";
+        private const string c_Profile = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#";
+
+        public UsernameToken(string username, string password, PasswordOption passwordOption)
+        {
+            Username = username;
+            Password = password;
+            PasswordOption = passwordOption;
+        }
+
+        public string Username { get; private set; }
+        public string Password { get; private set; }
+        public PasswordOption PasswordOption { get; private set; }
+
+        /// <summary>wsse:UsernameToken; a hashed password is Base64(SHA-1(nonce + created + password)).</summary>
+        public override XmlElement GetXml(XmlDocument document)
+        {
+            string ns = Microsoft.Web.Services3.Security.Security.Namespace;
+            XmlElement token = document.CreateElement("wsse", "UsernameToken", ns);
+            token.AppendChild(document.CreateElement("wsse", "Username", ns)).InnerText = Username;
+            var password = (XmlElement)token.AppendChild(document.CreateElement("wsse", "Password", ns));
+            if (PasswordOption == PasswordOption.SendPlainText)
+            {
+                password.SetAttribute("Type", c_Profile + "PasswordText");
+                password.InnerText = Password;
+                return token;
+            }
+            byte[] nonce = Guid.NewGuid().ToByteArray();
+            string created = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
+            using (var sha1 = SHA1.Create())
+                password.InnerText = Convert.ToBase64String(sha1.ComputeHash(nonce.Concat(Encoding.UTF8.GetBytes(created + Password)).ToArray()));
+            password.SetAttribute("Type", c_Profile + "PasswordDigest");
+            token.AppendChild(document.CreateElement("wsse", "Nonce", ns)).InnerText = Convert.ToBase64String(nonce);
+            token.AppendChild(document.CreateElement("wsu", "Created", c_Utility)).InnerText = created;
+            return token;
+        }
+    }
+}
