@@ -1,8 +1,7 @@
 // Stand-in for the SAS IOM format service (namespace GARRETRA). It is not the SAS engine: it lists
-// only the formats its creator defines (none by default, so no user-defined formats either) and it
-// formats plainly (invariant numbers, text cut to the width), not like SAS.
+// no formats (so no user-defined formats either) and it formats plainly (invariant numbers, text cut
+// to the width), not like SAS.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace GARRETRA
@@ -34,35 +33,12 @@ namespace GARRETRA
     /// <summary>The stand-in format service.</summary>
     public class FormatService : IFormatService
     {
-        private readonly List<string> _names = new List<string>();
-        private readonly List<int[]> _kinds = new List<int[]>();
-        private readonly List<int[]> _attributes = new List<int[]>();
-
-        /// <summary>Makes the service list a format or informat, as an installed one or one PROC FORMAT made.</summary>
-        public void Define(string name, bool informat, bool procFormat, int minWidth, int maxWidth, int defaultWidth,
-            bool leftJustify, int minDecimals, int maxDecimals, int defaultDecimals)
-        {
-            _names.Add(name);
-            _kinds.Add(new int[] { informat ? 1 : 0, procFormat ? 1 : 0 });
-            _attributes.Add(new int[] { minWidth, maxWidth, defaultWidth, leftJustify ? 1 : 0, minDecimals, maxDecimals, defaultDecimals, 0 });
-        }
-
         public void ListFormats(out string[] names, out int[] types, out int[] implementations, out int[,] attributes)
-        {
-            int count = _names.Count;
-            names = _names.ToArray();
-            types = new int[count];
-            implementations = new int[count];
-            attributes = new int[count, 8];
-            for (int i = 0; i < count; i++)
-            {
-                types[i] = _kinds[i][0];
-                implementations[i] = _kinds[i][1];
-                for (int j = 0; j < 8; j++)
-                {
-                    attributes[i, j] = _attributes[i][j];
-                }
-            }
+        {   // the stand-in engine has no format catalogue of its own and no PROC FORMAT formats
+            names = new string[0];
+            types = new int[0];
+            implementations = new int[0];
+            attributes = new int[0, 8];
         }
 
         public string[] FormatNumbers(string name, int width, int decimals, double[] values, out int[] returnCodes)

@@ -1,5 +1,5 @@
 // Stand-in for the GARRETRACombridge type library: the one-time password call of a metadata connection.
-// The SASOMI stand-in's connection implements it; SASOMI.OneTimePasswords keeps what it issues.
+// The SASOMI stand-in's connection implements it; SASOMI.MetadataServer keeps what it issues.
 namespace GARRETRACombridge
 {
     public interface ICombridgeConnection

@@ -22,9 +22,8 @@ namespace SASOMI
         private static readonly string[][] s_Inverses = {
             new[] { "ParentTree", "SubTrees" }, new[] { "Trees", "Members" }, new[] { "SoftwareComponents", "SoftwareTrees" },
             new[] { "AssociatedIdentity", "Logins" }, new[] { "UsingComponents", "UsedByComponents" },
-            new[] { "SourceConnections", "Source" }, new[] { "TablePackage", "Tables" },
-            new[] { "UsingPackages", "UsedByPackages" }, new[] { "IdentityGroups", "MemberIdentities" } };
-        private static readonly string[] s_Single = { "ParentTree", "AssociatedIdentity", "Domain", "TablePackage" };
+            new[] { "SourceConnections", "Source" }, new[] { "UsingPackages", "UsedByPackages" } };
+        private static readonly string[] s_Single = { "ParentTree", "AssociatedIdentity", "Domain" };
 
         private readonly string m_Path;
         private readonly XElement m_Root;

@@ -126,12 +126,10 @@ namespace Microsoft.Web.Services3.Design
 
     public abstract class SecurityPolicyAssertion : PolicyAssertion
     {
-        private string m_ServiceActor = String.Empty;
-
+        /// <summary>The actor the security header is meant for: none (the ultimate receiver).</summary>
         public string ServiceActor
         {
-            get { return m_ServiceActor; }
-            set { m_ServiceActor = value; }
+            get { return String.Empty; }
         }
     }
 
@@ -205,10 +203,7 @@ namespace Microsoft.Web.Services3.Security
     {
         protected SendSecurityFilter(string serviceActor, bool clientSide)
         {
-            ServiceActor = serviceActor;
         }
-
-        public string ServiceActor { get; private set; }
 
         public abstract void SecureMessage(SoapEnvelope envelope, Security security);
 
@@ -236,34 +231,33 @@ namespace Microsoft.Web.Services3.Security.Tokens
         private const string c_Utility = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd";
         private const string c_Profile = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#";
 
+        private readonly string m_Username, m_Password;
+        private readonly PasswordOption m_PasswordOption;
+
         public UsernameToken(string username, string password, PasswordOption passwordOption)
         {
-            Username = username;
-            Password = password;
-            PasswordOption = passwordOption;
+            m_Username = username;
+            m_Password = password;
+            m_PasswordOption = passwordOption;
         }
-
-        public string Username { get; private set; }
-        public string Password { get; private set; }
-        public PasswordOption PasswordOption { get; private set; }
 
         /// <summary>wsse:UsernameToken; a hashed password is Base64(SHA-1(nonce + created + password)).</summary>
         public override XmlElement GetXml(XmlDocument document)
         {
             string ns = Microsoft.Web.Services3.Security.Security.Namespace;
             XmlElement token = document.CreateElement("wsse", "UsernameToken", ns);
-            token.AppendChild(document.CreateElement("wsse", "Username", ns)).InnerText = Username;
+            token.AppendChild(document.CreateElement("wsse", "Username", ns)).InnerText = m_Username;
             var password = (XmlElement)token.AppendChild(document.CreateElement("wsse", "Password", ns));
-            if (PasswordOption == PasswordOption.SendPlainText)
+            if (m_PasswordOption == PasswordOption.SendPlainText)
             {
                 password.SetAttribute("Type", c_Profile + "PasswordText");
-                password.InnerText = Password;
+                password.InnerText = m_Password;
                 return token;
             }
             byte[] nonce = Guid.NewGuid().ToByteArray();
             string created = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
             using (var sha1 = SHA1.Create())
-                password.InnerText = Convert.ToBase64String(sha1.ComputeHash(nonce.Concat(Encoding.UTF8.GetBytes(created + Password)).ToArray()));
+                password.InnerText = Convert.ToBase64String(sha1.ComputeHash(nonce.Concat(Encoding.UTF8.GetBytes(created + m_Password)).ToArray()));
             password.SetAttribute("Type", c_Profile + "PasswordDigest");
             token.AppendChild(document.CreateElement("wsse", "Nonce", ns)).InnerText = Convert.ToBase64String(nonce);
             token.AppendChild(document.CreateElement("wsu", "Created", c_Utility)).InnerText = created;

@@ -20,7 +20,7 @@ namespace Stubs.Wip
         private static readonly XNamespace s_Sc = "http://schemas.xmlsoap.org/ws/2005/02/sc";
 
         /// <summary>Token lifetime.</summary>
-        public static TimeSpan Lifetime = TimeSpan.FromHours(1);
+        private static readonly TimeSpan s_Lifetime = TimeSpan.FromHours(1);
 
         public static void Register(WipServer server)
         {
@@ -67,7 +67,7 @@ namespace Stubs.Wip
                     new XElement(s_Trust + "RequestedSecurityToken", new XElement(s_Sc + "SecurityContextToken", "urn:uuid:" + Guid.NewGuid())),
                     new XElement(s_Trust + "RequestedProofToken", Convert.ToBase64String(Guid.NewGuid().ToByteArray())),
                     new XElement(s_Trust + "Lifetime", new XElement(s_Wsu + "Created", now.ToString("o", CultureInfo.InvariantCulture)),
-                        new XElement(s_Wsu + "Expires", now.Add(Lifetime).ToString("o", CultureInfo.InvariantCulture))))));
+                        new XElement(s_Wsu + "Expires", now.Add(s_Lifetime).ToString("o", CultureInfo.InvariantCulture))))));
         }
     }
 }

@@ -4,7 +4,7 @@ using GARRETRA.EC;
 using GARRETRA.EC.Format;
 using Xunit;
 
-namespace Tests.Formats
+namespace Tests.ECProxy
 {
     [Collection("Formats")] // the formatter's catalogues are static: these tests take turns
     public class FormatTests
@@ -77,6 +77,7 @@ namespace Tests.Formats
             Assert.Equal("0.0%", GARRETRAFormatter.GetExcelFormat(GARRETRAFormat.Parse("PERCENT8.1")));
             Assert.Equal("h:mm:ss.00", GARRETRAFormatter.GetExcelFormat(GARRETRAFormat.Parse("TIME11.2")));
             Assert.Equal("mmm", GARRETRAFormatter.GetExcelFormat(GARRETRAFormat.Parse("MONNAME3.")));
+            Assert.Equal("#,##0.0%", GARRETRAFormatter.GetExcelFormat(GARRETRAFormat.Parse("NLPCT8.1")));
             Assert.Equal("#\\ ????/????", GARRETRAFormatter.GetExcelFormat(GARRETRAFormat.Parse("FRACT8.")));
             Assert.Equal("m/d/yyyy", GARRETRAFormatter.GetExcelFormat(GARRETRAFormat.Parse("JULIAN5.")));
             ExcelFormatType type;
@@ -95,6 +96,7 @@ namespace Tests.Formats
             Assert.Equal("NEGPAREN12.", sas.ToString());
             ExcelToGARRETRAFormat.ConvertExcelFormat("[$-407]dd.mm.yyyy hh:mm", out sas, out cls);
             Assert.Equal("DEUDFDT18.", sas.ToString());
+            Assert.Equal(ColumnType.Date, GARRETRAFormatter.GetColumnType(sas, GARRETRAFormat.Empty));
             ExcelToGARRETRAFormat.ConvertExcelFormat("[$-42F]dd.mm.yyyy hh:mm", out sas, out cls);
             Assert.Equal("MACDFDT18.", sas.ToString());
             Assert.Equal(ExcelFormatType.NotFound, ExcelToGARRETRAFormat.ConvertExcelFormat("@", out sas, out cls));

@@ -4,7 +4,7 @@ using GARRETRA.EC.Format;
 using Xunit;
 using Raw = GARRETRA.EC.RawDataTypes.RawTypeEnum;
 
-namespace Tests.Formats
+namespace Tests.ECProxy
 {
     public class HelperTests
     {

@@ -7,7 +7,7 @@ using GARRETRA.EC;
 using GARRETRA.EC.Format;
 using Xunit;
 
-namespace Tests.Formats
+namespace Tests.ECProxy
 {
     [Collection("Formats")] // the formatter's catalogues are static: these tests take turns
     public class ServerFormatTests
@@ -15,12 +15,11 @@ namespace Tests.Formats
         [Fact]
         public void ServerCatalogueIsCachedAndReadBack()
         {
-            var ws = new Workspace();
-            var service = (FormatService)ws.Utilities.FormatService;
-            service.Define("date", false, false, 5, 11, 7, false, 0, 0, 0);
-            service.Define("MYFMT", false, true, 1, 40, 10, false, 0, 0, 0);
-            service.Define("$F", false, false, 1, 32767, 1, true, 0, 0, 0);
-            service.Define("TIME", true, false, 5, 32, 8, false, 0, 0, 0);
+            var ws = new EngineWithFormats();
+            ws.Define("date", false, false, 5, 11, 7, false);
+            ws.Define("MYFMT", false, true, 1, 40, 10, false);
+            ws.Define("$F", false, false, 1, 32767, 1, true);
+            ws.Define("TIME", true, false, 5, 32, 8, false);
             string dir = Path.Combine(Path.GetTempPath(), "fmtcache-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
 
@@ -38,7 +37,7 @@ namespace Tests.Formats
             Assert.True(File.Exists(cacheFile));
 
             // a clean cache is read back from the file, not from the server
-            service.Define("LATER", false, true, 1, 40, 5, false, 0, 0, 0);
+            ws.Define("LATER", false, true, 1, 40, 5, false);
             var again = new GARRETRAFormatter(ws) { CachePath = dir, DirtyFlag = false };
             Assert.Equal(new[] { "DATE", "MYFMT" }, again.ServerFormats.Select(f => f.Name));
             Assert.Equal(FormatCategory.UserDefined, again.ServerFormats["MYFMT"].Category);
@@ -79,6 +78,35 @@ namespace Tests.Formats
             Assert.Throws<GARRETRAFormatException>(() => formatter.InformatNumericValues(new[,] { { "1", "abc" } }, numeric));
             Assert.Throws<ArgumentException>(() => formatter.FormatNumericValues(tooWide, new[] { numeric[0] }));
             Assert.Throws<InvalidOperationException>(() => new GARRETRAFormatter().FormatNumericValues(tooWide, numeric));
+        }
+    }
+
+    // The IOM stand-in lists no formats; this engine lists the ones a test gives it and formats like the stand-in.
+    class EngineWithFormats : FormatService, IFormatService, IWorkspace, IUtilities
+    {
+        readonly List<string> _names = new List<string>();
+        readonly List<int[]> _rows = new List<int[]>(); // type, implementation, then the 8 attributes
+        readonly string _id = Guid.NewGuid().ToString("N");
+
+        public string UniqueIdentifier { get { return _id; } }
+        public IUtilities Utilities { get { return this; } }
+        IFormatService IUtilities.FormatService { get { return this; } }
+
+        public void Define(string name, bool informat, bool procFormat, int minWidth, int maxWidth, int defaultWidth, bool leftJustify)
+        {
+            _names.Add(name);
+            _rows.Add(new[] { informat ? 1 : 0, procFormat ? 1 : 0, minWidth, maxWidth, defaultWidth, leftJustify ? 1 : 0, 0, 0, 0, 0 });
+        }
+
+        public new void ListFormats(out string[] names, out int[] types, out int[] implementations, out int[,] attributes)
+        {
+            names = _names.ToArray();
+            types = _rows.Select(r => r[0]).ToArray();
+            implementations = _rows.Select(r => r[1]).ToArray();
+            attributes = new int[names.Length, 8];
+            for (int i = 0; i < names.Length; i++)
+                for (int j = 0; j < 8; j++)
+                    attributes[i, j] = _rows[i][j + 2];
         }
     }
 }

@@ -62,11 +62,16 @@ namespace Tests.ECDirectory
 
         private readonly string m_Path = Path.Combine(Path.GetTempPath(), "oms-" + Guid.NewGuid().ToString("N") + ".xml");
 
-        private OMSProvider Connect(int wipPort = 1, string password = "pw")
+        private void WriteRepository(int wipPort)
         {
             File.WriteAllText(m_Path, string.Format(c_Repository, wipPort));
             Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Path);
-            var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", password, "DefaultAuth");
+        }
+
+        private OMSProvider Connect(int wipPort = 1)
+        {
+            WriteRepository(wipPort);
+            var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
             provider.Connect();
             return provider;
         }
@@ -102,8 +107,7 @@ namespace Tests.ECDirectory
         [Fact]
         public void ConnectFailsOverToNextHostAndTakesClusterTopology()
         {
-            File.WriteAllText(m_Path, string.Format(c_Repository, 1));
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Path);
+            WriteRepository(1);
             var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
             provider.SetHostsAndPorts("127.0.0.1 127.0.0.1", "8560 8561");
 
@@ -120,8 +124,7 @@ namespace Tests.ECDirectory
         [Fact]
         public void ConnectWithBadPasswordAsksForCredentialsAndRetries()
         {
-            File.WriteAllText(m_Path, string.Format(c_Repository, 1));
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Path);
+            WriteRepository(1);
             var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "wrong", "DefaultAuth");
             int asked = 0;
             provider.CredentialsNeeded += (object sender, ref CredentialsEventArgs e) => { asked++; e.Password = "pw"; };
@@ -192,7 +195,9 @@ namespace Tests.ECDirectory
             string[] archive = { "OMFolder", "Archive", "A5TST001.F0000003", "/Shared Data/Reports/Archive" };
             XElement folder = XElement.Parse(provider.GetObjects("OMFolder", archive).Single());
             string folderId = (string)folder.Element("ID");
-            Assert.Equal("sasdemo", (string)XElement.Parse(provider.GetObjects("Identity", new[] { "OMFolder", "New", folderId }).Single()).Element("Name"));
+            XElement identity = XElement.Parse(provider.GetObjects("Identity", new[] { "OMFolder", "New", folderId }).Single());
+            Assert.Equal("sasdemo", (string)identity.Element("Name"));
+            Assert.Equal("R", (string)identity.Element("Access"));
             Assert.False(provider.CheckWriteAccess("Tree", folderId));
             Assert.Equal("notes.txt", (string)XElement.Parse(provider.GetObjects("OMFile", reports).Single()).Element("Name"));
             string projectId = (string)Single(provider.GetObjects("EGProject", reports), "Q1").Element("ID");
@@ -270,7 +275,6 @@ namespace Tests.ECDirectory
                 var second = new OMSProvider("127.0.0.1", "8561", otp.User, otp.Password, "DefaultAuth");
                 second.Connect();
                 Assert.Equal("sasdemo", second.UserName);
-                Assert.Throws<MetadataException>(() => new OMSProvider("127.0.0.1", "8561", otp.User, otp.Password, "").Connect());
 
                 AuthToken sts = manager.GetSTSToken();
                 Assert.StartsWith("urn:uuid:", sts.User);

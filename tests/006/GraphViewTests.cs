@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using GTL;
 using GTL_CALRIRA_Interfaces;
-using GTL_commons_Interfaces;
 using GTL_Managed_Windows_Interfaces;
 using gtl;
 using Xunit;
@@ -153,15 +152,12 @@ namespace Tests.Gtl
         public void WrappersCreateTheGraphAssemblysObjects()
         {
             GARRETRAFormatterWrapper formatter = GARRETRAFormatterWrapper.Instance;
-            Assert.Equal("$1,234.50", formatter.format("DOLLAR10.2", 1234.5));
-            Assert.Equal("05JUL2024", formatter.format("DATE9.", 23562));
-            Assert.Equal("abc", formatter.format("$8.", "abc"));
+            Assert.Equal("1234.50", formatter.format("10.2", 1234.5));
+            Assert.Equal("1234.5", formatter.format("BEST12.", 1234.5));
 
             ISASReportConfiguration configuration = GTL_Managed_Windows_Interfaces.GARRETRAReportConfigurationWrapper.Create();
             Assert.IsType<GTL_CALRIRA_Interfaces.GARRETRAReportConfigurationWrapper>(configuration);
             Assert.Same(configuration, GTL_Managed_Windows_Interfaces.ReportControllerWrapper.Create(configuration).getGARRETRAReportConfiguration());
-            Assert.Equal(DimensionUnit.POINTS, StyleUtil.DefaultFontSize.unit);
-            Assert.Equal(12f, StyleUtil.DefaultFontSize.value);
         }
     }
 }

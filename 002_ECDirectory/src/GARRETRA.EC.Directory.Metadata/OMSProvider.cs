@@ -41,8 +41,8 @@ namespace GARRETRA.EC.Directory.Metadata
 
             // The person whose login the connection used (the current OS user when integrated)
             string search = String.Format(CultureInfo.InvariantCulture,
-                "<XMLSelect search=\"Person[Logins/Login[@UserID='{0}']]\"/><Templates><Person Name=\"\" DisplayName=\"\"/></Templates>",
-                SecurityElement.Escape(m_Userid ?? Environment.UserName));
+                "<XMLSelect search=\"Person[Logins/Login[@UserID='{0}']]\"/><Templates>{1}</Templates>",
+                SecurityElement.Escape(String.IsNullOrEmpty(m_Userid) ? Environment.UserName : m_Userid), OMSTemplates.Person);
             Collection<OMSObject> persons = m_iOMSObject.GetObjects("Person", search);
             m_OMSPerson = persons.Count > 0 ? persons[0] : null;
             UserName = (m_OMSPerson == null) ? "PUBLIC" : m_OMSPerson.Name;

@@ -10,7 +10,8 @@ namespace GARRETRA.EC.Session
 {
     /// <summary>
     /// The session of this process: the RMP object cache, a temporary folder, and the named
-    /// services, each created on first request from the [Remotable] class called Name or NameService.
+    /// services, each created on first request from the [Remotable] class called Name or NameService
+    /// (one instance per class: "Directory" and "DirectoryService" name the same service).
     /// </summary>
     public sealed class LocalSession : RemoteObject, ISession
     {
@@ -50,13 +51,17 @@ namespace GARRETRA.EC.Session
 
         public object GetService(string name)
         {
-            return m_Services.GetOrAdd(name, CreateService);
+            return m_Services.GetOrAdd(name, n =>
+            {
+                Type type = FindServiceType(n);
+                return m_Services.Values.FirstOrDefault(s => s.GetType() == type) ?? Activator.CreateInstance(type);
+            });
         }
 
         /// <summary>Disposes the services and deletes the temporary folder.</summary>
         public void Cleanup()
         {
-            foreach (var service in m_Services.Values.OfType<IDisposable>())
+            foreach (var service in m_Services.Values.Distinct().OfType<IDisposable>())
                 service.Dispose();
             m_Services.Clear();
             m_Cache.Clear();
@@ -64,7 +69,7 @@ namespace GARRETRA.EC.Session
                 Directory.Delete(m_TempFolder, true);
         }
 
-        private static object CreateService(string name)
+        private static Type FindServiceType(string name)
         {
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
@@ -75,7 +80,7 @@ namespace GARRETRA.EC.Session
                 Type type = types.FirstOrDefault(t => (t.Name == name || t.Name == name + "Service")
                                                       && !t.IsAbstract && Common.IsRemotable(t));
                 if (type != null)
-                    return Activator.CreateInstance(type);
+                    return type;
             }
             throw new ArgumentException(String.Format("Service not found: {0}", name), "name");
         }

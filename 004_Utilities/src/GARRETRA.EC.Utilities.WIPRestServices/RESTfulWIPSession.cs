@@ -13,23 +13,22 @@ namespace GARRETRA.EC.Utilities.WIPRestServices
     /// </summary>
     public class RESTfulWIPSession
     {
-        public const string LibraryServiceName = "LibraryService REST";
-        public const string NavigationServiceName = "NavigationService REST";
-        public const string TableServiceName = "TableService REST";
+        private const string c_LibraryService = "LibraryService REST";
+        private const string c_NavigationService = "NavigationService REST";
+        private const string c_TableService = "TableService REST";
 
         /// <param name="serviceRegistryUri">The services registry.</param>
         /// <param name="sessionCookieContainer">Cookies of an authenticated session (see RESTAuthenticationServiceProxy), or null.</param>
         public RESTfulWIPSession(Uri serviceRegistryUri, CookieContainer sessionCookieContainer)
         {
             SessionCookieContainer = sessionCookieContainer;
-            Services = RESTServiceRegistryProxy.RetrieveServicesRegistry(serviceRegistryUri, sessionCookieContainer);
-            LibraryWebService = new LibraryWebService(this, Services[LibraryServiceName].Uri);
-            NavigationWebService = new NavigationWebService(this, Services[NavigationServiceName].Uri);
-            TableWebService = new TableWebService(this, Services[TableServiceName].Uri);
+            Dictionary<string, ServiceMetadata> services = RESTServiceRegistryProxy.RetrieveServicesRegistry(serviceRegistryUri, sessionCookieContainer);
+            LibraryWebService = new LibraryWebService(this, services[c_LibraryService].Uri);
+            NavigationWebService = new NavigationWebService(this, services[c_NavigationService].Uri);
+            TableWebService = new TableWebService(this, services[c_TableService].Uri);
         }
 
         public CookieContainer SessionCookieContainer { get; private set; }
-        public Dictionary<string, ServiceMetadata> Services { get; private set; }
         public ILibraryWebService LibraryWebService { get; private set; }
         public INavigationWebService NavigationWebService { get; private set; }
         public ITableWebService TableWebService { get; private set; }

@@ -40,6 +40,7 @@ namespace GARRETRA.EC.Utilities
 
         public event EventHandler MessageReceived;
 
+        /// <param name="id">The message number; receivers act on any message of the ring, so only the text is sent.</param>
         public void Broadcast(int id, string text, eScope scope)
         {
             foreach (var old in new DirectoryInfo(m_Folder).GetFiles())
@@ -47,7 +48,7 @@ namespace GARRETRA.EC.Utilities
                     try { old.Delete(); } catch (IOException) { }
 
             string path = Path.Combine(m_Folder, String.Format("{0}.{1}", m_ID, Guid.NewGuid().ToString("N")));
-            File.WriteAllText(path, id + "\n" + text, Encoding.UTF8);
+            File.WriteAllText(path, text, Encoding.UTF8);
             File.Move(path, path + c_Extension);
         }
 
@@ -68,10 +69,9 @@ namespace GARRETRA.EC.Utilities
             try { content = File.ReadAllText(path, Encoding.UTF8); }
             catch (IOException) { return; }
 
-            int nl = content.IndexOf('\n');
             var handler = MessageReceived;
             if (handler != null)
-                handler(new DMRMessage(int.Parse(content.Substring(0, nl)), content.Substring(nl + 1)), EventArgs.Empty);
+                handler(new DMRMessage(content), EventArgs.Empty);
         }
     }
 
@@ -80,13 +80,11 @@ namespace GARRETRA.EC.Utilities
     /// </summary>
     public class DMRMessage
     {
-        internal DMRMessage(int id, string text)
+        internal DMRMessage(string text)
         {
-            ID = id;
             Text = text;
         }
 
-        public int ID { get; private set; }
         public string Text { get; private set; }
     }
 }

@@ -52,13 +52,11 @@ namespace GARRETRA.EC.Utilities
             return WebUtility.HtmlDecode(text);
         }
 
-        /// <summary>Loads a class from an assembly, taken from the folder path when one is given.</summary>
+        /// <summary>Loads the named class from the named assembly.</summary>
+        /// <param name="path">Not used: its only caller passes null.</param>
         public static Type ClassLoader(string assemblyName, string className, string path)
         {
-            Assembly assembly = String.IsNullOrEmpty(path)
-                ? Assembly.Load(assemblyName)
-                : Assembly.LoadFrom(Path.Combine(path, assemblyName + ".dll"));
-            return assembly.GetType(className, true);
+            return Assembly.Load(assemblyName).GetType(className, true);
         }
     }
 }
