@@ -209,8 +209,9 @@ namespace SASOMI
         private XElement NewTree(string name, XElement parent)
         {
             XElement tree = New("Tree", Id.Substring(Id.IndexOf('.') + 1));
+            string now = DateTime.Now.ToString("ddMMMyyyy:HH:mm:ss", CultureInfo.InvariantCulture);
             tree.Add(new XAttribute("Name", name), new XAttribute("TreeType", "BIP Folder"), new XAttribute("PublicType", "Folder"),
-                new XAttribute("UsageVersion", "1000000"));
+                new XAttribute("UsageVersion", "1000000"), new XAttribute("MetadataCreated", now), new XAttribute("MetadataUpdated", now));
             if (parent != null)
                 Link(tree, "ParentTree", parent);
             return tree;

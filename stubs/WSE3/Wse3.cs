@@ -100,6 +100,41 @@ namespace Microsoft.Web.Services3
                 .Deserialize(new XmlNodeReader(result)) };
         }
 
+        /// <summary>Starts <see cref="Invoke"/> on the thread pool.</summary>
+        protected IAsyncResult BeginInvoke(string methodName, object[] parameters, AsyncCallback callback, object asyncState)
+        {
+            var call = new System.Threading.Tasks.TaskCompletionSource<object[]>(asyncState);
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try { call.SetResult(Invoke(methodName, parameters)); }
+                catch (Exception ex) { call.SetException(ex); }
+                if (callback != null)
+                    callback(call.Task);
+            });
+            return call.Task;
+        }
+
+        /// <summary>Waits for a call <see cref="BeginInvoke"/> started and returns its results.</summary>
+        protected object[] EndInvoke(IAsyncResult asyncResult)
+        {
+            return ((System.Threading.Tasks.Task<object[]>)asyncResult).GetAwaiter().GetResult();
+        }
+
+        /// <summary>Runs <see cref="Invoke"/> on the thread pool and hands its outcome to callback.</summary>
+        protected void InvokeAsync(string methodName, object[] parameters, System.Threading.SendOrPostCallback callback, object userState)
+        {
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                object[] results = null;
+                Exception error = null;
+                try { results = Invoke(methodName, parameters); }
+                catch (Exception ex) { error = ex; }
+                object args = Activator.CreateInstance(typeof(InvokeCompletedEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                    new object[] { results, error, false, userState }, null);
+                callback(args);
+            });
+        }
+
         private static XmlSerializer Serializer(Type type, object[] elementAttributes)
         {
             var element = elementAttributes.OfType<XmlElementAttribute>().FirstOrDefault();

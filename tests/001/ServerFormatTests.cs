@@ -91,6 +91,10 @@ namespace Tests.ECProxy
         public string UniqueIdentifier { get { return _id; } }
         public IUtilities Utilities { get { return this; } }
         IFormatService IUtilities.FormatService { get { return this; } }
+        public ILanguageService LanguageService { get { throw new NotSupportedException(); } }
+        public DataService DataService { get { throw new NotSupportedException(); } }
+        public IFileService FileService { get { throw new NotSupportedException(); } }
+        public void Close() { }
 
         public void Define(string name, bool informat, bool procFormat, int minWidth, int maxWidth, int defaultWidth, bool leftJustify)
         {

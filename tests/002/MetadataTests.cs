@@ -15,6 +15,7 @@ using Xunit;
 namespace Tests.ECDirectory
 {
     /// <summary>OMSProvider against the metadata repository stand-in, on a repository file each test writes.</summary>
+    [Collection("Metadata repository")] // the repository setting is process-wide
     public class MetadataTests : IDisposable
     {
         private const string c_Repository = @"<Repository Id='A0000001.A5TST001' Name='Foundation'>

@@ -183,7 +183,7 @@ namespace GARRETRA.EC.Directory.Model
                             BoundDataset bd = new BoundDataset(reader["memname"].ToString(), this);
                             bd.IsIndexed = reader["index"].ToString() == "yes";
                             bd.Type = (reader["memtype"].ToString() == "DATA") ? 
-                                         Dataset.eType.Table : Dataset.eType.View;
+                                         Dataset.eType.Data : Dataset.eType.View;
 
                             // add to list
                             collection.Add(reader["memname"].ToString(), bd);

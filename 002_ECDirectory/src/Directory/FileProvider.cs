@@ -184,7 +184,7 @@ namespace GARRETRA.EC.Directory
 
             Guid gid = Guid.NewGuid();//Add ID to identify object in the future
             String sid = gid.ToString("N");
-            String xmlStrAddition = String.Format(CultureInfo.InvariantCulture, @"<{0}><ID>{1}</ID>{2}</{0}>", typeName, sid, xmlDoc.FirstChild.InnerXml);
+            String xmlStrAddition = String.Format(CultureInfo.InvariantCulture, @"<{0}><ID>{1}</ID>{2}</{0}>", typeName, sid, xmlDoc.DocumentElement.InnerXml);
 
             //-- Nope - wasn't found. So add it.
             objects.Add(sid, xmlStrAddition);

@@ -5,6 +5,7 @@ using System.Xml;
 using System.IO;
 using System.Globalization;
 using log4net;
+using GARRETRA.EC.Utilities;
 
 namespace GARRETRA.EC.Directory.Model
 {

@@ -15,7 +15,6 @@ namespace GARRETRA.EC.Directory.Model
 	using OleDb = System.Data.OleDb;
 
 	using GARRETRA.EC.Directory.Metadata;
-	using GARRETRA.EC.Base;
 	using GARRETRA.EC.Utilities;
 	using GARRETRA.EC.Directory;
 
@@ -492,7 +491,7 @@ namespace GARRETRA.EC.Directory.Model
 			{
 				ext = (extension.StartsWith(".", StringComparison.OrdinalIgnoreCase) ? extension : "." + extension);
 			}
-			string localPath = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}{2}", Util.CurrentSession.TempFolderPath, Guid.NewGuid().ToString("N"), ext);
+			string localPath = System.IO.Path.Combine(Util.CurrentSession.TempFolderPath, Guid.NewGuid().ToString("N") + ext);
 
 			GARRETRAWorkspace ws = GetWorkspace();
 			try
@@ -542,7 +541,7 @@ namespace GARRETRA.EC.Directory.Model
 			{
 				ext = (extension.StartsWith(".", StringComparison.OrdinalIgnoreCase) ? extension : "." + extension);
 			}
-			string localPath = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}{2}", Util.CurrentSession.TempFolderPath, Guid.NewGuid().ToString("N"), ext);
+			string localPath = System.IO.Path.Combine(Util.CurrentSession.TempFolderPath, Guid.NewGuid().ToString("N") + ext);
 
 			GARRETRAWorkspace ws = GetWorkspace();
 			try
@@ -1298,7 +1297,7 @@ namespace GARRETRA.EC.Directory.Model
 		{
 			get
 			{
-				Collection boundFolders = new Collection(GARRETRA.EC.Directory.Strings.BoundLibraries, typeof(BoundFolder), null, this, Base.eNodeType.Tree, true, false);
+				Collection boundFolders = new Collection(GARRETRA.EC.Directory.Model.Strings.BoundLibraries, typeof(BoundFolder), null, this, Base.eNodeType.Tree, true, false);
 				return boundFolders;
 			}
 		}

@@ -191,7 +191,7 @@ namespace GARRETRA.EC.Directory
                 connInfo.serverDef.Protocol = GARRETRAObjectManager.Protocols.ProtocolBridge;
                 connInfo.serverDef.MachineDNSName = m_HostName;
                 connInfo.serverDef.Port = Convert.ToInt32(m_Port);
-                connInfo.serverDef.BridgeEncryptionLevel = m_EncryptLevel;
+                connInfo.serverDef.BridgeEncryptionLevel = (GARRETRAObjectManager.EncryptionLevels)m_EncryptLevel;
                 connInfo.serverDef.BridgeEncryptionAlgorithm = m_EncryptAlgorithm != null ? m_EncryptAlgorithm : "";
                 connInfo.serverDef.Name = m_ServerComponentName;
                 connInfo.serverDef.LogicalName = m_Name;

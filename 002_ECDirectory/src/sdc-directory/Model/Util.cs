@@ -6,7 +6,7 @@ namespace GARRETRA.EC.Directory
 {
 	namespace Model
 	{
-		static class Util
+		static partial class Util
 		{
 			#region Helpers
 			private static StringDictionary s_TypeMap =
@@ -82,7 +82,7 @@ namespace GARRETRA.EC.Directory
 
 				return (target);
 			}
-			internal static bool IsOneOf(object arg, object[] list)
+			internal static bool IsOneOf(object arg, params object[] list)
 			{
 				bool isMatch;
 

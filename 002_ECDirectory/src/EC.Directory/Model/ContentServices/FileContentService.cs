@@ -22,11 +22,11 @@ namespace GARRETRA.EC.Directory.Model
 		{
 		    s_Logger.DebugFormat( "RenameFolder( \"{0}\", \"{1}\" )", sbip, newName );
 		    String filePath = PathFromSBIP( sbip );
-		    if ( Directory.Exists( filePath ) )
+		    if ( System.IO.Directory.Exists( filePath ) )
 		    {
 		        String newFolderPath = ParentPath( filePath ) + "\\" + newName;
 		        s_Logger.InfoFormat( "Renaming folder: path = \"{0}\", new name = \"{1}\"", filePath, newName );
-				Directory.Move( filePath, newFolderPath );
+				System.IO.Directory.Move( filePath, newFolderPath );
 		    }
 		    else
 		    {
@@ -42,11 +42,11 @@ namespace GARRETRA.EC.Directory.Model
 			int pos = sbip.LastIndexOf( '(' );
 			String extension = sbip.Substring( pos + 1, sbip.Length - pos - 2 ); 
 			// If the item does exist, then create the new file path, and rename the item
-		    if ( File.Exists( filePath ) )
+		    if ( System.IO.File.Exists( filePath ) )
 		    {
 		        String newFilePath = ParentPath( filePath ) + "\\" + newName + "." + extension;
 		        s_Logger.InfoFormat( "Renaming file: path = \"{0}\", new name = \"{1}\"", filePath, newName );
-		        File.Move( filePath, newFilePath );
+		        System.IO.File.Move( filePath, newFilePath );
 		    }
 		    else
 		    {
@@ -57,10 +57,10 @@ namespace GARRETRA.EC.Directory.Model
 		public void DeleteFolder(String sbip)
 		{
 		    String filePath = PathFromSBIP( sbip );
-		    if ( Directory.Exists( filePath ) )
+		    if ( System.IO.Directory.Exists( filePath ) )
 		    {
 		        s_Logger.InfoFormat( "Deleting folder: path = \"{0}\"", filePath );
-		        Directory.Delete( filePath );
+		        System.IO.Directory.Delete( filePath );
 		    }
 		    else
 		    {
@@ -71,10 +71,10 @@ namespace GARRETRA.EC.Directory.Model
 		public void DeleteItem(String sbip)
 		{
 		    String filePath = PathFromSBIP( sbip );
-		    if ( File.Exists( filePath ) )
+		    if ( System.IO.File.Exists( filePath ) )
 		    {
 		        s_Logger.InfoFormat( "Deleting file: File path = \"{0}\"", filePath );
-		        File.Delete( filePath );
+		        System.IO.File.Delete( filePath );
 		    }
 		    else
 		    {
@@ -87,10 +87,10 @@ namespace GARRETRA.EC.Directory.Model
 		    s_Logger.DebugFormat( "CreateOrUpdateItem(\"{0}\", \"{1}\")", sbip, contentPath );
 		    String filePath = PathFromSBIP( sbip );
 		
-		    Directory.CreateDirectory( ParentPath( filePath ) );
+		    System.IO.Directory.CreateDirectory( ParentPath( filePath ) );
 		
 		    s_Logger.InfoFormat( "Attempting to copy content to DAV: davPath = \"{0}\", contentPath = \"{1}\"", filePath, contentPath );
-		    File.Copy( contentPath, filePath, true );
+		    System.IO.File.Copy( contentPath, filePath, true );
 		    s_Logger.DebugFormat( "Copied content to DAV: davPath = \"{0}\", contentPath = \"{1}\"", filePath, contentPath );
 		}
 		
@@ -99,7 +99,7 @@ namespace GARRETRA.EC.Directory.Model
 		    s_Logger.DebugFormat( "DownloadItemToPath( \"{0}\", \"{1}\" )", sbip, destPath );
 		    String filePath = PathFromSBIP( sbip );
 		    s_Logger.DebugFormat( "Attempting to download DAV content: DAV path = \"{0}\", destination = \"{1}\"", filePath, destPath );
-		    File.Copy( filePath, destPath, true );
+		    System.IO.File.Copy( filePath, destPath, true );
 		    s_Logger.DebugFormat( "Downloaded DAV content: DAV path = \"{0}\", destination = \"{1}\"", filePath, destPath );
 		}
 		
@@ -110,13 +110,13 @@ namespace GARRETRA.EC.Directory.Model
 		    String filePath = PathFromSBIP( sbip );
 		    if ( typesToInclude == eContentType.Both || typesToInclude == eContentType.Files )
 		    {
-				String[] files = Directory.GetFiles( filePath );
+				String[] files = System.IO.Directory.GetFiles( filePath );
 				fileNames.AddRange( files );
 		    }
 		
 		    if ( typesToInclude == eContentType.Both || typesToInclude == eContentType.Folders )
 		    {
-				String[] folders = Directory.GetDirectories( filePath );
+				String[] folders = System.IO.Directory.GetDirectories( filePath );
 				fileNames.AddRange( folders );
 			}
 			

@@ -57,7 +57,7 @@ namespace GARRETRA.EC.Directory.Model
 
 				if ( oms == null )
 				{
-					throw new MetadataException( eErrorCode.NoProvider, "No OMSProvider is available" );
+					throw new MetadataException( Metadata.eErrorCode.NoProvider, "No OMSProvider is available" );
 				}
 
 				// Initialize the web service and point it at the URL provided by the OMS provider.
@@ -143,12 +143,12 @@ namespace GARRETRA.EC.Directory.Model
 		public void CreateOrUpdateItem( String sbip, String contentPath )
 		{
 		    s_Logger.DebugFormat( "CreateOrUpdateItem(\"{0}\", \"{1}\")", sbip, contentPath );
-			if (!File.Exists( contentPath ) )
+			if (!System.IO.File.Exists( contentPath ) )
 			{
 				throw new ArgumentException( "Content does not exist at " + contentPath, "contentPath" );
 			}
 		    s_Logger.DebugFormat( "Reading content file at: {0}", contentPath );
-			byte[] data = File.ReadAllBytes( contentPath );
+			byte[] data = System.IO.File.ReadAllBytes( contentPath );
 			if ( !m_WIPDAVService.itemExists( sbip ) )
 			{
 			    s_Logger.DebugFormat( "DAV Item does not exist at {0}. Attempt to create new item.", sbip );
@@ -166,7 +166,7 @@ namespace GARRETRA.EC.Directory.Model
 		{
 		    s_Logger.DebugFormat( "DownloadItemToPath( \"{0}\", \"{1}\" )", sbip, destPath );
 			byte[] content = m_WIPDAVService.getItem( sbip );
-			File.WriteAllBytes( destPath, content );
+			System.IO.File.WriteAllBytes( destPath, content );
 		    s_Logger.InfoFormat( "\"{0}\" bytes retrieved from DAV to \"{1}\"", content.Length, destPath );
 		}
 

@@ -507,7 +507,7 @@ namespace GARRETRA.EC.Directory
 						{
 							Dataset dataset = new Dataset(dr["memname"].ToString(), this);
                             dataset.IsIndexed = dr["index"].ToString() == "yes" ? true : false;
-                            dataset.Type = dr["memtype"].ToString() == "DATA" ? Dataset.eType.Dataset : Dataset.eType.View;
+                            dataset.Type = dr["memtype"].ToString() == "DATA" ? Dataset.eType.Data : Dataset.eType.View;
 							collection.Add(dr["memname"].ToString(), dataset);
 						}
 					}

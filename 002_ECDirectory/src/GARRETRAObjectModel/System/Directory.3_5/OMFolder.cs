@@ -160,7 +160,7 @@ namespace GARRETRA.EC.Directory
             /// </summary>
             public override void Update()
             {
-                if(Broker.ContentServiceType != GARRETRA.EC.Directory.Model.Broker.eContentServiceType.NONE)
+                if(Broker.ContentServiceType != eContentService.OptionalLocalFiles)
                 {
                     InitContentService();
                     if(m_OriginalName != m_Name)

@@ -399,13 +399,13 @@ namespace GARRETRA.EC.Directory.Model
             System.Array attrArr = attrs;
             string filter;
 
-            GARRETRAFileService.ListFiles(IFileService, path, FileServiceListFilesMode.FileServiceListFilesModeAll, ref attrArr, out filter, out fileNames, out fileTypes, out typesCat, out subDirCount, out modTimes, out sizes);
+            GARRETRAFileService.ListFiles(IFileService, path, FileServiceListFilesMode.fileServiceListAll, ref attrArr, out filter, out fileNames, out fileTypes, out typesCat, out subDirCount, out modTimes, out sizes);
 
             System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
 
             for (int i = 0; i < typesCat.Length; i++)
             {
-                if ((FileServiceTypeCategory)(typesCat.GetValue(i)) == FileServiceTypeCategory.FileServiceTypeCategoryFile)  // Meaning: if it's a file type
+                if ((FileServiceTypeCategory)(typesCat.GetValue(i)) == FileServiceTypeCategory.fileServiceFile)  // Meaning: if it's a file type
                 {
                     list.Add(fileNames.GetValue(i) as string);
                 }

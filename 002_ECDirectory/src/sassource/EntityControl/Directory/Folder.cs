@@ -104,6 +104,8 @@ namespace GARRETRA.EC.Directory.Model
 
         public override void Refresh()
         {
+            GARRETRAWorkspace ws = Server.GetWorkspace(ePriority.High);
+            try { ws.FileService.Clear(); } finally { Server.ReturnWorkspace(ws); }
             m_Folders = null;
             m_Files = null;
             m_Folders = Folders;

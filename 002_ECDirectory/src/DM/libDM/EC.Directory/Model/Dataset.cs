@@ -228,6 +228,9 @@ namespace GARRETRA.EC.Directory.Model {
 				case "Report":
 				case "InformationMap":
 				case "EGProject":
+				case "AMOExcelDocument":
+				case "AMOWordDocument":
+				case "AMOPPDocument":
 				case "SGAWorkspace":
 				case "Dashboard":
 				case "Indicator":
@@ -1092,13 +1095,13 @@ namespace GARRETRA.EC.Directory.Model {
 			GARRETRAColumnType columnType;
 			switch (garretraType) {
 				case "num":
-					columnType = GARRETRAColumnType.Number;
+					columnType = GARRETRAColumnType.Numeric;
 					break;
 				case "char":
 					columnType = GARRETRAColumnType.Character;
 					break;
 				default:
-					columnType = GARRETRAColumnType.Invalid;
+					columnType = GARRETRAColumnType.Unknown;
 					break;
 			}
 

@@ -252,6 +252,12 @@ namespace GARRETRA.EC.Directory.Model
     }
 
 
+    public override void GetFile( string remotePath, string localPath, Server.eTransferMode mode)
+    {
+      GetPartialFile( remotePath, localPath, int.MaxValue );
+    }
+
+
     public override void GetPartialFile( string remotePath, string localPath, long count)
     {
       GetPartialFile( remotePath, localPath, (int) (count > int.MaxValue ? int.MaxValue : count) );
@@ -381,9 +387,8 @@ namespace GARRETRA.EC.Directory.Model
             break;                  // end of file
 
           int index = temp.IndexOf("\r\n", 0, StringComparison.OrdinalIgnoreCase);
-          while (index != -1 && nCount < nLines )
+          while (index != -1 && ++nCount < nLines )
           {
-            nCount++;
             index = temp.IndexOf("\r\n", index + 2, StringComparison.OrdinalIgnoreCase);
           }
           if (nCount < nLines)

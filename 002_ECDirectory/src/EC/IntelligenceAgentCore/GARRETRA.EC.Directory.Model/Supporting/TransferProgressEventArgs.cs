@@ -29,6 +29,7 @@ namespace GARRETRA.EC.Directory.Model
       this.TotalBytes = totalBytes;
       this.Data = data;
       this.CancelFlag = cancelFlag;
+      this.DeleteFileOnCancel = true;
     }
 
     /// <summary>
