@@ -60,4 +60,18 @@ public static class GTLGraphView
         Calls.Add("parse " + viewFile + " " + dataFile + " " + width + " " + height);
         return new List<IntPtr>();
     }
+
+    // Parses the named visual element of one section of a report (links resolved against baseURL) into its graphs.
+    public static List<IntPtr> parseVisualElement(string reportFile, string visualElement, int section, string baseURL)
+    {
+        Calls.Add("parseVisualElement " + reportFile + " " + visualElement + " " + section + " " + baseURL);
+        return new List<IntPtr>();
+    }
+
+    // Parses the graph in the cell at row and column of the named table of one section of a report; zero if none.
+    public static IntPtr parseTableElement(string reportFile, string tableElement, int section, int rowIndex, int columnIndex)
+    {
+        Calls.Add("parseTableElement " + reportFile + " " + tableElement + " " + section + " " + rowIndex + " " + columnIndex);
+        return IntPtr.Zero;
+    }
 }

@@ -149,6 +149,31 @@ namespace Tests.Gtl
         }
 
         [Fact]
+        public void ReportElementParseReachesTheRendererWithElementSectionAndCell()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "gtl-report-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string report = Path.Combine(dir, "report.xml");
+                File.WriteAllText(report, "<Report><Section name=\"s0\"/><Section name=\"s1\"/></Report>");
+                int before = GTLGraphView.Calls.Count;
+
+                List<IGTLGraphView> views = GARRETRAReportWrapper.parse(dir, "ve12", 1, "http://127.0.0.1/reports/");
+                IGTLGraphView cell = GARRETRAReportWrapper.parse(dir, "table3", 0, 2, 4);
+
+                Assert.Empty(views);
+                Assert.Null(cell);
+                Assert.Equal(new[] { "parseVisualElement " + report + " ve12 1 http://127.0.0.1/reports/", "parseTableElement " + report + " table3 0 2 4" },
+                    GTLGraphView.Calls.GetRange(before, GTLGraphView.Calls.Count - before));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void WrappersCreateTheGraphAssemblysObjects()
         {
             GARRETRAFormatterWrapper formatter = GARRETRAFormatterWrapper.Instance;

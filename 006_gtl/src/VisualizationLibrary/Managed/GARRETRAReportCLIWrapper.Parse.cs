@@ -23,6 +23,28 @@ namespace GTL
             return createViews(GTLGraphView.parse(viewFilename, dataFilename, imageWidth, imageHeight), imageWidth, imageHeight);
         }
 
+        // The graphs of the named visual element of one section of the report, each at the size the report gives it.
+        public static unsafe List<IGTLGraphView> parseVisualElement(String fullyQualifiedReportDirectory, String visualElement, int section, String baseURL)
+        {
+            List<IGTLGraphView> views = new List<IGTLGraphView>();
+            foreach (IntPtr graphHolder in GTLGraphView.parseVisualElement(Path.Combine(fullyQualifiedReportDirectory, defaultReportFilename), visualElement, section, baseURL))
+            {
+                views.Add(createView(graphHolder, ((GraphHolder*)graphHolder)->width, ((GraphHolder*)graphHolder)->height));
+            }
+            return views;
+        }
+
+        // The graph in the cell at row and column of the named table of one section of the report; null if the cell has none.
+        public static unsafe IGTLGraphView parseTableElement(String fullyQualifiedReportDirectory, String tableElement, int section, int rowIndex, int columnIndex)
+        {
+            IntPtr graphHolder = GTLGraphView.parseTableElement(Path.Combine(fullyQualifiedReportDirectory, defaultReportFilename), tableElement, section, rowIndex, columnIndex);
+            if (graphHolder == IntPtr.Zero)
+            {
+                return null;
+            }
+            return createView(graphHolder, ((GraphHolder*)graphHolder)->width, ((GraphHolder*)graphHolder)->height);
+        }
+
         private static List<IGTLGraphView> createViews(List<IntPtr> graphHolders, int imageWidth, int imageHeight)
         {
             List<IGTLGraphView> views = new List<IGTLGraphView>();
