@@ -1,6 +1,7 @@
 // Stand-in for WSE 3.0 (Microsoft.Web.Services3, not on NuGet): the members the metadata code calls.
-// A WebServicesClientProtocol sends document/bare SOAP 1.1 calls over HTTP itself (System.Web.Services
-// attributes describe the call); the output filters of its policy's assertions run on the envelope first,
+// A WebServicesClientProtocol sends document/literal SOAP 1.1 calls, bare or wrapped, one-way or not, over HTTP
+// itself (System.Web.Services attributes describe the call; the Messaging transport posts the envelope);
+// the output filters of its policy's assertions run on the envelope first,
 // and a send-security filter writes a WS-Security header holding its tokens (UsernameToken).
 using System;
 using System.Collections.ObjectModel;
@@ -55,18 +56,26 @@ namespace Microsoft.Web.Services3
             m_Policy = policy;
         }
 
-        /// <summary>Calls the [SoapDocumentMethod] method of the proxy named methodName with one bare parameter.</summary>
+        /// <summary>Calls the [SoapDocumentMethod] method of the proxy named methodName: one bare parameter, or the
+        /// parameters wrapped in the request element; a one-way call reads no result.</summary>
         protected object[] Invoke(string methodName, object[] parameters)
         {
             MethodInfo method = GetType().GetMethod(methodName);
             var soap = (SoapDocumentMethodAttribute)method.GetCustomAttributes(typeof(SoapDocumentMethodAttribute), true).FirstOrDefault();
-            ParameterInfo parameter = method.GetParameters()[0];
+            bool wrapped = soap != null && soap.ParameterStyle == SoapParameterStyle.Wrapped;
+            ParameterInfo[] declared = method.GetParameters();
             var envelope = new SoapEnvelope();
-            var body = new StringWriter();
-            Serializer(parameter.ParameterType, parameter.GetCustomAttributes(typeof(XmlElementAttribute), true)).Serialize(body, parameters[0]);
-            var part = new XmlDocument();
-            part.LoadXml(body.ToString());
-            envelope.Body.AppendChild(envelope.ImportNode(part.DocumentElement, true));
+            XmlNode container = envelope.Body;
+            if (wrapped)
+                container = envelope.Body.AppendChild(envelope.CreateElement(soap.RequestElementName ?? methodName, soap.RequestNamespace ?? ""));
+            for (int i = 0; i < declared.Length; i++)
+            {
+                object[] attributes = declared[i].GetCustomAttributes(typeof(XmlElementAttribute), false);
+                XmlElement part = wrapped
+                    ? Serialize(declared[i].ParameterType, ElementName(attributes, declared[i].Name), soap.RequestNamespace, parameters[i])
+                    : Serialize(declared[i].ParameterType, attributes, parameters[i]);
+                container.AppendChild(envelope.ImportNode(part, true));
+            }
             var context = new FilterCreationContext { ClientCredential = m_Credential };
             foreach (PolicyAssertion assertion in m_Policy == null ? Enumerable.Empty<PolicyAssertion>() : m_Policy.Assertions)
             {
@@ -75,29 +84,18 @@ namespace Microsoft.Web.Services3
                     filter.ProcessMessage(envelope);
             }
 
-            var request = (HttpWebRequest)WebRequest.Create(Url);
-            request.Method = "POST";
-            request.ContentType = "text/xml; charset=utf-8";
-            request.Headers["SOAPAction"] = "\"" + (soap == null ? "" : soap.Action) + "\"";
-            using (Stream stream = request.GetRequestStream())
-                envelope.Save(stream);
-            var response = new SoapEnvelope();
-            try
-            {
-                using (WebResponse webResponse = request.GetResponse())
-                    response.Load(webResponse.GetResponseStream());
-            }
-            catch (WebException ex)
-            {
-                if (ex.Response == null)
-                    throw;
-                response.Load(ex.Response.GetResponseStream());
-            }
+            SoapEnvelope response = Messaging.SoapHttpTransport.Send(Url, soap == null ? "" : soap.Action, envelope, soap != null && soap.OneWay);
+            if (response == null || method.ReturnType == typeof(void))
+                return new object[0];
             XmlElement result = response.Body.ChildNodes.OfType<XmlElement>().First();
-            if (result.LocalName == "Fault")
-                throw new SoapException(result["faultstring"] == null ? "SOAP fault" : result["faultstring"].InnerText, SoapException.ClientFaultCode);
-            return new[] { Serializer(method.ReturnType, method.ReturnTypeCustomAttributes.GetCustomAttributes(typeof(XmlElementAttribute), true))
-                .Deserialize(new XmlNodeReader(result)) };
+            object[] returnAttributes = method.ReturnTypeCustomAttributes.GetCustomAttributes(typeof(XmlElementAttribute), false);
+            if (wrapped)
+            {
+                string name = ElementName(returnAttributes, "return");
+                result = result.ChildNodes.OfType<XmlElement>().First(e => e.LocalName == name);
+                return new[] { new XmlSerializer(method.ReturnType, new XmlRootAttribute(name) { Namespace = result.NamespaceURI }).Deserialize(new XmlNodeReader(result)) };
+            }
+            return new[] { Serializer(method.ReturnType, returnAttributes).Deserialize(new XmlNodeReader(result)) };
         }
 
         /// <summary>Starts <see cref="Invoke"/> on the thread pool.</summary>
@@ -135,10 +133,72 @@ namespace Microsoft.Web.Services3
             });
         }
 
+        private static string ElementName(object[] elementAttributes, string name)
+        {
+            var element = elementAttributes.OfType<XmlElementAttribute>().FirstOrDefault();
+            return element == null || String.IsNullOrEmpty(element.ElementName) ? name : element.ElementName;
+        }
+
+        private static XmlElement Serialize(Type type, object[] elementAttributes, object value)
+        {
+            return ToElement(Serializer(type, elementAttributes), value);
+        }
+
+        private static XmlElement Serialize(Type type, string name, string ns, object value)
+        {
+            return ToElement(new XmlSerializer(type, new XmlRootAttribute(name) { Namespace = ns ?? "" }), value);
+        }
+
+        private static XmlElement ToElement(XmlSerializer serializer, object value)
+        {
+            var text = new StringWriter();
+            serializer.Serialize(text, value);
+            var part = new XmlDocument();
+            part.LoadXml(text.ToString());
+            return part.DocumentElement;
+        }
+
         private static XmlSerializer Serializer(Type type, object[] elementAttributes)
         {
             var element = elementAttributes.OfType<XmlElementAttribute>().FirstOrDefault();
             return element == null ? new XmlSerializer(type) : new XmlSerializer(type, new XmlRootAttribute(element.ElementName) { Namespace = element.Namespace });
+        }
+    }
+}
+
+namespace Microsoft.Web.Services3.Messaging
+{
+    /// <summary>The HTTP transport: posts an envelope and reads the reply envelope (none for a one-way call).</summary>
+    internal static class SoapHttpTransport
+    {
+        internal static SoapEnvelope Send(string url, string action, SoapEnvelope envelope, bool oneWay)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = "POST";
+            request.ContentType = "text/xml; charset=utf-8";
+            request.Headers["SOAPAction"] = "\"" + action + "\"";
+            using (Stream stream = request.GetRequestStream())
+                envelope.Save(stream);
+            var response = new SoapEnvelope();
+            try
+            {
+                using (WebResponse webResponse = request.GetResponse())
+                {
+                    if (oneWay)
+                        return null;
+                    response.Load(webResponse.GetResponseStream());
+                }
+            }
+            catch (WebException ex)
+            {
+                if (ex.Response == null)
+                    throw;
+                response.Load(ex.Response.GetResponseStream());
+            }
+            XmlElement result = response.Body.ChildNodes.OfType<XmlElement>().First();
+            if (result.LocalName == "Fault")
+                throw new SoapException(result["faultstring"] == null ? "SOAP fault" : result["faultstring"].InnerText, SoapException.ClientFaultCode);
+            return response;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the WIP REST services and the OnDemand client-info service (servers that can't be had here).
 // One small loopback HTTP server: catalog data (users, libraries, tables, navigation nodes, object and
 // notification types, applications, OnDemand servers) comes from the configuration XML it is given;
-// sessions, comments, attachments, alerts and notifications are kept in memory.
+// sessions (authentication tokens and logon tickets), comments, attachments, alerts and notifications are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +18,7 @@ namespace Stubs.Wip
     {
         private const string c_Cookie = "garretra_authentication_token";
         private static readonly string[] s_Services = {
-            "AuthenticationService:auth", "CommentService:comments/{object-type-id}/{object-id}",
+            "AuthenticationService:auth", "LogonTicketService:tickets", "CommentService:comments/{object-type-id}/{object-id}",
             "ContentAlertRegistrationService:contentAlerts/{object-type-id}/{object-id}", "AlertRegistrationService:users/{user-id}/alerts",
             "NotificationService:users/{user-id}/notifications", "NotificationTypeService:notificationTypes",
             "ObjectTypeIdentifierService:objectTypes", "ConfigurationService:applications", "LibraryService:libraries/{object-id}",
@@ -28,6 +28,8 @@ namespace Stubs.Wip
         private readonly XElement m_Config;
         private readonly List<KeyValuePair<string, Action<HttpListenerContext>>> m_Handlers = new List<KeyValuePair<string, Action<HttpListenerContext>>>();
         private readonly Dictionary<string, string> m_Tokens = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> m_GrantingTickets = new Dictionary<string, string>();
+        private readonly Dictionary<string, KeyValuePair<string, string>> m_ServiceTickets = new Dictionary<string, KeyValuePair<string, string>>();
         private readonly List<XElement> m_Comments = new List<XElement>(), m_Attachments = new List<XElement>();
         private readonly List<XElement> m_Alerts = new List<XElement>(), m_Notifications = new List<XElement>();
         private readonly Dictionary<string, byte[]> m_Contents = new Dictionary<string, byte[]>();
@@ -108,9 +110,10 @@ namespace Stubs.Wip
             var query = (q < 0 ? "" : raw.Substring(q + 1)).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(p => p.Split('=')).Select(p => new KeyValuePair<string, string>(p[0], p.Length > 1 ? Uri.UnescapeDataString(p[1]) : "")).ToList();
             string method = ctx.Request.HttpMethod, root = seg[0];
-            XElement body = ctx.Request.HasEntityBody && root != "attachments" ? XElement.Load(ctx.Request.InputStream) : null;
+            XElement body = ctx.Request.HasEntityBody && root != "attachments" && root != "tickets" ? XElement.Load(ctx.Request.InputStream) : null;
 
-            if (root == "registry")
+            // The registry also answers at the client access component's <base>/rest/services.
+            if (root == "registry" || ctx.Request.Url.AbsolutePath.EndsWith("/rest/services", StringComparison.Ordinal))
             {
                 Reply(ctx, 200, new XElement("services", s_Services.Select(s => s.Split(':')).Select(s =>
                     new XElement("service", new XElement("name", s[0] + " REST"), new XElement("type", "REST"), new XElement("url", BaseUrl + s[1])))));
@@ -137,6 +140,11 @@ namespace Stubs.Wip
                     Reply(ctx, m_Tokens.Remove(seg.Last()) ? 200 : 404, null);
                 return;
             }
+            if (root == "tickets")
+            {
+                Tickets(ctx, method, seg);
+                return;
+            }
             if (root == "objectTypes" || root == "notificationTypes")
             {
                 Reply(ctx, 200, new XElement("types", m_Config.Elements(root).Elements("type")));
@@ -154,7 +162,9 @@ namespace Stubs.Wip
 
             Cookie cookie = ctx.Request.Cookies[c_Cookie];
             string user;
-            if (cookie == null || !m_Tokens.TryGetValue(cookie.Value, out user))
+            string ticket = query.Where(p => p.Key == "ticket").Select(p => p.Value).FirstOrDefault();
+            if (ticket != null ? !TakeServiceTicket(ticket, BaseUrl.TrimEnd('/') + raw, out user)
+                : cookie == null || !m_Tokens.TryGetValue(cookie.Value, out user))
             {
                 Reply(ctx, 401, null);
                 return;
@@ -189,6 +199,66 @@ namespace Stubs.Wip
                 case "nodes": Nodes(ctx, seg); break;
                 default: Reply(ctx, 404, null); break;
             }
+        }
+
+        // Logon tickets: POST tickets (username, password) -> 201 + Location of a ticket granting ticket; POST that
+        // location (service) -> a one-time service ticket for that URL, given as ?ticket= / &ticket=; DELETE it to log off.
+        private void Tickets(HttpListenerContext ctx, string method, string[] seg)
+        {
+            string form = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            var fields = form.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(new[] { '=' }, 2))
+                .ToDictionary(p => WebUtility.UrlDecode(p[0]), p => p.Length > 1 ? WebUtility.UrlDecode(p[1]) : "");
+            string user;
+            if (seg.Length == 1)
+            {
+                string name, password;
+                fields.TryGetValue("username", out name);
+                fields.TryGetValue("password", out password);
+                if (!m_Config.Elements("user").Any(u => (string)u.Element("userid") == name && (string)u.Element("password") == password))
+                {
+                    Reply(ctx, 400, null);
+                    return;
+                }
+                string tgt = "TGT-" + Guid.NewGuid().ToString("N");
+                m_GrantingTickets[tgt] = name;
+                ctx.Response.AddHeader("Location", BaseUrl + "tickets/" + tgt);
+                Reply(ctx, 201, null);
+            }
+            else if (!m_GrantingTickets.TryGetValue(seg[1], out user))
+                Reply(ctx, 404, null);
+            else if (method == "DELETE")
+            {
+                m_GrantingTickets.Remove(seg[1]);
+                Reply(ctx, 200, null);
+            }
+            else
+            {
+                string st = "ST-" + Guid.NewGuid().ToString("N");
+                string service;
+                fields.TryGetValue("service", out service);
+                m_ServiceTickets[st] = new KeyValuePair<string, string>(user, service);
+                byte[] bytes = Encoding.UTF8.GetBytes(st);
+                ctx.Response.StatusCode = 200;
+                ctx.Response.ContentType = "text/plain";
+                ctx.Response.ContentLength64 = bytes.Length;
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        // A service ticket is good once, for the URL it was asked for (the request URL less its ticket parameter).
+        private bool TakeServiceTicket(string ticket, string url, out string user)
+        {
+            KeyValuePair<string, string> grant;
+            user = null;
+            if (!m_ServiceTickets.TryGetValue(ticket, out grant))
+                return false;
+            m_ServiceTickets.Remove(ticket);
+            int at = url.LastIndexOf("ticket=", StringComparison.Ordinal);
+            string service = url.Substring(0, at - 1);
+            if (Uri.UnescapeDataString(service) != Uri.UnescapeDataString(grant.Value ?? ""))
+                return false;
+            user = grant.Key;
+            return true;
         }
 
         private void Comments(HttpListenerContext ctx, string method, string[] seg, List<KeyValuePair<string, string>> query, XElement body)
@@ -339,7 +409,8 @@ namespace Stubs.Wip
         {
             string id = (string)comment.Element("id");
             return With(comment, Link("update", "PUT", "commentItems/" + id), Link("delete", "DELETE", "commentItems/" + id),
-                Link("add-attachment", "POST", "commentItems/" + id + "/attachments"));
+                Link("add-attachment", "POST", "commentItems/" + id + "/attachments"),
+                m_Attachments.Any(a => (string)a.Attribute("comment") == id) ? Link("get-attachments", "GET", "commentItems/" + id + "/attachments") : null);
         }
 
         private XElement RenderAttachment(XElement attachment)

@@ -265,6 +265,10 @@ namespace Tests.ECDirectory
             Assert.False(System.IO.File.Exists(remote));
             server.PutFile(remote, text, Server.eTransferMode.Binary);
             Assert.False(System.IO.File.Exists(remote));
+            System.IO.File.Copy(text, remote);
+            string back = Path.Combine(m_Folder, "back.txt");
+            server.GetFile(remote, back, Server.eTransferMode.Binary);
+            Assert.False(System.IO.File.Exists(back));
         }
 
         [Fact]
@@ -334,7 +338,7 @@ namespace Tests.ECDirectory
         }
 
         [Fact]
-        public void ActionAuthorizationMapFollowsTheMetadata()
+        public void ActionAuthorizationMapRefusesOnlyTheActionsMarkedUnauthorized()
         {
             Broker broker = Connect();
             try

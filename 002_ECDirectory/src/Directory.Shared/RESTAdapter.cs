@@ -5,6 +5,8 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Xml;
+using GARRETRA.EC.Utilities.WIPRestServices;
+using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.CommentPriority;
 
 namespace GARRETRA.EC.Directory {
 
@@ -22,7 +24,7 @@ namespace GARRETRA.EC.Directory {
             string objectId,
             string alertName,
             IRequestAdapter requestAdapter,
-            GARRETRA.BI.Utilities.Wip.AlertDeliveryTypes deliveryType = default(GARRETRA.BI.Utilities.Wip.AlertDeliveryTypes),
+            AlertDeliveryTypes deliveryType = default(AlertDeliveryTypes),
             string eventName = "GARRETRA.CommentAdded") {
 
             StringBuilder contentAlertServiceUriString = new StringBuilder(contentAlertRegistrationServiceUri.OriginalString);

@@ -14,7 +14,6 @@ using GARRETRA.EC.Utilities.RMP;
 
 using GARRETRA.EC.Directory.Model;
 
-using SASOMIInterop;
 
 namespace GARRETRA.EC.Directory
 {
@@ -469,7 +468,7 @@ namespace GARRETRA.EC.Directory
             var server = m_Broker.Root.Servers[serverName] as Server;
             if (server == null)
                 throw new ArgumentException("Server does not exist.", "serverName");
-            Workspace ws = server.GetWorkspace();
+            GARRETRAWorkspace ws = server.GetWorkspace();
             server.ReturnWorkspace(ws);
             return server.UserLibrary.Name;
         }

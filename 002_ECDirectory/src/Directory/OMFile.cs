@@ -91,7 +91,7 @@ namespace GARRETRA.EC.Directory.Model
             try
             {
                 // DAV
-                m_ContentService.DownloadItemToPath(SBIP, String.Format(CultureInfo.InvariantCulture, "{0}\\{1}", localFolderPath, Name));
+                m_ContentService.DownloadItemToPath(SBIP, String.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", localFolderPath, System.IO.Path.DirectorySeparatorChar, Name));
             }
             catch(Exception e)
             {

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Text;
 using System.Xml;
 
-using GARRETRA.BI.Utilities.Wip;
+using GARRETRA.EC.Utilities.WIPRestServices;
 
 
 namespace GARRETRA.EC.Directory
@@ -23,7 +23,7 @@ namespace GARRETRA.EC.Directory
     internal AlertElement(XmlNode alertElementXmlNode)
     {
       this.linkElements    = new System.Collections.Generic.Dictionary<string, RESTLinkElement>();
-      this.deliveryType    = AlertDeliveryTypes.Email;
+      this.deliveryType    = AlertDeliveryTypes.Mail;
       
       foreach (XmlNode alertElement in alertElementXmlNode.ChildNodes)
       {

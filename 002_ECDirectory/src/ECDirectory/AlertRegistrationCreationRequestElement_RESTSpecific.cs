@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Globalization;
 
-using GARRETRA.BI.Utilities.Wip;
+using GARRETRA.EC.Utilities.WIPRestServices;
 
 
 namespace GARRETRA.EC.Directory
@@ -26,7 +26,7 @@ namespace GARRETRA.EC.Directory
     // are contained by an EntityRegistration instance and that instance contains a valid "alertName"
     // used as the value for the "alertId" property (in the EntityRegistration instance) for
     // subsequent requests.
-    public AlertRegistrationCreationRequestElement(string alertName, AlertDeliveryTypes deliveryType = AlertDeliveryTypes.Email, string eventName  = "GARRETRA.CommentAdded")
+    public AlertRegistrationCreationRequestElement(string alertName, AlertDeliveryTypes deliveryType = AlertDeliveryTypes.Mail, string eventName  = "GARRETRA.CommentAdded")
     {
       this.alertName    = alertName;
       this.deliveryType = deliveryType;

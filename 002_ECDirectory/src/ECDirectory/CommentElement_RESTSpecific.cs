@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 
 using GARRETRA.EC.Utilities;
+using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.CommentPriority;
 
 
 namespace GARRETRA.EC.Directory

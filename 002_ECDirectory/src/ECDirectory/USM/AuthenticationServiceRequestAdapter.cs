@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Net;
+using GARRETRA.EC.Utilities.WIPRestServices;
 
 
 namespace GARRETRA.EC.Directory

@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using GARRETRA.BI.Utilities.Wip;
+using GARRETRA.EC.Utilities.WIPRestServices;
 
 namespace GARRETRA.EC.Directory
 {

@@ -4,6 +4,7 @@ using System.Security.Policy;
 using GARRETRA.EC.Directory.Metadata;
 using GARRETRA.EC.Directory.Model;
 using System.Globalization;
+using eErrorCode = GARRETRA.EC.Directory.Model.eErrorCode;
 
 namespace GARRETRA.EC.Directory
 {
@@ -117,6 +118,7 @@ namespace GARRETRA.EC.Directory
                         var guidInfo = service.getGUID(sbip);
                         if (!string.IsNullOrEmpty(guidInfo.guid))
                             return guidInfo.guid;
+                        throw new SDSException(eErrorCode.GARRETRAOperation, guidInfo.exceptionMessage);
                     }
                     catch (WebException ex)
                     {
@@ -178,14 +180,10 @@ namespace GARRETRA.EC.Directory
                     userid = credentialsArgs.Userid;
                     password = credentialsArgs.Password;
                 }
-                //NOTE: Preauthenticate is only so we can do SSL communication and send basic auth in first request.
-                service.PreAuthenticate = true;
-                var credential = new NetworkCredential(userid, password);
-                service.Credentials = credential.GetCredential(serviceUri, "Basic");
             }
             else
             {
-                if (omsProvider.AuthType == OMSProvider.eAuthType.User)
+                if (omsProvider.AuthType == OMSProvider.eAuthType.UserPassword)
                 {
                     userid = omsProvider.Userid;
                     password = omsProvider.Password;
@@ -198,6 +196,10 @@ namespace GARRETRA.EC.Directory
                     password = authToken.Password;
                 }
             }
+            //NOTE: Preauthenticate is only so we can do SSL communication and send basic auth in first request.
+            service.PreAuthenticate = true;
+            var credential = new NetworkCredential(userid, password);
+            service.Credentials = credential.GetCredential(serviceUri, "Basic");
             if (serviceUri.Scheme == "https")
             {
                 ServicePointManager.ServerCertificateValidationCallback += ValidationSslCertificateCallBack;

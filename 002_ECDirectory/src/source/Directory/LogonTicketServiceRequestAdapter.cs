@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.IO;
 using System.Web;
+using GARRETRA.EC.Utilities.WIPRestServices;
 
 namespace GARRETRA.EC.Directory
 {

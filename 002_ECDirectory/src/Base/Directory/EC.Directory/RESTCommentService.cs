@@ -1,4 +1,5 @@
-using GARRETRA.BI.Utilities.Wip;
+using GARRETRA.EC.Utilities.WIPRestServices;
+using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.CommentPriority;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

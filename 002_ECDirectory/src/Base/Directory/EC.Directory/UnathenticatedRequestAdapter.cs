@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using GARRETRA.EC.Utilities.WIPRestServices;
 
 namespace GARRETRA.EC.Directory
 {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using GARRETRA.EC.Utilities.WIPRestServices;
 using System.Text;
 
 namespace GARRETRA.EC.Directory

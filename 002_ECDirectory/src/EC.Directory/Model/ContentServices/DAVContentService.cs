@@ -26,7 +26,7 @@ namespace GARRETRA.EC.Directory.Model
 		    String davPath = PathFromSBIP( sbip );
 		    if ( DavCollection.Exists( davPath, DavContext ) )
 		    {
-		        String newDavPath = PathFromSBIP( ParentSBIP(sbip) + newName );
+		        String newDavPath = PathFromSBIP( ParentSBIP(sbip) + "/" + newName );
 		        s_Logger.DebugFormat( "Attempting to rename DAV folder: DAV path = \"{0}\", new path = \"{1}\"", davPath, newDavPath );
 		        DavCollection.Move( davPath, newDavPath, DavContext );
 		        s_Logger.InfoFormat( "Renamed DAV folder: DAV path = \"{0}\", new path = \"{1}\"", davPath, newDavPath );

@@ -24,7 +24,7 @@ namespace GARRETRA.EC.Directory.Model
 		    String filePath = PathFromSBIP( sbip );
 		    if ( System.IO.Directory.Exists( filePath ) )
 		    {
-		        String newFolderPath = ParentPath( filePath ) + "\\" + newName;
+		        String newFolderPath = ParentPath( filePath ) + System.IO.Path.DirectorySeparatorChar + newName;
 		        s_Logger.InfoFormat( "Renaming folder: path = \"{0}\", new name = \"{1}\"", filePath, newName );
 				System.IO.Directory.Move( filePath, newFolderPath );
 		    }
@@ -127,7 +127,7 @@ namespace GARRETRA.EC.Directory.Model
 		#region Private Helper Functions
 		private String PathFromSBIP( String sbip )
 		{
-		    String path = sbip.Replace( '/', '\\' );
+		    String path = sbip.Replace( '/', System.IO.Path.DirectorySeparatorChar );
 		    path = m_RootPath + path;
 		    s_Logger.DebugFormat( "Sbip \"{0}\" maps to File path \"{1}\"", sbip, path );
 		    return path;
@@ -135,7 +135,7 @@ namespace GARRETRA.EC.Directory.Model
 		
 		private static String ParentPath( String filePath )
 		{
-		    String folder = filePath.Substring( 0, filePath.LastIndexOf( '\\' ) );
+		    String folder = filePath.Substring( 0, filePath.LastIndexOf( System.IO.Path.DirectorySeparatorChar ) );
 		    s_Logger.DebugFormat( "Parent path of path \"{0}\" is \"{1}\"", filePath, folder );
 		    return folder;
 		}

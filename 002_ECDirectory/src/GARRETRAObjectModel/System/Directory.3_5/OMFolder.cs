@@ -167,7 +167,7 @@ namespace GARRETRA.EC.Directory
                     {
                         string tempDest = m_Name;
                         m_Name = m_OriginalName;
-                        string orgPath = this.Path + '/';
+                        string orgPath = this.Path;
                         m_Name = tempDest;
                         m_ContentService.RenameFolder(orgPath, m_Name);
                         m_OriginalName = m_Name;

@@ -303,7 +303,7 @@ namespace GARRETRA.EC.Directory.Model
       // the folder gets checked much earlier, because
       // there is only one to the folder, not multiple
       // collections like the others
-      if (m_targetTypes.Contains("GARRETRA.EG.SDS.Model.OMFolder"))
+      if (m_targetTypes.Contains("GARRETRA.EC.Directory.Model.OMFolder"))
       {
         if (MatchesSearch(folder))
         {
@@ -659,17 +659,11 @@ namespace GARRETRA.EC.Directory.Model
         throw new InvalidOperationException("Application data folder could not be found");
       }
 
-      m_CompanyFolder = string.Format(
-        CultureInfo.InvariantCulture,
-        @"{0}\SAS", appDataPath);
+      m_CompanyFolder = Path.Combine(appDataPath, "SAS");
 
-      m_SharedFolder = string.Format(
-        CultureInfo.InvariantCulture,
-        @"{0}\{1}\{2}", m_CompanyFolder, c_SharedFolderName, c_VersionFolderName);
+      m_SharedFolder = Path.Combine(m_CompanyFolder, c_SharedFolderName, c_VersionFolderName);
 
-      m_SearchFilePath = string.Format(
-        CultureInfo.InvariantCulture,
-        @"{0}\{1}", m_SharedFolder, c_SearchFile);
+      m_SearchFilePath = Path.Combine(m_SharedFolder, c_SearchFile);
 
       // Create the shared settings folder if it is not already present:
       //   ApplicationData\GARRETRA\SharedSettings\6.1\

@@ -15,6 +15,7 @@ namespace GARRETRA.EC.Directory
     using System.Reflection;
     using System.IO;
 using GARRETRA.EC.Utilities.RMP;
+using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.CommentPriority;
 
     /// <summary>
     /// Provides data access to the comments and attachments web service.
@@ -712,8 +713,8 @@ using GARRETRA.EC.Utilities.RMP;
             {
                 s_Lock.EnterWriteLock();
                 AttachmentItemMetadata att = s_AttachmentMap[id];
-                ISession session = Util.CurrentSession;
-                String path = Path.Combine(session.TempFolderPath, Util.GetUniqueKey(8, true));
+                ISession session = Model.Util.CurrentSession;
+                String path = Path.Combine(session.TempFolderPath, Model.Util.GetUniqueKey(8, true));
                 String extension = Path.GetExtension(att.DocumentName);
                 if (!String.IsNullOrEmpty(extension))
                 {
@@ -969,7 +970,7 @@ using GARRETRA.EC.Utilities.RMP;
                     {
                         String user;
                         String password;
-                        if (s_Provider.AuthType == AuthType.Windows)
+                        if (s_Provider.AuthType == OMSProvider.eAuthType.IWA)
                         {
                             AuthToken token = s_Broker.AuthenticationManager.GetOTP(null);
                             user = token.User;
