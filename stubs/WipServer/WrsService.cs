@@ -105,12 +105,17 @@ namespace Stubs.Wip
                 }
                 else
                 {
-                    guid = (string)item.Attribute("GUID");
+                    // the GUID is the Identifier of the object's ExternalIdentity named GUID, where the metadata clients read it
+                    string meta, output;
+                    omi.GetMetadata(new XElement(item.Name, new XAttribute("Id", (string)item.Attribute("Id")), new XElement("ExternalIdentities"))
+                        .ToString(SaveOptions.DisableFormatting), out meta, "SAS", 0, "");
+                    guid = XElement.Parse(meta).Descendants("ExternalIdentity").Where(e => (string)e.Attribute("Name") == "GUID")
+                        .Select(e => (string)e.Attribute("Identifier")).FirstOrDefault();
                     if (String.IsNullOrEmpty(guid))
                     {
                         guid = Guid.NewGuid().ToString();
-                        string output;
-                        omi.UpdateMetadata(new XElement(item.Name, new XAttribute("Id", (string)item.Attribute("Id")), new XAttribute("GUID", guid))
+                        omi.UpdateMetadata(new XElement(item.Name, new XAttribute("Id", (string)item.Attribute("Id")),
+                            new XElement("ExternalIdentities", new XElement("ExternalIdentity", new XAttribute("Name", "GUID"), new XAttribute("Identifier", guid))))
                             .ToString(SaveOptions.DisableFormatting), out output, "SAS", 0, "");
                     }
                 }

@@ -16,7 +16,7 @@ using File = System.IO.File;
 namespace Tests.ECDirectory
 {
     /// <summary>
-    /// CommentManager as DirectoryService hands it out: a Broker on the metadata repository stand-in, which names the WIP
+    /// CommentManager on a Broker, as DirectoryService.GetCommentManager creates it: the Broker on the metadata repository stand-in, which names the WIP
     /// client access and Web Report Studio locations on the loopback WIP server; comments go through the logon ticket flow.
     /// </summary>
     [Collection("Metadata repository")] // the repository setting is process-wide

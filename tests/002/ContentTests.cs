@@ -37,7 +37,7 @@ namespace Tests.ECDirectory
 <SoftwareComponent Id='A5TST003.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST003.F0000001' Name='Team' Desc='Root Folder' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
 <Tree Id='A5TST003.F0000002' Name='Q1' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST003.F0000001'/></ParentTree></Tree>
 <Tree Id='A5TST003.F0000003' Name='Reports' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST003.F0000001'/></ParentTree><Members>
- <Transformation Id='A5TST003.R0000001' Name='Sales Report' PublicType='Report' UsageVersion='1000000'/></Members></Tree>
+ <Transformation Id='A5TST003.R0000001' Name='Sales Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></Members></Tree>
 <SoftwareComponent Id='A5TST003.J0000001' Name='Web Infra Platfrm Soap Svcs'><DeployedComponents><DeployedComponent Id='A5TST003.J0000002' Name='Registered GARRETRA Application'>
  <SourceConnections><TCPIPConnection Id='A5TST003.J0000003' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/soap'/></SourceConnections></DeployedComponent></DeployedComponents></SoftwareComponent>
 <ServiceComponent Id='A5TST003.H0000001' Name='EG_AMO_Access'>
@@ -249,6 +249,7 @@ namespace Tests.ECDirectory
             Assert.True(Guid.TryParse(guid, out parsed));
             Assert.Equal(guid, GUIDProxy.GetGUID(broker, "/Team/Reports/Sales Report(Report)"));
             Assert.Contains(guid, System.IO.File.ReadAllText(m_Repository));
+            Assert.Equal(guid, ((OMBase)Connect().GetObject("/Team/Reports/Sales Report(Report)")).GUID);
 
             var missing = Assert.Throws<SDSException>(() => GUIDProxy.GetGUID(broker, "/Team/Reports/Missing(Report)"));
             Assert.Contains("Missing", missing.InnerException.Message);

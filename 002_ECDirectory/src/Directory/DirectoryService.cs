@@ -14,7 +14,6 @@ using GARRETRA.EC.Utilities.RMP;
 
 using GARRETRA.EC.Directory.Model;
 
-
 namespace GARRETRA.EC.Directory
 {
     /// <summary>

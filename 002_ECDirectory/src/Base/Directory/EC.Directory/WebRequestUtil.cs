@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Net;
-using GARRETRA.EC.Utilities.WIPRestServices;
 using System.Text;
+using GARRETRA.EC.Utilities.WIPRestServices;
 
 namespace GARRETRA.EC.Directory
 {

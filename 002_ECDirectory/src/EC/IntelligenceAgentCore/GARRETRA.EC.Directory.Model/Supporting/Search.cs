@@ -659,11 +659,17 @@ namespace GARRETRA.EC.Directory.Model
         throw new InvalidOperationException("Application data folder could not be found");
       }
 
-      m_CompanyFolder = Path.Combine(appDataPath, "SAS");
+      m_CompanyFolder = string.Format(
+        CultureInfo.InvariantCulture,
+        @"{0}{1}SAS", appDataPath, Path.DirectorySeparatorChar);
 
-      m_SharedFolder = Path.Combine(m_CompanyFolder, c_SharedFolderName, c_VersionFolderName);
+      m_SharedFolder = string.Format(
+        CultureInfo.InvariantCulture,
+        @"{0}{3}{1}{3}{2}", m_CompanyFolder, c_SharedFolderName, c_VersionFolderName, Path.DirectorySeparatorChar);
 
-      m_SearchFilePath = Path.Combine(m_SharedFolder, c_SearchFile);
+      m_SearchFilePath = string.Format(
+        CultureInfo.InvariantCulture,
+        @"{0}{2}{1}", m_SharedFolder, c_SearchFile, Path.DirectorySeparatorChar);
 
       // Create the shared settings folder if it is not already present:
       //   ApplicationData\GARRETRA\SharedSettings\6.1\
