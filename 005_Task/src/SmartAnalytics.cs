@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using GARRETRA.EC.Utilities;
 using System.Collections;
 using GARRETRA.EC.Execution;
-using GARRETRA.EC.Workspace.Model;
 using GARRETRA.EC.Directory;
 using GARRETRA.EC.Data;
 using System.Collections.ObjectModel;
@@ -569,7 +568,7 @@ namespace GARRETRA.EC.Task.Producers
                         for (i = 0; i < x_measures.Elements().Count(); i++)
                         {
                             double barlocation = barcenter + i * 0.2;
-                            string barloc = barlocation.ToString();
+                            string barloc = barlocation.ToString(System.Globalization.CultureInfo.InvariantCulture);
                             line += string.Format("VBar {0} / Response={1} discreteoffset={2} barwidth=.2 STAT={3};\n", x_sortColumns.Elements().ElementAt(0).Attribute("colName").Value, x_measures.Elements().ElementAt(i).Attribute("colName").Value, barloc, chartStatistic);
                         }
                     }
@@ -1072,7 +1071,7 @@ namespace GARRETRA.EC.Task.Producers
                     }
                     else if (chartType.Equals("LINE_GROUP") || chartType.Equals("LINE_BYGROUP"))
                     {
-                        line = string.Format("Plot {0} * {1} / legend;\n", x_measures.Elements().ElementAt(0).Attribute("colName").Value, timeVar);
+                        line = string.Format("Plot {0} * {1} = {2} / legend;\n", x_measures.Elements().ElementAt(0).Attribute("colName").Value, timeVar, x_sortColumns.Elements().ElementAt(0).Attribute("colName").Value);
                     }
 
                     if (chartType.Equals("LINE_BYGROUP"))
@@ -1345,7 +1344,7 @@ namespace GARRETRA.EC.Task.Producers
                         }
 
                         double barlocation = barcenter + barwidth * i;
-                        string barloc = barlocation.ToString();
+                        string barloc = barlocation.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
                         string subgs = "";
                         if (x_sortColumns.Elements().Count() > 1)
@@ -1353,7 +1352,7 @@ namespace GARRETRA.EC.Task.Producers
                             subgs = string.Format(" group={0}", x_sortColumns.Elements().ElementAt(1).Attribute("colName").Value);
                         }
 
-                        line += string.Format("BarChart X={0} Y={1} / {2} discreteoffset={3} barwidth={4} STAT={5}{6} name='VBar{7}';\n", x_sortColumns.Elements().ElementAt(0).Attribute("colName").Value, x_measures.Elements().ElementAt(i).Attribute("colName").Value, primaryval, barloc, discreteoffset.ToString(), chartStatistic, subgs, i.ToString());
+                        line += string.Format("BarChart X={0} Y={1} / {2} discreteoffset={3} barwidth={4} STAT={5}{6} name='VBar{7}';\n", x_sortColumns.Elements().ElementAt(0).Attribute("colName").Value, x_measures.Elements().ElementAt(i).Attribute("colName").Value, primaryval, barloc, discreteoffset.ToString(System.Globalization.CultureInfo.InvariantCulture), chartStatistic, subgs, i.ToString());
                         discreteLegend += string.Format("'VBar{0}' ", i.ToString());
                     }
 

@@ -27,7 +27,7 @@ namespace Tests.Utilities
             var lows = new IPoolable[lowLimit];
             for (int i = 0; i < lowLimit; i++)
                 lows[i] = pool.Get(ePriority.Low);
-            Task<IPoolable> waiting = Task.Run(() => pool.Get(ePriority.Low));
+            Task<IPoolable> waiting = System.Threading.Tasks.Task.Run(() => pool.Get(ePriority.Low));
             Assert.False(waiting.Wait(300));
             var high = (Pooled)pool.Get(ePriority.High);
             Assert.Equal(eState.InUse, high.Status);

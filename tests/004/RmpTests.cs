@@ -87,7 +87,7 @@ namespace Tests.Utilities
             pad = new Pad(m =>
             {
                 sent = m;
-                Task.Delay(200).ContinueWith(_ => pad.Reply("Asked", new AnswerEventArgs { Answer = 42 }));
+                System.Threading.Tasks.Task.Delay(200).ContinueWith(_ => pad.Reply("Asked", new AnswerEventArgs { Answer = 42 }));
             });
             pad.Subscribe("Asked", true);
 

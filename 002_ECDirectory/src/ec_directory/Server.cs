@@ -20,7 +20,7 @@ namespace GARRETRA.EC.Directory.Model
 
 	using log4net;
 
-	public class Server : Connectable, IDisposable
+	public partial class Server : Connectable, IDisposable
 	{
 		/// <summary>
 		/// Specifies representation mode for binary file transfers.

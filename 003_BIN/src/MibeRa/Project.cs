@@ -21,7 +21,8 @@ namespace GARRETRA.EG.Scripting
     {
         #region private vars
         private const string sAutoexec = "autoexec";
-        private static ProjectElements.ProjectCollection _egProject = null;
+        private ProjectElements.ProjectCollection _egProject = null;
+        private static Project _current = null;
         private Tasks _tasks;
         private Notes _notes;
         private DataCollection _dataColl;
@@ -54,6 +55,7 @@ namespace GARRETRA.EG.Scripting
             _notes = new Notes(this);
             _cubeColl = new CubeCollection(this);
             _egProject = new ProjectElements.ProjectCollection();
+            _current = this;
             _parameterList = new ProjectParameterList(this);
         }
 
@@ -121,9 +123,11 @@ namespace GARRETRA.EG.Scripting
             {
                 _processFlowCreated.Reset();
                 _projectOpened.Reset();
+                _WindowHandleCreated.Reset();
                 _egProject = new ProjectElements.ProjectCollection();
                 t = new Thread(new System.Threading.ThreadStart(OpenOnSTAThread));
                 t.SetApartmentState(ApartmentState.STA);
+                t.IsBackground = true;
                 t.Name = "ProcessView STA Thread";
                 t.Start();
 
@@ -183,7 +187,7 @@ namespace GARRETRA.EG.Scripting
         {
             get
             {
-                return _egProject;
+                return _current == null ? null : _current._egProject;
             }
         }
 
@@ -530,6 +534,7 @@ namespace GARRETRA.EG.Scripting
                  if (f != null)
                  {
                      ProjectElements.ProjectCollection.NotifyProjectCollectionClosing(_egProject);
+                     _WindowHandleCreated.WaitOne(2000, true);
                      f.Invoke(new System.Threading.ThreadStart(_egProject.Dispose));
                  }
                  else

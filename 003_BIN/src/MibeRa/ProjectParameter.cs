@@ -18,6 +18,7 @@ namespace GARRETRA.EG.Scripting
         {
             this.type = SASEGItemType.egProjectParameter;
             this._projParam = projParam;
+            this._constraints = new ProjectParameterConstraints(this, projParam.Constraints);
         }
 
         public ProjectParameterType Type

@@ -10,7 +10,6 @@ namespace GARRETRA.EG.Scripting
    ProgId(""), ClassInterface(ClassInterfaceType.None)]
     public class PublishAction : SubmitableElement, ISASEGPublishAction
     {
-        [ComVisible(false)]
         internal PublishAction(Object parent, ProjectElements.PublishAction element)
             : base(parent, element)
         {

@@ -15,7 +15,6 @@ namespace GARRETRA.EG.Scripting
         
         private Tasks _tasks;
 
-        [ComVisible(false)]
         internal Query(Object parent, ProjectElements.Query element)
             : base(parent, element)
         {

@@ -26,10 +26,14 @@ namespace GARRETRA.EC.Utilities
             }
         }
 
-        /// <summary>The session of the calling code.</summary>
+        [ThreadStatic]
+        private static ISession s_CurrentSession;
+
+        /// <summary>The session of the calling code: the one the serving program set on this thread, else the process session.</summary>
         public static ISession CurrentSession
         {
-            get { return LocalSession.Instance; }
+            get { return s_CurrentSession ?? LocalSession.Instance; }
+            set { s_CurrentSession = value; }
         }
 
         /// <summary>Returns a random key of letters and digits; fLowerCase keeps it to lower case letters and digits.</summary>

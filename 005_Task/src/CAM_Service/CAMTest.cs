@@ -214,7 +214,7 @@ namespace GARRETRA.EC.Task.Producers
             NameValueCollection processArgs = new NameValueCollection();
             processArgs["Jobname"] = string.Format("Buoy {0} Data Acquisition", buoyId);
             processArgs["Processor"] = "HTTPGet";
-            processArgs["URL"] = string.Format("http://www.ndbc.noaa.gov/data/realtime2/{0}.txt", buoyId);
+            processArgs["URL"] = string.Format(Environment.GetEnvironmentVariable("CAMTEST_BUOYDATA_URL"), buoyId);
             processArgs["FilePath"] = datasetVar;
             
             return new Collection<NameValueCollection>() { processArgs };

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using com.garretra.prompts;
 using com.garretra.prompts.definitions;
 using com.garretra.prompts.groups;
+using PromptGroup = com.garretra.prompts.groups.PromptGroup;
 using log4net;
 using GARRETRA.ParameterPrompting.Model;
 using GARRETRA.EG.Application;
@@ -19,7 +20,7 @@ using GARRETRA.EG.ErrorHandling;
 using GARRETRA.EG.Library;
 using GARRETRA.EG.Options;
 using GARRETRA.EG.Scripting.QueryModel;
-using GARRETRA.EG.SDS.Model;
+using GARRETRA.EC.Directory.Model;
 using GARRETRA.EG.Utilities;
 //for events
 using GARRETRA.EG.JobManagement;

@@ -10,11 +10,9 @@ using System.Security.Principal;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
-using GARRETRA.EC.Data.Core;
 using GARRETRA.EC.Directory;
 using GARRETRA.EC.Directory.Model;
 using GARRETRA.EC.Execution;
-using GARRETRA.EC.GARRETRAClient;
 
 namespace GARRETRA.EC.Utilities
 {
@@ -505,7 +503,7 @@ namespace GARRETRA.EC.Utilities
             return string.Format(CultureInfo.InvariantCulture, "rpt_{0}.srx", Util.GetUniqueKey(8));
         }
 
-        public static void GetTitlesOrFootnotes(string text, ref StringBuilder sb, bool title, bool lowercase)
+        public static void GetTitlesOrFootnotes(string text, ref StringBuilder sb, bool title = true, bool lowercase = false)
         {
             string ts;
             if (title)

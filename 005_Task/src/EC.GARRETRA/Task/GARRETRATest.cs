@@ -203,7 +203,7 @@ namespace GARRETRA.EC.Task.Producers
             try { XmlNodeList xnlCode = xdDoc.GetElementsByTagName("Code"); strCode = xnlCode[0].FirstChild.Value; }
             catch { strCode = ""; }
             nvcData.Add(CodeBuilder1("GARRETRA Code",
-                @"c:\temp\Code.garretra", strCode));
+                Path.Combine(Path.GetTempPath(), "Code.garretra"), strCode));
             nvcData[0]["ReturnData"] = strIndex;
             nvcData[0]["KeepCodeLog"] = Boolean.TrueString;
 

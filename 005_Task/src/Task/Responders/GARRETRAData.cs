@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using log4net;
 using GARRETRA.EC.Data;
 using GARRETRA.EC.Data.Model;
-using GARRETRA.EC.Data.Providers;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
@@ -392,7 +391,7 @@ namespace GARRETRA.EC.Task.Responders
             string serverName = dataset.Server.Name;
             string libraryName = dataset.Library.Name;
             string libraryRef = dataset.Library.Libref;
-            string type = (dataset.Type == Dataset.eType.Table ? "table" : "view");
+            string type = (dataset.Type == Dataset.eType.Data ? "table" : "view");
 
             // Update the column information if no columns exist
             if (dataset.Columns.Count == 0)
@@ -454,7 +453,7 @@ namespace GARRETRA.EC.Task.Responders
                 XElement xData = xResponse.Element("GetData");
                 if (requestId != null)
                     xData.Add(new XAttribute("RequestId", requestId));
-                xData.Add(new XAttribute("Type", (dataset.Type == Dataset.eType.Table ? "table" : "view")));
+                xData.Add(new XAttribute("Type", (dataset.Type == Dataset.eType.Data ? "table" : "view")));
                 xData.Add(new XAttribute("Sbip", directoryName));
                 xData.Add(new XAttribute("UserLibrary", userLibrary));
             }
@@ -477,7 +476,7 @@ namespace GARRETRA.EC.Task.Responders
                         XElement xDataA = xResponse.Element("GetData");
                         if (requestId != null)
                             xDataA.Add(new XAttribute("RequestId", requestId));
-                        xDataA.Add(new XAttribute("Type", (datasetA.Type == Dataset.eType.Table ? "table" : "view")));
+                        xDataA.Add(new XAttribute("Type", (datasetA.Type == Dataset.eType.Data ? "table" : "view")));
                         if (id != null)
                             xDataA.Add(new XAttribute("Id", id));
                         if (state != null)
@@ -511,7 +510,7 @@ namespace GARRETRA.EC.Task.Responders
                                 if (state != null)
                                     xDataB.Add(new XAttribute("State", state));
                                 xDataB.Add(new XAttribute("UserLibrary", userLibrary));
-                                xDataB.Add(new XAttribute("Type", (datasetB.Type == Dataset.eType.Table ? "table" : "view")));
+                                xDataB.Add(new XAttribute("Type", (datasetB.Type == Dataset.eType.Data ? "table" : "view")));
                             }
                             finally
                             {
@@ -531,7 +530,7 @@ namespace GARRETRA.EC.Task.Responders
                             if (state != null)
                                 xDataC.Add(new XAttribute("State", state));
                             xDataC.Add(new XAttribute("UserLibrary", userLibrary));
-                            xDataC.Add(new XAttribute("Type", (datasetC.Type == Dataset.eType.Table ? "table" : "view")));
+                            xDataC.Add(new XAttribute("Type", (datasetC.Type == Dataset.eType.Data ? "table" : "view")));
                         }
                         break;
                     case "procedure":
@@ -651,7 +650,7 @@ namespace GARRETRA.EC.Task.Responders
                 XElement xData = xResponse.Element("GetValues");
                 if (requestId != null)
                     xData.Add(new XAttribute("RequestId", requestId));
-                xData.Add(new XAttribute("Type", (dataset.Type == Dataset.eType.Table ? "table" : "view")));
+                xData.Add(new XAttribute("Type", (dataset.Type == Dataset.eType.Data ? "table" : "view")));
                 xData.Add(new XAttribute("Sbip", directoryName));
                 xData.Add(new XAttribute("UserLibrary", userLibrary));
                 xData.Add(new XAttribute("RowIndex", index));
@@ -684,7 +683,7 @@ namespace GARRETRA.EC.Task.Responders
                         XElement xDataA = xResponse.Element("GetValues");
                         if (requestId != null)
                             xDataA.Add(new XAttribute("RequestId", requestId));
-                        xDataA.Add(new XAttribute("Type", (datasetA.Type == Dataset.eType.Table ? "table" : "view")));
+                        xDataA.Add(new XAttribute("Type", (datasetA.Type == Dataset.eType.Data ? "table" : "view")));
                         if (id != null)
                             xDataA.Add(new XAttribute("Id", id));
                         if (state != null)
@@ -726,7 +725,7 @@ namespace GARRETRA.EC.Task.Responders
                                 if (state != null)
                                     xDataB.Add(new XAttribute("State", state));
                                 xDataB.Add(new XAttribute("UserLibrary", userLibrary));
-                                xDataB.Add(new XAttribute("Type", (datasetB.Type == Dataset.eType.Table ? "table" : "view")));
+                                xDataB.Add(new XAttribute("Type", (datasetB.Type == Dataset.eType.Data ? "table" : "view")));
                                 xDataB.Add(new XAttribute("RowIndex", index));
                                 xDataB.Add(new XAttribute("RowLimit", limit));
                                 xDataB.Add(new XAttribute("ColumnIndex", columnIndex));
@@ -754,7 +753,7 @@ namespace GARRETRA.EC.Task.Responders
                             if (state != null)
                                 xDataC.Add(new XAttribute("State", state));
                             xDataC.Add(new XAttribute("UserLibrary", userLibrary));
-                            xDataC.Add(new XAttribute("Type", (datasetC.Type == Dataset.eType.Table ? "table" : "view")));
+                            xDataC.Add(new XAttribute("Type", (datasetC.Type == Dataset.eType.Data ? "table" : "view")));
                             xDataC.Add(new XAttribute("RowIndex", index));
                             xDataC.Add(new XAttribute("RowLimit", limit));
                             xDataC.Add(new XAttribute("ColumnIndex", columnIndex));

@@ -1,9 +1,8 @@
 using System;
 using GARRETRA.EC.Directory.Model;
-using GARRETRA.EC.Object;
+using User = GARRETRA.EC.Object.User;
 using GARRETRA.EC.Session;
 using GARRETRA.EC.Utilities;
-using GARRETRA.EVSVR.Character;
 using log4net;
 using System.Xml.Linq;
 
@@ -12,10 +11,11 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
-using GARRETRA.Data.Services;
 
 namespace GARRETRA.EC.Task.Responders
 {
+    using Directory = System.IO.Directory;
+    using File = System.IO.File;
     internal static class SodaForEG
     {
         static readonly ILog s_Logger = LogManager.GetLogger("GARRETRA.EC.Task.Responders.GARRETRAData");
@@ -318,7 +318,7 @@ namespace GARRETRA.EC.Task.Responders
         {
             s_Logger.DebugFormat("UpdateProgramsList Entered. request={0}", strUser);
 
-            String strPath = @"C:\garretra\Phoenix\dev\system\users\" + strUser + @"\";
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", strUser) + Path.DirectorySeparatorChar;
 
             if (!Directory.Exists(strPath))
             {
@@ -448,7 +448,7 @@ namespace GARRETRA.EC.Task.Responders
                 sProgram = varRecordRequest.Element("program").Value;
             }
 
-            String strPath = @"C:\garretra\Phoenix\dev\system\users\" + sUser + @"\" + sProgram + ".garretra";
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sUser, sProgram + ".garretra");
             
             s_Logger.Debug("LoadProgram Exited");
 
@@ -502,7 +502,7 @@ namespace GARRETRA.EC.Task.Responders
                 sCode = varRecordRequest.Element("code").Value;
             }
 
-            String strPath = @"C:\garretra\Phoenix\dev\system\users\" + sUser + @"\" + sProgram + ".garretra";   
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sUser, sProgram + ".garretra");   
 
             s_Logger.Debug("SaveProgram Exited");
 

@@ -72,11 +72,11 @@ namespace GARRETRA.EC.Task.ThinClientTask
         private static void ProcessLibraryList(Manifest manifest)
         {
             string tempFolder = ((RemoteSession)manifest.Helpers["Session"]).TempFolderPath;
-            string outputFile = tempFolder + "\\" + manifest.Output["htm"];
+            string outputFile = Path.Combine(tempFolder, manifest.Output["htm"]);
 
             string originalHtmlTable = File.ReadAllText(outputFile);
             string xmlOutputFile = string.Format("LL_XML_{0}", manifest.Output["htm"].Replace("htm", "xml"));
-            string xmlOutputFilePath = tempFolder + "\\" + xmlOutputFile;
+            string xmlOutputFilePath = Path.Combine(tempFolder, xmlOutputFile);
 
             int firstIndexOf = originalHtmlTable.IndexOf("<tbody");
             int lastIndexOf = originalHtmlTable.IndexOf("</tbody");
@@ -167,7 +167,7 @@ namespace GARRETRA.EC.Task.ThinClientTask
         private static void ProcessColumns(Manifest manifest)
         {
             string tempFolder = ((RemoteSession)manifest.Helpers["Session"]).TempFolderPath;
-            string outputFile = tempFolder + "\\" + manifest.Output["htm"];
+            string outputFile = Path.Combine(tempFolder, manifest.Output["htm"]);
 
             string originalHtmlTable = File.ReadAllText(outputFile);
 
@@ -261,11 +261,11 @@ namespace GARRETRA.EC.Task.ThinClientTask
         private static void ProcessDataSet(Manifest manifest)
         {
             string tempFolder = ((RemoteSession)manifest.Helpers["Session"]).TempFolderPath;
-            string outputFile = tempFolder + "\\" + manifest.Output["htm"];
+            string outputFile = Path.Combine(tempFolder, manifest.Output["htm"]);
 
             string originalHtmlTable = File.ReadAllText(outputFile);
             string xmlOutputFile = string.Format("XML_{0}", manifest.Output["htm"].Replace("htm", "xml"));
-            string xmlOutputFilePath = tempFolder + "\\" + xmlOutputFile;
+            string xmlOutputFilePath = Path.Combine(tempFolder, xmlOutputFile);
 
             int firstIndexOf = originalHtmlTable.IndexOf("<tbody");
             int lastIndexOf = originalHtmlTable.IndexOf("</tbody");

@@ -7,7 +7,7 @@ namespace GARRETRA.EC.Directory.Model
 {
     #region Class File
 
-    public class File : Base, IFileBased
+    public partial class File : Base, IFileBased
     {
         #region Constructors
 

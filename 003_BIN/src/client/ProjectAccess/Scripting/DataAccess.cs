@@ -38,11 +38,11 @@ namespace GARRETRA.EG.Scripting
             System.Collections.Generic.IList<GARRETRA.EG.ProjectElements.Element> lst = pc.GetChildren(Element);
             if (lst != null)
             {
-                SubmitableElement sep;
+                GARRETRA.EG.ProjectElements.SubmitableElement sep;
                 Element element;
                 foreach (object obj in lst)
                 {
-                    sep = obj as SubmitableElement;
+                    sep = obj as GARRETRA.EG.ProjectElements.SubmitableElement;
 
                     if (sep != null)
                     {

@@ -29,7 +29,7 @@ namespace GARRETRA.EG.Scripting
                     }
                     break;
                 case ElementType.Task:
-                    proxy = CreateSubmitableElementProxy(parentProxy, (SubmitableElement)element, onlyTopLevel);
+                    proxy = CreateSubmitableElementProxy(parentProxy, (GARRETRA.EG.ProjectElements.SubmitableElement)element, onlyTopLevel);
                     break;
                 case ElementType.Log:
                     if (!onlyTopLevel)

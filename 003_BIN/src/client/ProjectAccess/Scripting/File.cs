@@ -36,7 +36,7 @@ namespace GARRETRA.EG.Scripting
             System.Collections.Generic.IList<GARRETRA.EG.ProjectElements.Element> lst = pc.GetChildren(_shortCutToFile);
             foreach (GARRETRA.EG.ProjectElements.Element obj in lst)
             {
-                if (obj is SubmitableElement)
+                if (obj is GARRETRA.EG.ProjectElements.SubmitableElement)
                 {
                     Element element = ElementProxyFactory.CreateProxy(this, obj, false);
 

@@ -31,11 +31,11 @@ namespace GARRETRA.EG.Scripting
             System.Collections.Generic.IList<GARRETRA.EG.ProjectElements.Element> lst = pc.GetChildren(element);
             if (lst != null)
             {
-                SubmitableElement sep;
+                GARRETRA.EG.ProjectElements.SubmitableElement sep;
                 Element elem;
                 foreach (object obj in lst)
                 {
-                    sep = obj as SubmitableElement;
+                    sep = obj as GARRETRA.EG.ProjectElements.SubmitableElement;
 
                     if (sep != null)
                     {

@@ -28,7 +28,7 @@ namespace GARRETRA.EG.Scripting
             OrderList orderedList = element as OrderList;
             if (orderedList != null)
             {
-                foreach (SubmitableElement submitableElement in orderedList.GetElementList())
+                foreach (GARRETRA.EG.ProjectElements.SubmitableElement submitableElement in orderedList.GetElementList())
                 {
                     Element elementProxy = ElementProxyFactory.CreateProxy(this, submitableElement, false);
 

@@ -21,7 +21,7 @@ namespace GARRETRA.EG.Scripting
                 _list.Add(new cProfile(connSetting.ProviderName, connSetting.Description, string.Join(" ", new string[] { connSetting.HostNames }), string.Join(" ", new string[] { connSetting.Ports })));
             }
 
-            _profile = _list[Count - 1];
+            _profile = Count > 0 ? _list[Count - 1] : null;
         }
 
         internal ProfileList(ProfileList profileList)

@@ -8,7 +8,7 @@ namespace GARRETRA.EC.Directory.Model {
 	/// <summary>
 	/// Provides access to a library
 	/// </summary>
-	public sealed class Broker : IDisposable {
+	public sealed partial class Broker : IDisposable {
 		internal const string c_FileProviderName = "SDSFileProvider.xml";
 		internal const string c_LocalName = "local";
 

@@ -14,7 +14,7 @@ namespace GARRETRA.EG.Scripting
     using GARRETRA.EG.ProjectElements.Utilities;
     using GARRETRA.EG.SDS;
     using GARRETRA.EG.SDS.Configuration;
-    using GARRETRA.EG.SDS.Model;
+    using GARRETRA.EC.Directory.Model;
     using GARRETRA.EG.Utilities;
     using GARRETRA.Shared;
     using GARRETRA.Shared.AddIns;
@@ -750,11 +750,11 @@ namespace GARRETRA.EG.Scripting
         {
             if ((EGOptions.Instance.TransferMode == FileTransferModes.BINARY))
             {
-                GARRETRA.EG.SDS.Model.Server.TransferMode = GARRETRA.EG.SDS.Model.File.eAccessMode.Binary;
+                GARRETRA.EC.Directory.Model.Server.TransferMode = GARRETRA.EC.Directory.Model.File.eAccessMode.Binary;
             }
             else
             {
-                GARRETRA.EG.SDS.Model.Server.TransferMode = GARRETRA.EG.SDS.Model.File.eAccessMode.Text;
+                GARRETRA.EC.Directory.Model.Server.TransferMode = GARRETRA.EC.Directory.Model.File.eAccessMode.Text;
             }
         }
 
@@ -763,7 +763,7 @@ namespace GARRETRA.EG.Scripting
         #region Helper Methods
 
         [ComVisible(false)]
-        internal static void RunElement(StoredProcess sp)
+        internal static void RunElement(ProjectElements.StoredProcess sp)
         {
             ProjectCollection pc = Scripting.Project.EGProject;
 
@@ -785,7 +785,7 @@ namespace GARRETRA.EG.Scripting
         }
 
         [ComVisible(false)]
-        internal static void RunElement(SubmitableElement se)
+        internal static void RunElement(ProjectElements.SubmitableElement se)
         {
             ProjectCollection pc = Scripting.Project.EGProject;
 
@@ -873,8 +873,8 @@ namespace GARRETRA.EG.Scripting
                 {
                     foreach (ProcessObject pobj in processList)
                     {
-                        StoredProcess sp = pobj.Runnable as StoredProcess;
-                        SubmitableElement se = pobj.Runnable as SubmitableElement;
+                        ProjectElements.StoredProcess sp = pobj.Runnable as ProjectElements.StoredProcess;
+                        ProjectElements.SubmitableElement se = pobj.Runnable as ProjectElements.SubmitableElement;
 
                         if (sp != null)
                         {
@@ -916,7 +916,7 @@ namespace GARRETRA.EG.Scripting
                 }
                 finally
                 {
-                    foreach (SubmitableElement se in tasksStarted)
+                    foreach (ProjectElements.SubmitableElement se in tasksStarted)
                     {
                         try
                         {
@@ -931,7 +931,7 @@ namespace GARRETRA.EG.Scripting
         }
 
         [ComVisible(false)]
-        private static void CheckConnection(SubmitableElement se)
+        private static void CheckConnection(ProjectElements.SubmitableElement se)
         {
             string server = se.Server;
             if (server == null || server.Length == 0 || !se.HasSubmitString)
@@ -995,7 +995,7 @@ namespace GARRETRA.EG.Scripting
         }
 
         [ComVisible(false)]
-        internal static void SaveAs(Element element, SaveAsPath sap)
+        internal static void SaveAs(ProjectElements.Element element, SaveAsPath sap)
         {
             IExportable exportableElement = element as IExportable;
             if (exportableElement != null)
@@ -1013,7 +1013,7 @@ namespace GARRETRA.EG.Scripting
         }
 
         [ComVisible(false)]
-        internal static bool SendToMail(Element element, string profile, string password,
+        internal static bool SendToMail(ProjectElements.Element element, string profile, string password,
             object[] toList, object[] copyList, string subject, string text)
         {
             bool wasSent = false;
@@ -1182,8 +1182,8 @@ namespace GARRETRA.EG.Scripting
                 {
                     m_cServer = e.Resource.ResourceName;
                     UserPassCredentials credentials = (UserPassCredentials) e.Credentials;
-                    m_cUserName = credentials.UserName;
-                    m_cPassword = credentials.Password;
+                    m_cUserName = credentials != null ? credentials.UserName : "";
+                    m_cPassword = credentials != null ? credentials.Password : "";
                     return true;
                 }
                 return false;
@@ -1344,7 +1344,7 @@ namespace GARRETRA.EG.Scripting
         {
             if (inString.Trim().ToLowerInvariant().StartsWith("{garretra001}"))
             {
-                string outString = inString.Remove(0, 8);
+                string outString = inString.Remove(0, 13);
                 Byte[] decoded = Convert.FromBase64String(outString);
                 UTF8Encoding decode = new UTF8Encoding();
                 return decode.GetString(decoded);
@@ -1377,7 +1377,7 @@ namespace GARRETRA.EG.Scripting
                 return;
             }
 
-            inBuffer += "<xml version=\"" + this.m_CredentialsFileVersion + "\">\n";
+            inBuffer += "<xml FileVersion=\"" + this.m_CredentialsFileVersion + "\">\n";
             inBuffer += "<credentials>\n";
             foreach (CredentialsListItem cred in CredentialsFailedList)
             {

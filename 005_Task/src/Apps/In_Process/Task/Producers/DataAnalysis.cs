@@ -940,7 +940,7 @@ namespace GARRETRA.EC.Task.Producers
                 var xdocodsoutput = XDocument.Load(outputXmlFile);
                 var xmloutput = new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
                                 new XElement("Output",
-                                            new XAttribute("Producer", "Frequencies"),
+                                            new XAttribute("Producer", "DataAnalysis"),
                                             new XAttribute("Method", "Frequencies"),
                                             from xe in xdocodsoutput.Descendants("output-body").Descendants("data").Cast<XElement>()
                                             select new XElement(xe.Attribute("name").Value, xe.Value)
@@ -1194,7 +1194,7 @@ namespace GARRETRA.EC.Task.Producers
             var outlibrefname = datainfo.dataset.Server.UserLibrary.Name;
             var outmemname = "DR" + Util.GetUniqueKey(10, true).ToUpper();
             var libref = datainfo.dataset.Library.Name;
-            var dataset = TaskUtilities.GetOutputDataSource(datainfo.dataset, datainfo.dataid, libref, 
+            var dataset = TaskUtilities.GetOutputDataSource(datainfo.dataset, datainfo.dataid, outlibrefname, 
                                                             outlibrefname, outmemname);
             var code = GetDistinctValuesCode(datainfo, column, outlibrefname, outmemname);
 
@@ -1221,7 +1221,7 @@ namespace GARRETRA.EC.Task.Producers
             var outlibrefname = datainfo.dataset.Server.UserLibrary.Name;
             var outmemname = "DR" + Util.GetUniqueKey(10, true).ToUpper();
             var libref = datainfo.dataset.Library.Name;
-            var dataset = TaskUtilities.GetOutputDataSource(datainfo.dataset, datainfo.dataid, libref, 
+            var dataset = TaskUtilities.GetOutputDataSource(datainfo.dataset, datainfo.dataid, outlibrefname, 
                                                             outlibrefname, outmemname);
             var code = GetFrequenciesCode(datainfo, column, outlibrefname, outmemname);
            
@@ -1777,7 +1777,7 @@ namespace GARRETRA.EC.Task.Producers
                 taskcode.AppendLine(code);
 
             var newaggregatelib = string.Format(CultureInfo.InvariantCulture, "libname {0} BASE '{1}';", outlibrefname, datainfo.dataset.Server.UserLibrary.Path);
-            if (code != newaggregatelib)
+            if (code != newaggregatelib + Environment.NewLine)
                 taskcode.AppendLine(newaggregatelib);
 
             string inlib = datainfo.dataset.Library.Libref;

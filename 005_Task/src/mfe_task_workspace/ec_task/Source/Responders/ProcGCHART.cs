@@ -5,12 +5,12 @@ using System.Text;
 using System.Xml.Serialization;
 using System.IO;
 using GARRETRA.EC.Utilities;
-using GARRETRA.EC.UI.Administration;
 using log4net;
 using System.Xml.Linq;
 
 namespace GARRETRA.EC.Task.Responders
 {
+    using Directory = System.IO.Directory;
     internal static class ProcGCHART
     {
         private static readonly ILog s_Logger = LogManager.GetLogger(typeof(ProcGCHART));
@@ -495,8 +495,8 @@ namespace GARRETRA.EC.Task.Responders
 
                 StringBuilder taskCode = new StringBuilder();
 
-                string strWorkingDir = CombineWithinBase(@"C:\garretra\Phoenix\dev\system\users", strUserName + @"\Proc" + strProcName);
-                string strWorkingXMLPath = strWorkingDir + @"\GCHART.xml";
+                string strWorkingDir = CombineWithinBase(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), Path.Combine(strUserName, "Proc" + strProcName));
+                string strWorkingXMLPath = Path.Combine(strWorkingDir, "GCHART.xml");
 
                 if (!Directory.Exists(strWorkingDir))
                 {
@@ -505,7 +505,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 if (!File.Exists(strWorkingXMLPath))
                 {
-                    File.Copy(@"C:\GARRETRA\Phoenix\dev\system\DefaultProcXML\ProcGCHART\DefaultProc.xml", strWorkingXMLPath);
+                    File.Copy(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "DefaultProcXML", "ProcGCHART", "DefaultProc.xml"), strWorkingXMLPath);
                 }
 
                 string strWorkingXMLContents = File.ReadAllText(strWorkingXMLPath);
@@ -585,7 +585,7 @@ namespace GARRETRA.EC.Task.Responders
         //  Combines a base folder with a relative path and makes sure the result stays inside the base folder
         private static string CombineWithinBase(string baseDir, string relativePath)
         {
-            string fullBase = Path.GetFullPath(baseDir).TrimEnd('\\') + @"\";
+            string fullBase = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string fullPath = Path.GetFullPath(fullBase + relativePath);
             if (!fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase))
             {

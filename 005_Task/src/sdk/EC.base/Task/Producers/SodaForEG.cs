@@ -237,10 +237,10 @@ namespace GARRETRA.EC.Task.Producers
         {
             string strTempFolderPath = ((RemoteSession)manifest.Helpers["Session"]).TempFolderPath;
 
-            string strFilePath = strTempFolderPath + @"\" + manifest.Output["htm"];
+            string strFilePath = Path.Combine(strTempFolderPath, manifest.Output["htm"]);
             string fileContent = File.ReadAllText(strFilePath);
             string xmlOutputFileName = String.Format("XML_{0}", manifest.Output["htm"].Replace("htm", "xml"));
-            string xmlFilePath = strTempFolderPath + @"\" + xmlOutputFileName;
+            string xmlFilePath = Path.Combine(strTempFolderPath, xmlOutputFileName);
             // create xml file
 
             int startIndex = fileContent.IndexOf("<tbody");

@@ -7,6 +7,7 @@ using System.Xml.XPath;
 
 namespace GARRETRA.EC.Task.Responders
 {
+    using Directory = System.IO.Directory;
     internal static class ClientTaskUtilities
     {
         private static void AddLogEntry(string request)
@@ -97,10 +98,10 @@ namespace GARRETRA.EC.Task.Responders
                     user = newTask.Element("user").Value;
                 }
 
-                string userPath = string.Format("C:\\garretra\\Phoenix\\dev\\system\\users\\{0}\\Tasks", user);
-                string taskListFile = string.Format("{0}\\TaskList.xml", userPath);
+                string userPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", user, "Tasks");
+                string taskListFile = Path.Combine(userPath, "TaskList.xml");
 
-                if (!IsInsideFolder("C:\\garretra\\Phoenix\\dev\\system\\users\\", userPath))
+                if (!IsInsideFolder(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), userPath))
                 {
                     return (DirectRequestUtilities.GetFailureReturn("CreateNewTask", "Invalid user name."));
                 }
@@ -118,15 +119,15 @@ namespace GARRETRA.EC.Task.Responders
                 taskListElement = XElement.Parse(taskListXMLString);
                 string baseFileName = "Task";
                 int counter = 0;
-                string newTaskFile = string.Format("{0}\\{1}{2}.xml", userPath, baseFileName, counter.ToString());
+                string newTaskFile = Path.Combine(userPath, string.Format("{0}{1}.xml", baseFileName, counter.ToString()));
 
                 while (File.Exists(newTaskFile))
                 {
                     counter++;
-                    newTaskFile = string.Format("{0}\\{1}{2}.xml", userPath, baseFileName, counter.ToString());
+                    newTaskFile = Path.Combine(userPath, string.Format("{0}{1}.xml", baseFileName, counter.ToString()));
                 }
 
-                File.Copy("C:\\GARRETRA\\Phoenix\\dev\\system\\DefaultProcXML\\ProcGCHART\\DefaultProc.xml", newTaskFile);
+                File.Copy(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "DefaultProcXML", "ProcGCHART", "DefaultProc.xml"), newTaskFile);
                 XElement newTaskXElem = new XElement("Task");
                 XElement newTaskName = new XElement("TaskName", string.Format("Task{0}.xml", counter));
 
@@ -161,9 +162,9 @@ namespace GARRETRA.EC.Task.Responders
 
                 XElement taskListElement = new XElement("TaskList");
 
-                string userPath = string.Format("C:\\garretra\\Phoenix\\dev\\system\\users\\{0}\\Log", user);
+                string userPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", user, "Tasks");
 
-                if (!IsInsideFolder("C:\\garretra\\Phoenix\\dev\\system\\users\\", userPath))
+                if (!IsInsideFolder(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), userPath))
                 {
                     return (DirectRequestUtilities.GetFailureReturn("GetTaskList", "Invalid user name."));
                 }
@@ -182,7 +183,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 foreach (var file in taskFiles) {
                     if (!file.Contains("LOG.xml")) {
-                        var test = file.Substring(file.LastIndexOf("\\") + 1);
+                        var test = Path.GetFileName(file);
 
                         var newTaskElem = new XElement("Task");
                         var newTaskName = new XElement("TaskName", test);
@@ -193,9 +194,9 @@ namespace GARRETRA.EC.Task.Responders
                     }
                 }
 
-                logXDoc.Save(string.Format("{0}\\LOG.xml", userPath));
+                logXDoc.Save(Path.Combine(userPath, "LOG.xml"));
 
-                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", string.Format("system\\users\\{0}\\Log\\Log.xml", user)));
+                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", Path.Combine(userPath, "LOG.xml")));
 
             }
             catch (Exception e)

@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+
+namespace GARRETRA.EG.ProjectElements
+{
+    /// <summary>
+    /// An item of a project: its identity, its label, the container (process flow) it is in and
+    /// the named values the project file keeps for it.
+    /// </summary>
+    public abstract class Element
+    {
+        private readonly Dictionary<string, string> _properties = new Dictionary<string, string>(StringComparer.Ordinal);
+        private ProjectCollection _project;
+        private string _id;
+
+        /// <summary>The name the project file gives this kind of element.</summary>
+        internal abstract string Kind { get; }
+
+        public abstract ElementType Type { get; }
+
+        public string ID
+        {
+            get { return _id; }
+        }
+
+        public string Label
+        {
+            get { return GetProperty("Label", string.Empty); }
+            set { SetProperty("Label", value); }
+        }
+
+        public ProjectCollection Project
+        {
+            get { return _project; }
+        }
+
+        public ContainerElement Container
+        {
+            get
+            {
+                string id = GetProperty("Container", null);
+                return (_project == null || id == null) ? null : _project.GetElement(id) as ContainerElement;
+            }
+        }
+
+        /// <summary>The elements linked to this one, or its container when nothing links to it.</summary>
+        public IList<Element> GetParents()
+        {
+            return _project.GetParents(this);
+        }
+
+        public virtual bool CanSendToMailRecipient
+        {
+            get { return this is IExportable; }
+        }
+
+        public void SendToMailRecipient(string profile, string password, StringCollection toRecipients,
+            StringCollection ccRecipients, string subject, string text, bool showDialog)
+        {
+            throw new NotSupportedException("No MAPI mail client is available to send \"" + Label + "\".");
+        }
+
+        internal IDictionary<string, string> Properties
+        {
+            get { return _properties; }
+        }
+
+        internal void Attach(ProjectCollection project, string id)
+        {
+            _project = project;
+            _id = id;
+        }
+
+        internal string GetProperty(string name, string defaultValue)
+        {
+            string value;
+            return _properties.TryGetValue(name, out value) ? value : defaultValue;
+        }
+
+        internal void SetProperty(string name, string value)
+        {
+            string old = GetProperty(name, null);
+            if (value == null)
+            {
+                _properties.Remove(name);
+            }
+            else
+            {
+                _properties[name] = value;
+            }
+            if (_project != null && old != value)
+            {
+                _project.MarkDirty();
+            }
+        }
+
+        internal bool GetBool(string name, bool defaultValue)
+        {
+            string value = GetProperty(name, null);
+            return value == null ? defaultValue : bool.Parse(value);
+        }
+
+        internal void SetBool(string name, bool value)
+        {
+            SetProperty(name, value ? "true" : "false");
+        }
+
+        internal int GetInt(string name, int defaultValue)
+        {
+            string value = GetProperty(name, null);
+            return value == null ? defaultValue : int.Parse(value, CultureInfo.InvariantCulture);
+        }
+
+        internal void SetInt(string name, int value)
+        {
+            SetProperty(name, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        internal void WriteText(string fileName, string text)
+        {
+            System.IO.File.WriteAllText(fileName, text ?? string.Empty);
+        }
+    }
+
+    /// <summary>An element holding text (notes, code, logs).</summary>
+    public abstract class TextElement : Element
+    {
+        public virtual string Text
+        {
+            get { return GetProperty("Text", string.Empty); }
+            set { SetProperty("Text", value); }
+        }
+    }
+
+    /// <summary>A note on a process flow, attached to the element its Owner names.</summary>
+    public class Note : TextElement
+    {
+        internal override string Kind { get { return "Note"; } }
+        public override ElementType Type { get { return ElementType.Note; } }
+
+        internal string OwnerID
+        {
+            get { return GetProperty("Owner", null); }
+        }
+    }
+
+    /// <summary>The code a task generated.</summary>
+    public class Code : TextElement, IExportable
+    {
+        internal override string Kind { get { return "Code"; } }
+        public override ElementType Type { get { return ElementType.Code; } }
+
+        public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
+        {
+            WriteText(path.fileInfo.FullName, Text);
+        }
+    }
+
+    /// <summary>The log of a run.</summary>
+    public class Log : TextElement, IExportable
+    {
+        internal override string Kind { get { return "Log"; } }
+        public override ElementType Type { get { return ElementType.Log; } }
+
+        public string UnformattedText
+        {
+            get { return Text; }
+        }
+
+        public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
+        {
+            WriteText(path.fileInfo.FullName, UnformattedText);
+        }
+    }
+
+    /// <summary>A link from one element to another on a process flow.</summary>
+    public class Link : Element
+    {
+        internal override string Kind { get { return "Link"; } }
+        public override ElementType Type { get { return ElementType.Link; } }
+
+        public string FromID
+        {
+            get { return GetProperty("From", null); }
+        }
+
+        public string ToID
+        {
+            get { return GetProperty("To", null); }
+        }
+    }
+
+    /// <summary>An element and what runs it, in the order a flow runs.</summary>
+    public class ProcessObject
+    {
+        private readonly Element _runnable;
+
+        public ProcessObject(Element runnable)
+        {
+            _runnable = runnable;
+        }
+
+        public Element Runnable
+        {
+            get { return _runnable; }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GARRETRA.EC.Execution
+{
+    /// <summary>How a job ended.</summary>
+    public enum eJobResult
+    {
+        Success,
+        Failure
+    }
+}

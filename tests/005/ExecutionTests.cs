@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using GARRETRA.EC.Directory;
+using GARRETRA.EC.Directory.Metadata;
+using GARRETRA.EC.Directory.Model;
+using GARRETRA.EC.Execution;
+using GARRETRA.EC.Session;
+using GARRETRA.EC.Task;
+using GARRETRA.EC.Workspace;
+using Stubs.Smtp;
+using Stubs.Wip;
+using Xunit;
+using Util = GARRETRA.EC.Utilities.Util;
+
+namespace Tests.Task
+{
+    /// <summary>
+    /// Producers called by name as the mid-tier host calls them, their jobs run by ExecutionService on the workspace
+    /// stand-in of a server the metadata repository stand-in holds (logged in as the host does).
+    /// </summary>
+    [Collection("Metadata repository")] // the repository setting and the servers' workspace pools are process-wide
+    public class ExecutionTests : IDisposable
+    {
+        private const string c_Repository = @"<Repository Id='A0000001.A5TST005' Name='Foundation'>
+<Person Id='A5TST005.P0000001' Name='sasdemo' DisplayName='SAS Demo' UsageVersion='1000000'>
+ <Logins><Login Id='A5TST005.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST005.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
+<ServerContext Id='A5TST005.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST005.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
+ <UsingComponents><ServerComponent Id='A5TST005.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TST005.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
+</LogicalServer></UsingComponents></ServerContext>
+<ServerContext Id='A5TST005.W0000001' Name='GARRETRAApp' Desc='App server' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
+ <LogicalServer Id='A5TST005.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TST005.W0000003' Name='App Server'>
+  <SourceConnections><TCPIPConnection Id='A5TST005.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TST005.D0000001'/></Domain></TCPIPConnection></SourceConnections>
+ </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
+<SoftwareComponent Id='A5TST005.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST005.F0000001' Name='Shared Data' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
+</Repository>";
+
+        private const BindingFlags c_Method = BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.NonPublic;
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "exec-" + Guid.NewGuid().ToString("N"));
+        private readonly DirectoryService m_Directory;
+        private readonly RemoteSession m_Session;
+        private readonly ExecutionService m_Execution;
+        private readonly List<Invoice> m_Completed = new List<Invoice>();
+
+        public ExecutionTests()
+        {
+            System.IO.Directory.CreateDirectory(m_Folder);
+            System.IO.File.WriteAllText(Path.Combine(m_Folder, "repository.xml"), c_Repository);
+            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, Path.Combine(m_Folder, "repository.xml"));
+            m_Directory = (DirectoryService)Util.CurrentSession.GetService("DirectoryService");
+            m_Directory.LoginWith(new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth"));
+            m_Session = new RemoteSession("sasdemo");
+            m_Execution = new ExecutionService(m_Session);
+            m_Execution.JobCompleted += (sender, invoice) => m_Completed.Add(invoice);
+        }
+
+        public void Dispose()
+        {
+            m_Directory.Broker.Dispose();
+            m_Session.Dispose();
+            System.IO.Directory.Delete(m_Folder, true);
+        }
+
+        private static Collection<NameValueCollection> Produce(string spec, string request)
+        {
+            var parts = spec.Split(',');
+            return (Collection<NameValueCollection>)Util.ClassLoader(parts[0], parts[1], null).InvokeMember(parts[2], c_Method, null, null,
+                new object[] { request }, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Calls the producer by name and runs its jobs, as the host does.</summary>
+        private IList<Invoice> Run(string spec, string request)
+        {
+            var parts = spec.Split(',');
+            return m_Execution.Execute(Util.ClassLoader(parts[0], parts[1], null), Produce(spec, request));
+        }
+
+        private Server App
+        {
+            get { return (Server)m_Directory.Broker.Root.Servers["GARRETRAApp"]; }
+        }
+
+        [Theory]
+        [InlineData("Task,GARRETRA.EC.Task.Producers.PhoenixV1,GARRETRACode",
+            "<Request><Server>GARRETRAApp</Server><Code>proc print data=sashelp.class; run;</Code></Request>", "proc print data=sashelp.class; run;")]
+        [InlineData("Task,GARRETRA.EC.Task.Producers.PhoenixV1,GARRETRASubmit",
+            "<Request><Server>GARRETRAApp</Server><Inputs><Input tempName='$SASDATASET1'>SASHELP.CLASS</Input></Inputs><Code>data a; set {$SASDATASET1}; run;</Code></Request>",
+            "data a; set SASHELP.CLASS; run;")]
+        [InlineData("Task,GARRETRA.EC.Task.Producers.GARRETRAProcess,Execute",
+            "<Request Id='7'><Garretra Server='GARRETRAApp' Name='means'><![CDATA[proc means data=sashelp.class; run;]]></Garretra></Request>",
+            "proc means data=sashelp.class; run;")]
+        [InlineData("Task,GARRETRA.EC.Task.Producers.SodaForEG,SubmitGARRETRACode",
+            "<Request><Server>GARRETRAApp</Server><Code>proc freq data=sashelp.class; run;</Code></Request>", "proc freq data=sashelp.class; run;")]
+        [InlineData("Task,GARRETRA.EC.Task.ThinClientTask.BatchClientTaskUtilities,SubmitGARRETRACode",
+            "<Request><Server>GARRETRAApp</Server><Code><![CDATA[proc sort data=sashelp.class; by age; run;]]></Code></Request>", "proc sort data=sashelp.class; by age; run;")]
+        [InlineData("Task,GARRETRA.EC.Task.Producers.CAMTest,RunGARRETRACodeTest", "proc sort data=sashelp.class; by name; run;", "proc sort data=sashelp.class; by name; run;")]
+        public void WrappedCodeIsSubmittedAndItsLogComesBackInTheInvoice(string producer, string request, string line)
+        {
+            var invoice = Run(producer, request).Single();
+
+            Assert.Equal(eJobResult.Success, invoice.JobResult);
+            var log = invoice.Output["log"].Split(new[] { "\r\n" }, StringSplitOptions.None)
+                .Select(l => l.Length > 13 ? l.Substring(13) : string.Empty).Where(l => l.Length > 0).ToList();   // "s 12         text"
+            Assert.Equal(";*';*\";*/;QUIT;RUN;", log.First());                             // prologue first
+            Assert.Contains(log, l => l.StartsWith(line, StringComparison.Ordinal));
+            Assert.Equal("ODS _ALL_ CLOSE;", log.Last());                                   // epilogue last
+            Assert.Same(invoice, m_Completed.Single());
+        }
+
+        [Fact]
+        public void TimeSeriesCodeWritesToTheUserLibrary()
+        {
+            var invoice = Run("Task,GARRETRA.EC.Task.Producers.TimeSeries,TimeSeriesCollection",
+                "<Request><Code>proc sort data=sashelp.air out={$1}.air; by date; run;</Code></Request>").Single();
+
+            Assert.Equal(eJobResult.Success, invoice.JobResult);
+            Assert.Contains(string.Format("out={0}.air;", App.UserLibrary.Name), invoice.Output["log"]);
+        }
+
+        [Fact]
+        public void GARRETRATestCodeFillsItsTemplate()
+        {
+            var template = Path.Combine(Path.GetTempPath(), "Code.garretra");
+            var kept = System.IO.File.Exists(template) ? System.IO.File.ReadAllText(template) : null;
+            System.IO.File.WriteAllText(template, "{0}\nods graphics / imagename=\"{1}\";\n{3}\n{2}");
+            try
+            {
+                var invoice = Run("Task,GARRETRA.EC.Task.Producers.GARRETRATest,Code",
+                    "<Request><Index>3</Index><Code>proc sgplot data=sashelp.class; scatter x=height y=weight; run;</Code></Request>").Single();
+
+                Assert.Equal(eJobResult.Success, invoice.JobResult);
+                Assert.Equal("3", invoice.Output["ReturnData"]);
+                Assert.Matches("ods graphics / imagename=\"img_[A-Za-z0-9]{8}\";\r\n.{13}proc sgplot", invoice.Output["log"]);
+            }
+            finally
+            {
+                if (kept == null)
+                    System.IO.File.Delete(template);
+                else
+                    System.IO.File.WriteAllText(template, kept);
+            }
+        }
+
+        [Fact]
+        public void OutputFilesOfTheJobFolderComeBackThroughTheSessionFolder()
+        {
+            // the stand-in runs no SAS: put the ODS output where the workspace's ODS statements write (its WORK folder)
+            var ws = App.GetWorkspace();
+            string fileref, path;
+            ws.Workspace.FileService.AssignFileref("", "TEMP", null, "", out fileref);
+            ws.Workspace.FileService.FindFileref(fileref, out path);
+            ws.Workspace.FileService.DeassignFileref(fileref);
+            App.ReturnWorkspace(ws);
+            var work = Path.GetDirectoryName(path);
+            System.IO.File.WriteAllText(Path.Combine(work, "htm_test.htm"), "<html><body><table><tbody><tr><td>WORK</td></tr></tbody></table></body></html>");
+
+            var invoice = Run("Task,GARRETRA.EC.Task.Producers.PhoenixV1,GARRETRACode",
+                "<Request><Server>GARRETRAApp</Server><Code>proc datasets; run;</Code></Request>").Single();
+
+            Assert.Equal("htm_test.htm", invoice.Output["htm"]);
+            Assert.Equal(m_Session.TempFolderPath, invoice.Output["rootpath"]);
+            Assert.Contains("<td>WORK</td>", System.IO.File.ReadAllText(Path.Combine(invoice.Output["rootpath"], "htm_test.htm")));
+            Assert.False(System.IO.File.Exists(Path.Combine(work, "htm_test.htm")));
+        }
+
+        [Fact]
+        public void EmailReachesTheMailHost()
+        {
+            var attachment = Path.Combine(m_Folder, "report.txt");
+            System.IO.File.WriteAllText(attachment, "Sales are up.");
+            var host = RemoteSession.MailHostname;
+            using (var smtp = new SmtpReceiver(Path.Combine(m_Folder, "mail")))
+            try
+            {
+                RemoteSession.MailHostname = smtp.Address;
+                var invoice = Run("Task,GARRETRA.EC.Task.Producers.PhoenixV1,Email", string.Format(
+                    "<Request><To>analyst@example.com</To><From>host@example.com</From><Subject>Weekly report</Subject><Inputs><Input>{0}</Input></Inputs></Request>",
+                    attachment)).Single();
+
+                Assert.Equal(eJobResult.Success, invoice.JobResult);
+                var message = System.IO.File.ReadAllText(smtp.Messages.Single());
+                Assert.Contains("X-Envelope-To: analyst@example.com", message);
+                Assert.Contains("Subject: Weekly report", message);
+                Assert.Contains("filename=report.txt", message);
+                Assert.Contains(Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("Sales are up.")), message);
+            }
+            finally
+            {
+                RemoteSession.MailHostname = host;
+            }
+        }
+
+        private const string c_Flow = @"<ProcessFlow id='{0}'>
+  <Step id='fetch'><Producer>Task,GARRETRA.EC.Task.Producers.CAMTest,BuoyFetch</Producer>
+    <Outputs><Output>$LOCALFILE1</Output></Outputs><Parameters><ID>{1}</ID><Server>GARRETRAApp</Server></Parameters></Step>
+  <Step id='upload'><Producer>Task,GARRETRA.EC.Task.Producers.CAMTest,BuoyUpload</Producer>
+    <Inputs><Input>$LOCALFILE1</Input></Inputs><Outputs><Output server='GARRETRAApp'>$SASFILE1</Output><Output>@uploaded</Output></Outputs>
+    <Parameters><Server>GARRETRAApp</Server></Parameters><Dependencies>fetch</Dependencies></Step>
+  <Step id='import'><Producer>Task,GARRETRA.EC.Task.Producers.PhoenixV1,GARRETRASubmit</Producer>
+    <Inputs><Input>$SASFILE1</Input><Input>@uploaded</Input></Inputs>
+    <Parameters><Server>GARRETRAApp</Server><Code>data buoy; infile ""{{$SASFILE1}}""; input wspd; run;</Code></Parameters></Step>
+</ProcessFlow>";
+
+        /// <summary>Runs the buoy flow (HTTPGet from the loopback server, upload to the server, code reading it) with the given request.</summary>
+        private IList<Invoice> RunBuoyFlow(Func<string, string> request)
+        {
+            return WithBuoyServer(() => Run("Task,GARRETRA.EC.Task.Producers.PhoenixV1,ProcessFlow", request(c_Flow)));
+        }
+
+        /// <summary>Calls action with the buoy data URL setting pointing at a loopback server holding buoy 41002.</summary>
+        private static T WithBuoyServer<T>(Func<T> action)
+        {
+            var url = Environment.GetEnvironmentVariable("CAMTEST_BUOYDATA_URL");
+            using (var http = new WipServer(null))
+            {
+                http.AddHandler("/data/realtime2/41002.txt", ctx => { var b = System.Text.Encoding.ASCII.GetBytes("5.1\n5.8\n"); ctx.Response.OutputStream.Write(b, 0, b.Length); });
+                Environment.SetEnvironmentVariable("CAMTEST_BUOYDATA_URL", http.BaseUrl + "data/realtime2/{0}.txt");
+                try
+                {
+                    return action();
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("CAMTEST_BUOYDATA_URL", url);
+                }
+            }
+        }
+
+        [Fact]
+        public void ProcessFlowStepsRunInDependencyAndPipeOrder()
+        {
+            Collection<NameValueCollection> jobs = null;
+            var invoices = WithBuoyServer(() => m_Execution.Execute(Util.ClassLoader("Task", "GARRETRA.EC.Task.Producers.PhoenixV1", null),
+                jobs = Produce("Task,GARRETRA.EC.Task.Producers.PhoenixV1,ProcessFlow", "<Request>" + string.Format(c_Flow, "f", "41002") + "</Request>")));
+            Assert.Equal(new[] { null, "0", null }, jobs.Select(j => j["dependencies"]));
+            Assert.Equal(jobs[1]["OutPipe"], jobs[2]["InPipe"]);
+            Assert.StartsWith("@uploaded", jobs[2]["InPipe"]);
+
+            Assert.Equal(new[] { "fetch", "upload", "import" }, m_Completed.Select(i => i.Output["ReturnData"]));
+            Assert.All(invoices, i => Assert.Equal(eJobResult.Success, i.JobResult));
+            var remote = invoices[1].Output["RemotePath"];
+            Assert.StartsWith("5.1\n5.8\n", System.IO.File.ReadAllText(remote));              // fetched, then put on the server
+            Assert.Contains(string.Format("data buoy; infile \"{0}\"; input wspd; run;", remote), invoices[2].Output["log"]);
+        }
+
+        [Fact]
+        public void StoredProcessFlowIsReadFromTheUserWorkspace()
+        {
+            var data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", m_Folder);   // the user's data folder (Mono takes it from XDG_DATA_HOME)
+            try
+            {
+                var stored = Path.Combine(UserWorkspace.Folder, "ProcessFlows", "buoys.xml");
+                System.IO.Directory.CreateDirectory(Path.GetDirectoryName(stored));
+                System.IO.File.WriteAllText(stored, string.Format(c_Flow, "buoys", "41002"));
+
+                var invoices = RunBuoyFlow(flow => "<Request><ProcessFlow id='buoys'/></Request>");
+
+                Assert.Equal(3, invoices.Count);
+                Assert.All(invoices, i => Assert.Equal(eJobResult.Success, i.JobResult));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            }
+        }
+
+        [Fact]
+        public void JobsWhoseDependencyFailedAreNotRun()
+        {
+            var invoices = RunBuoyFlow(flow => "<Request>" + string.Format(flow, "f", "99999") + "</Request>");   // no such buoy
+
+            Assert.All(invoices, i => Assert.Equal(eJobResult.Failure, i.JobResult));
+            Assert.StartsWith("ERROR: WebException:", invoices[0].Output["log"]);
+            Assert.Equal("ERROR: Buoy Data Upload was not run: job 0 (Buoy 99999 Data Acquisition) it depends on failed.", invoices[1].Output["log"]);
+            Assert.Contains("was not run: job 1 (Buoy Data Upload) it depends on failed.", invoices[2].Output["log"]);
+        }
+
+        [Fact]
+        public void AJobOnAServerTheDirectoryLacksFails()
+        {
+            // FranTest names the server GARRETRAPool, which the repository does not hold
+            var invoice = Run("Task,GARRETRA.EC.Task.Producers.CAMTest,FranTest", "<Request><Code>proc sort data=sashelp.class; by age; run;</Code></Request>").Single();
+
+            Assert.Equal(eJobResult.Failure, invoice.JobResult);
+            Assert.Equal("ERROR: ArgumentException: Server GARRETRAPool does not exist.\nParameter name: name", invoice.Output["log"].Replace("\r\n", "\n"));
+        }
+
+        [Fact]
+        public void TaskAPINamesServerLibraryAndUserFolder()
+        {
+            Assert.Equal("GARRETRAApp", TaskAPI.GetServerName("/Root/Servers/GARRETRAApp/Libraries/SASHELP"));
+            Assert.Equal("SASHELP", TaskAPI.GetLibraryName("/Root/Servers/GARRETRAApp/Libraries/SASHELP/CLASS"));
+            Assert.Null(TaskAPI.GetLibraryName("/Root/Servers/GARRETRAApp/Libraries"));
+
+            var api = new TaskAPI("GARRETRAApp");
+            Assert.Equal(App.UserLibrary.Name, api.UserLibraryName);
+            Assert.Equal(Path.Combine(App.UserFolder.Path, "x.txt"), api.MakeServerPath("x.txt"));
+            Assert.Throws<ArgumentException>(() => new TaskAPI("GARRETRAPool"));
+        }
+
+        [Fact]
+        public void UserResponderCountsTheUsersOfTheCurrentSession()
+        {
+            var current = Util.CurrentSession;
+            Util.CurrentSession = m_Session;   // as the host does
+            try
+            {
+                var count = Util.ClassLoader("Task", "GARRETRA.EC.Task.Responders.SodaForEG", null).InvokeMember("GetUserCount", c_Method, null, null,
+                    new object[] { "" }, CultureInfo.InvariantCulture);
+                int users = m_Session.GetAllUsers().Length;
+                Assert.Equal(string.Format("{0} out of {0} users online", users), XElement.Parse((string)count).Element("payload").Value);
+            }
+            finally
+            {
+                Util.CurrentSession = current;
+            }
+        }
+
+        [Fact]
+        public void ResponderAnswersFromItsRequest()
+        {
+            var leap = Util.ClassLoader("Task", "GARRETRA.EC.Task.Producers.GARRETRATest", null);
+            Assert.Equal("True", leap.InvokeMember("IsLeapYear", c_Method, null, null, new object[] { "2024" }, CultureInfo.InvariantCulture));
+            Assert.Equal("False", leap.InvokeMember("IsLeapYear", c_Method, null, null, new object[] { "2100" }, CultureInfo.InvariantCulture));
+        }
+    }
+}
