@@ -56,6 +56,7 @@ namespace GARRETRA.EG.Options
             QueryOutputType = QueryOutputResultSet.TABLE;
             CredentialPersistMode = CredentialPersistMode.SESSION;
             OnServerConnectGARRETRACode = string.Empty;
+            CodeBeforeTaskGARRETRACode = CodeAfterTaskGARRETRACode = CodeBeforeCodeGARRETRACode = CodeAfterCodeGARRETRACode = string.Empty;
             TransferMode = FileTransferModes.BINARY;
         }
 
@@ -94,6 +95,11 @@ namespace GARRETRA.EG.Options
         public bool InsertGARRETRACodeAfterCode { get; set; }
         public bool InsertGARRETRACodeOnServerConnect { get; set; }
         public string OnServerConnectGARRETRACode { get; set; }
+        // the custom code inserted before and after tasks and programs when the options above ask for it
+        public string CodeBeforeTaskGARRETRACode { get; set; }
+        public string CodeAfterTaskGARRETRACode { get; set; }
+        public string CodeBeforeCodeGARRETRACode { get; set; }
+        public string CodeAfterCodeGARRETRACode { get; set; }
 
         // queries
         public QueryOutputResultSet QueryOutputType { get; set; }

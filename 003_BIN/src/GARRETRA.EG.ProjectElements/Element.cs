@@ -56,10 +56,63 @@ namespace GARRETRA.EG.ProjectElements
             get { return this is IExportable; }
         }
 
+        /// <summary>
+        /// Sends the element, exported to a file named by its label, as the attachment of a mail through Simple MAPI
+        /// (showDialog is not offered: the mail goes as it is); a MAPI code other than success is thrown as a MapiException.
+        /// </summary>
         public void SendToMailRecipient(string profile, string password, StringCollection toRecipients,
             StringCollection ccRecipients, string subject, string text, bool showDialog)
         {
-            throw new NotSupportedException("No MAPI mail client is available to send \"" + Label + "\".");
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "egmail-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                Stubs.Mapi.MapiMessage message = new Stubs.Mapi.MapiMessage();
+                message.Subject = subject;
+                message.NoteText = text;
+                foreach (string to in toRecipients)
+                {
+                    message.Recipients.Add(new Stubs.Mapi.MapiRecipient(Stubs.Mapi.MapiRecipient.MAPI_TO, to));
+                }
+                foreach (string cc in ccRecipients)
+                {
+                    message.Recipients.Add(new Stubs.Mapi.MapiRecipient(Stubs.Mapi.MapiRecipient.MAPI_CC, cc));
+                }
+                IExportable exportable = this as IExportable;
+                if (exportable != null)
+                {
+                    string name = Label + AttachmentExtension;
+                    System.IO.FileInfo file = new System.IO.FileInfo(System.IO.Path.Combine(folder, name));
+                    exportable.Export(new GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath(file));
+                    message.Files.Add(new KeyValuePair<string, string>(file.FullName, name));
+                }
+                int result = Stubs.Mapi.SimpleMapi.MAPISendMail(profile, password, message);
+                if (result != GARRETRA.Shared.MapiConstants.SUCCESS_SUCCESS)
+                {
+                    throw new GARRETRA.Shared.MapiException(result, "Sending \"" + Label + "\" failed with MAPI code " + result + ".");
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>The extension of the file the element is mailed as: .log, .sas for code, or that of the result's file.</summary>
+        private string AttachmentExtension
+        {
+            get
+            {
+                if (this is Log)
+                {
+                    return ".log";
+                }
+                if (this is ODSResult)
+                {
+                    return System.IO.Path.GetExtension(((ODSResult)this).FileName);
+                }
+                return (this is Code || this is CodeTask) ? ".sas" : string.Empty;
+            }
         }
 
         internal IDictionary<string, string> Properties

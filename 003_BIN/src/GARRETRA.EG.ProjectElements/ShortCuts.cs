@@ -40,10 +40,29 @@ namespace GARRETRA.EG.ProjectElements
             }
         }
 
+        /// <summary>
+        /// Copies the data set to LIBREF.MEMBER on the named server: the library is looked up among the server's
+        /// libraries (read through OLE DB) and the data set file is transferred from its server into the library's folder.
+        /// </summary>
         public void Export(string server, string libref, string member)
         {
-            // Copying data between servers comes with the job submission (issue 13).
-            throw new NotImplementedException("Saving \"" + LibrefString + "\" as a data set is not available yet.");
+            GARRETRA.EC.Directory.Model.Server target = GARRETRA.EC.Directory.Model.Broker.Instance.Root.Servers[server] as GARRETRA.EC.Directory.Model.Server;
+            if (target == null)
+            {
+                throw new ElementException(ElementExceptionType.InvalidServer, "There is no server \"" + server + "\".");
+            }
+            GARRETRA.EC.Directory.Model.Library library = target.Libraries[libref] as GARRETRA.EC.Directory.Model.Library;
+            if (library == null)
+            {
+                throw new ElementException(ElementExceptionType.General, "The server \"" + server + "\" has no library \"" + libref + "\".");
+            }
+            GARRETRA.EC.Directory.Model.Server source = GARRETRA.EC.Directory.Model.Broker.Instance.Root.Servers[Server] as GARRETRA.EC.Directory.Model.Server;
+            if (source == null)
+            {
+                throw new ElementException(ElementExceptionType.InvalidServer, "There is no server \"" + Server + "\".");
+            }
+            string path = library.Path.TrimEnd(target.PathDelimiter) + target.PathDelimiter + member.ToLowerInvariant() + ".sas7bdat";
+            target.TransferFile(path, source, FileName, GARRETRA.EC.Directory.Model.Server.eTransferMode.Binary);
         }
 
         public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
@@ -149,6 +168,35 @@ namespace GARRETRA.EG.ProjectElements
 
         /// <summary>Raised as a run of the stored process goes on (the job submission raises it).</summary>
         public event SubmitJobEventHandler JobStateChanged;
+
+        internal void OnJobStateChanged(SubmitJobState state)
+        {
+            SubmitJobEventHandler handler = JobStateChanged;
+            if (handler != null)
+            {
+                handler(this, new SubmitJobEventArgs(state));
+            }
+        }
+
+        /// <summary>The workspace server the stored process runs on.</summary>
+        public string Server
+        {
+            get { return GetProperty("Server", string.Empty); }
+        }
+
+        /// <summary>The stored process's code (kept as its Text), after a %LET of each prompt's value.</summary>
+        internal string GetSubmitString()
+        {
+            com.garretra.prompts.PromptValues values = (com.garretra.prompts.PromptValues)GetPromptValues();
+            com.garretra.prompts.groups.PromptGroup group = (com.garretra.prompts.groups.PromptGroup)values.getPromptGroup();
+            System.Text.StringBuilder code = new System.Text.StringBuilder();
+            foreach (com.garretra.prompts.definitions.PromptDefinition d in group.getPromptDefinitions())
+            {
+                object value = values.getPromptValue(d);
+                code.AppendLine("%LET " + d.getName() + "=" + Convert.ToString(value ?? d.getDefaultValue(), System.Globalization.CultureInfo.InvariantCulture) + ";");
+            }
+            return code.Append(GetProperty("Text", string.Empty)).ToString();
+        }
 
         /// <summary>The prompts of the stored process, with the values last entered.</summary>
         public com.garretra.prompts.PromptValuesInterface GetPromptValues()

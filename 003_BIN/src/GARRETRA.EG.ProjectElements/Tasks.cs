@@ -50,10 +50,35 @@ namespace GARRETRA.EG.ProjectElements
             return false;
         }
 
+        /// <summary>Raised as a run of the element goes on (the job submission raises it).</summary>
+        public event SubmitJobEventHandler JobStateChanged;
+
+        internal void OnJobStateChanged(SubmitJobState state)
+        {
+            SubmitJobEventHandler handler = JobStateChanged;
+            if (handler != null)
+            {
+                handler(this, new SubmitJobEventArgs(state));
+            }
+        }
+
+        /// <summary>The code the element submits; null when it has none.</summary>
+        internal virtual string GetSubmitString()
+        {
+            return null;
+        }
+
+        /// <summary>Whether the custom code options of programs (true) or of tasks (false) apply to the element.</summary>
+        internal virtual bool IsProgram
+        {
+            get { return false; }
+        }
+
+        /// <summary>Makes the log and the code of a first run, linked from the element, for the job to fill.</summary>
         public void SetupJobRecipe(ProjectCollection pc)
         {
-            // Running elements comes with the job submission (issue 13).
-            throw new NotImplementedException("Running \"" + Label + "\" is not available yet.");
+            GARRETRA.EG.JobManagement.Submitter.GetOrAddChild<Log>(pc, this, "Log - " + Label);
+            GARRETRA.EG.JobManagement.Submitter.GetOrAddChild<Code>(pc, this, "Code - " + Label);
         }
 
         #region task options
@@ -142,6 +167,16 @@ namespace GARRETRA.EG.ProjectElements
             get { return Text.Trim().Length > 0; }
         }
 
+        internal override string GetSubmitString()
+        {
+            return Text;
+        }
+
+        internal override bool IsProgram
+        {
+            get { return true; }
+        }
+
         public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
         {
             WriteText(path.fileInfo.FullName, Text);
@@ -162,6 +197,24 @@ namespace GARRETRA.EG.ProjectElements
         public string TaskClass
         {
             get { return GetProperty("TaskClass", string.Empty); }
+        }
+
+        /// <summary>The code the task's add-in made, kept with the project as the task's code.</summary>
+        internal override string GetSubmitString()
+        {
+            foreach (Element child in Project.GetChildren(this))
+            {
+                if (child is Code)
+                {
+                    return ((Code)child).Text;
+                }
+            }
+            return null;
+        }
+
+        public override bool HasSubmitString
+        {
+            get { string code = GetSubmitString(); return code != null && code.Trim().Length > 0; }
         }
 
         /// <summary>Checks that the task names the add-in that makes it.</summary>
@@ -232,6 +285,59 @@ namespace GARRETRA.EG.ProjectElements
             get { return Text.Trim().Length > 0; }
         }
 
+        /// <summary>PROC SQL with the row limits, creating the output table or view (or only selecting, for a report).</summary>
+        internal override string GetSubmitString()
+        {
+            string log;
+            if (!Validate(out log))
+            {
+                throw new ElementException(ElementExceptionType.General, log);
+            }
+            GARRETRA.EG.QueryModel.QUERY_OP_TYPE type = QueryType;
+            if (type == GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_USEAPPOPTION)
+            {
+                switch (GARRETRA.EG.Options.EGOptions.Instance.QueryOutputType)
+                {
+                    case GARRETRA.EG.Options.QueryOutputResultSet.VIEW: type = GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_VIEW; break;
+                    case GARRETRA.EG.Options.QueryOutputResultSet.REPORT: type = GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_REPORT; break;
+                    default: type = GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_TABLE; break;
+                }
+            }
+            System.Text.StringBuilder code = new System.Text.StringBuilder("PROC SQL");
+            if (InObsEnabled)
+            {
+                code.Append(" INOBS=").Append(InObs.ToString(CultureInfo.InvariantCulture));
+            }
+            if (OutObsEnabled)
+            {
+                code.Append(" OUTOBS=").Append(OutObs.ToString(CultureInfo.InvariantCulture));
+            }
+            code.AppendLine(";");
+            if (type == GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_TABLE)
+            {
+                code.AppendLine("   CREATE TABLE " + LibrefString.ToUpperInvariant() + " AS");
+            }
+            else if (type == GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_VIEW)
+            {
+                code.AppendLine("   CREATE VIEW " + LibrefString.ToUpperInvariant() + " AS");
+            }
+            code.AppendLine("   " + Text.Trim().TrimEnd(';') + ";");
+            code.Append("QUIT;");
+            return code.ToString();
+        }
+
+        /// <summary>The table or view the query makes; none for a report.</summary>
+        internal bool MakesTable
+        {
+            get
+            {
+                GARRETRA.EG.QueryModel.QUERY_OP_TYPE type = QueryType;
+                return type == GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_USEAPPOPTION
+                    ? GARRETRA.EG.Options.EGOptions.Instance.QueryOutputType != GARRETRA.EG.Options.QueryOutputResultSet.REPORT
+                    : type != GARRETRA.EG.QueryModel.QUERY_OP_TYPE.QUERY_OP_TYPE_REPORT;
+            }
+        }
+
         /// <summary>Checks that the query has a statement and an output; log lists what is missing.</summary>
         public bool Validate(out string log)
         {
@@ -286,6 +392,45 @@ namespace GARRETRA.EG.ProjectElements
         {
             get { return GetProperty("Abstract", string.Empty); }
             set { SetProperty("Abstract", value); }
+        }
+
+        /// <summary>
+        /// Publishing framework code: a package with the title, abstract and expiry, holding the result files of the
+        /// elements the action is linked from, published to the channel named by the action (its Channel value).
+        /// </summary>
+        internal override string GetSubmitString()
+        {
+            System.Text.StringBuilder code = new System.Text.StringBuilder();
+            code.AppendLine("DATA _NULL_;");
+            code.AppendLine("   LENGTH pid rc 8;");
+            code.AppendLine("   pid = 0; rc = 0;");
+            string properties = ExpirationDate == DateTime.MaxValue ? string.Empty
+                : "EXPIRATION_DATETIME=" + ExpirationDate.ToString("ddMMMyyyy:HH:mm:ss", CultureInfo.InvariantCulture).ToUpperInvariant();
+            code.AppendLine("   CALL PACKAGE_BEGIN(pid, " + Quote(Title) + ", " + Quote(Abstract) + ", " + Quote(properties) + ", rc);");
+            foreach (Element parent in GetParents())
+            {
+                if (parent.Project == null || parent is ContainerElement)
+                {
+                    continue;
+                }
+                foreach (Element child in parent.Project.GetChildren(parent))
+                {
+                    ODSResult result = child as ODSResult;
+                    if (result != null)
+                    {
+                        code.AppendLine("   CALL INSERT_FILE(pid, " + Quote("FILENAME:" + result.FileName) + ", " + Quote(result.ResultType.ToString()) + ", " + Quote(result.Label) + ", '', rc);");
+                    }
+                }
+            }
+            code.AppendLine("   CALL PACKAGE_PUBLISH(pid, 'TO_CHANNEL', rc, '', " + Quote(GetProperty("Channel", string.Empty)) + ");");
+            code.AppendLine("   CALL PACKAGE_END(pid, rc);");
+            code.Append("RUN;");
+            return code.ToString();
+        }
+
+        private static string Quote(string value)
+        {
+            return "\"" + (value ?? string.Empty).Replace("\"", "\"\"") + "\"";
         }
 
         public DateTime ExpirationDate

@@ -20,6 +20,20 @@ namespace GARRETRA.EG.Scripting
         {
             _results = new Results(this);
             _outputDatasets = new OutputDatasets(this);
+            element.JobStateChanged += new po.SubmitJobEventHandler(OnStateChanged);
+        }
+
+        /// <summary>Takes the log, results, output data and task code a finished run left under the element.</summary>
+        private void OnStateChanged(object sender, po.SubmitJobEventArgs args)
+        {
+            if (args.State == po.SubmitJobState.Completed && element.Project != null)
+            {
+                _log = null;
+                _taskCode = null;
+                _results.RemoveAll();
+                _outputDatasets.RemoveAll();
+                ReadRunChildren(element.Project);
+            }
         }
 
         private po.SubmitableElement Submitable
@@ -30,6 +44,11 @@ namespace GARRETRA.EG.Scripting
         internal override void Init(po.ProjectCollection pc)
         {
             base.Init(pc);
+            ReadRunChildren(pc);
+        }
+
+        private void ReadRunChildren(po.ProjectCollection pc)
+        {
             foreach (po.Element child in pc.GetChildren(element))
             {
                 if (child is po.Log)

@@ -1,0 +1,300 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using GARRETRA.EG.Scripting;
+using Xunit;
+using File = System.IO.File;
+
+namespace Tests.Scripting
+{
+    /// <summary>
+    /// What a run leaves under an item (log, results, generated code, output data) read, styled, saved and mailed, and
+    /// the project parameters set and prompted for, through Application on a project file each test writes.
+    /// </summary>
+    [Collection("Metadata repository")] // the application data folder, the repository setting and the session are process-wide
+    public class OutputTests : IDisposable
+    {
+        private const string c_Project = @"<EGProject Version='6.1'>
+  <Elements>
+    <Element Kind='Container' ID='f1' Label='Flow' ContainerType='0'/>
+    <Element Kind='CodeTask' ID='p1' Container='f1' Label='Print class' Server='GARRETRAApp'><Text>proc print data=sashelp.class; run;</Text></Element>
+    <Element Kind='Log' ID='g1' Container='f1' Label='Log'><Text>NOTE: PROCEDURE PRINT used</Text></Element>
+    <Element Kind='Result' ID='r1' Container='f1' Label='HTML - Print' ResultType='HTML' FileName='{0}' Style='Harbour'/>
+    <Element Kind='Result' ID='r2' Container='f1' Label='Listing - Print' ResultType='Listing' FileName='{1}'/>
+    <Element Kind='Code' ID='k1' Container='f1' Label='Code for Print'><Text>ods html; proc print; run;</Text></Element>
+    <Element Kind='Data' ID='o1' Container='f1' Label='WORK.OUT' Server='GARRETRAApp' FileName='/work/out.sas7bdat' Libref='WORK.OUT'/>
+    <Element Kind='Report' ID='rp1' Container='f1' Label='Class report'/>
+  </Elements>
+  <Links>
+    <Link ID='l1' From='p1' To='g1' Container='f1'/>
+    <Link ID='l2' From='p1' To='r1' Container='f1'/>
+    <Link ID='l3' From='p1' To='r2' Container='f1'/>
+    <Link ID='l4' From='p1' To='k1' Container='f1'/>
+    <Link ID='l5' From='p1' To='o1' Container='f1'/>
+  </Links>
+  <Parameters>
+    <Parameter Name='Year' Type='Integer' Label='Which year?' Required='true' Default='2020'/>
+    <Parameter Name='Rate' Type='Numeric' Label='Rate' Default='0.25'/>
+    <Parameter Name='Start' Type='Date' Label='Start date'/>
+    <Parameter Name='At' Type='Time' Label='At' Default='08:30:00'/>
+    <Parameter Name='Stamp' Type='DateTime' Label='Stamp' Default='2020-01-31T08:30:00'/>
+  </Parameters>
+</EGProject>";
+
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "egout-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_OldAppData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string m_OldOutbox = Environment.GetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting);
+        private readonly string m_OldRepository = Environment.GetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting);
+        private Application m_App;
+
+        public OutputTests()
+        {
+            Directory.CreateDirectory(m_Folder);
+            // the user's application data folder (Mono takes it from XDG_CONFIG_HOME), with a style sheet of the user's
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_Folder, "appdata"));
+            Directory.CreateDirectory(StylesFolder);
+            File.WriteAllText(Path.Combine(StylesFolder, "Harbour.css"), ".body { color: navy; }");
+            File.WriteAllText(Path.Combine(StylesFolder, "Meadow.css"), ".body { color: green; }");
+            // the result files a run leaves in the workspace's folder
+            File.WriteAllText(Path.Combine(m_Folder, "print.html"), "<html><body>Alfred</body></html>");
+        }
+
+        public void Dispose()
+        {
+            if (m_App != null)
+                m_App.Quit();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_OldAppData);
+            Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, m_OldOutbox);
+            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_OldRepository);
+            Directory.Delete(m_Folder, true);
+        }
+
+        private string StylesFolder
+        {
+            get { return Path.Combine(m_Folder, "appdata", "SAS", "EnterpriseGuide", "6.1", "Styles"); }
+        }
+
+        private ISASEGProject OpenSample()
+        {
+            if (m_App == null)
+                m_App = new Application();
+            string path = Path.Combine(m_Folder, "out.egp");
+            File.WriteAllText(path, string.Format(c_Project, Path.Combine(m_Folder, "print.html"), Path.Combine(m_Folder, "missing.lst")));
+            return m_App.Open(path, "");
+        }
+
+        private static ScriptingException Refused(SASEGReturnCodes code, Action action)
+        {
+            ScriptingException e = Assert.Throws<ScriptingException>(action);
+            Assert.Equal(unchecked((int)0x80040000) | (int)code, e.HResult);
+            return e;
+        }
+
+        [Fact]
+        public void ResultsAndReportsGiveTheirFormatStyleAndOutputData()
+        {
+            ISASEGProject project = OpenSample();
+            ISASEGCode code = project.CodeCollection[0];
+            ISASEGResult html = code.Results[0];
+            Assert.Equal(0, html.Format);
+            Assert.Equal(3, code.Results[1].Format);
+            Assert.Equal("Harbour", html.Style);
+            html.Style = "meadow";
+            Assert.Equal("Meadow", html.Style);
+            Refused(SASEGReturnCodes.EG_E_INVALID_STYLE, () => html.Style = "Sunset");
+            Assert.Equal("Meadow", html.Style);
+
+            ISASEGReport report = (ISASEGReport)project.ContainerCollection[0].Items.Cast<ISASEGItem>().Single(i => i.Name == "Class report");
+            report.Style = "Harbour";
+            Assert.Equal("Harbour", report.Style);
+            Refused(SASEGReturnCodes.EG_E_INVALID_STYLE, () => report.Style = "Sunset");
+            Assert.Equal("Harbour", report.Style);
+
+            ISASEGOutputData data = code.OutputDatasets[0];
+            Assert.Equal("GARRETRAApp", data.Server);
+            Assert.Equal("/work/out.sas7bdat", data.FileName);
+        }
+
+        [Fact]
+        public void LogResultAndCodeAreSavedToFiles()
+        {
+            ISASEGCode code = OpenSample().CodeCollection[0];
+            string log = Path.Combine(m_Folder, "saved.log"), result = Path.Combine(m_Folder, "saved.html"), program = Path.Combine(m_Folder, "saved.sas");
+            code.Log.SaveAs(log);
+            code.Results[0].SaveAs(result);
+            code.SaveAs(program);
+            Assert.Equal("NOTE: PROCEDURE PRINT used", File.ReadAllText(log));
+            Assert.Equal("<html><body>Alfred</body></html>", File.ReadAllText(result));
+            Assert.Equal("proc print data=sashelp.class; run;", File.ReadAllText(program));
+
+            // a result whose file is gone is refused, naming the file saved to
+            string listing = Path.Combine(m_Folder, "saved.lst");
+            ScriptingException e = Refused(SASEGReturnCodes.EG_E_SAVEASFAILED, () => code.Results[1].SaveAs(listing));
+            Assert.StartsWith("Could not save to \"" + listing + "\"", e.Message);
+            Assert.False(File.Exists(listing));
+        }
+
+        [Fact]
+        public void LogResultAndCodeAreMailedToTheOutbox()
+        {
+            string outbox = Path.Combine(m_Folder, "outbox");
+            Directory.CreateDirectory(outbox);
+            Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, outbox);
+            ISASEGCode code = OpenSample().CodeCollection[0];
+
+            code.Log.SendMail("Outlook", "", new object[] { "ann@example.com", "" }, new object[] { "bob@example.com" }, "The log", "See attached.");
+            code.Results[0].SendMail("Outlook", "", new object[] { "ann@example.com" }, new object[0], "The result", "");
+            code.SendMail("Outlook", "", new object[] { "ann@example.com" }, new object[0], "The program", "");
+
+            string[] messages = Directory.GetDirectories(outbox).OrderBy(d => d, StringComparer.Ordinal)
+                .Select(d => File.ReadAllText(Path.Combine(d, "message.txt"))).ToArray();
+            Assert.Equal(new[] {
+                "Profile: Outlook\nTo: ann@example.com\nCc: bob@example.com\nSubject: The log\nAttachment: Log.log\n\nSee attached.",
+                "Profile: Outlook\nTo: ann@example.com\nCc: \nSubject: The result\nAttachment: HTML - Print.html\n\n",
+                "Profile: Outlook\nTo: ann@example.com\nCc: \nSubject: The program\nAttachment: Print class.sas\n\n" }, messages);
+            string first = Directory.GetDirectories(outbox).OrderBy(d => d, StringComparer.Ordinal).First();
+            Assert.Equal("NOTE: PROCEDURE PRINT used", File.ReadAllText(Path.Combine(first, "Log.log")));
+        }
+
+        [Fact]
+        public void MailIsRefusedWithTheMapiCode()
+        {
+            ISASEGLog log = OpenSample().CodeCollection[0].Log;
+            // no outbox: the mail client cannot log on
+            Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, null);
+            Refused(SASEGReturnCodes.EG_E_MAPI_LOGIN_FAILURE, () => log.SendMail("", "", new object[] { "ann@example.com" }, new object[0], "s", "t"));
+
+            string outbox = Path.Combine(m_Folder, "outbox");
+            Directory.CreateDirectory(outbox);
+            Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, outbox);
+            // no recipient (empty names are left out), and an address that does not resolve
+            Refused(SASEGReturnCodes.EG_E_MAPI_INVALID_RECIPS, () => log.SendMail("", "", new object[] { "" }, new object[0], "s", "t"));
+            Refused(SASEGReturnCodes.EG_E_MAPI_UNKNOWN_RECIPIENT, () => log.SendMail("", "", new object[] { "ann" }, new object[0], "s", "t"));
+            Assert.Empty(Directory.GetDirectories(outbox));
+        }
+
+        [Fact]
+        public void SaveAsDatasetLooksUpTheTargetLibraryThroughOleDb()
+        {
+            string repository = Path.Combine(m_Folder, "oms.xml");
+            File.WriteAllText(repository, RepositoryWithWorkspaceServer);
+            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, repository);
+            string profile = "Meta " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            WriteProfile(profile);
+            m_App = new Application();
+            m_App.PromptForCredentials = false; // no credentials dialog
+            ISASEGOutputData data = OpenSample().CodeCollection[0].OutputDatasets[0];
+
+            ScriptingException unknown = Refused(SASEGReturnCodes.EG_E_SAVEASDATASETFAILED, () => data.SaveAsDataset("NoSuchApp", "SASUSER", "OUT"));
+            Assert.Equal("There is no server \"NoSuchApp\".", unknown.InnerException.Message);
+            // the server's libraries are read through OLE DB, which Mono does not have
+            ScriptingException oleDb = Refused(SASEGReturnCodes.EG_E_SAVEASDATASETFAILED, () => data.SaveAsDataset("GARRETRAApp", "SASUSER", "OUT"));
+            Assert.Equal("OleDb is not implemented.", oleDb.InnerException.Message);
+        }
+
+        private const string RepositoryWithWorkspaceServer = @"<Repository Id='A0000001.A5TSTS01' Name='Foundation'>
+<Person Id='A5TSTS01.P0000001' Name='sasdemo' UsageVersion='1000000'>
+ <Logins><Login Id='A5TSTS01.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TSTS01.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
+<ServerContext Id='A5TSTS01.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TSTS01.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
+ <UsingComponents><ServerComponent Id='A5TSTS01.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TSTS01.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
+</LogicalServer></UsingComponents></ServerContext>
+<ServerContext Id='A5TSTS01.W0000001' Name='GARRETRAApp' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
+ <LogicalServer Id='A5TSTS01.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TSTS01.W0000003' Name='App Server'>
+  <SourceConnections><TCPIPConnection Id='A5TSTS01.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TSTS01.D0000001'/></Domain></TCPIPConnection></SourceConnections>
+ </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
+<SoftwareComponent Id='A5TSTS01.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TSTS01.F0000001' Name='Shared Data' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
+</Repository>";
+
+        /// <summary>Profiles.xml with one profile on the repository's metadata server, and its password in credentials.xml.</summary>
+        private void WriteProfile(string name)
+        {
+            string settings = Path.Combine(m_Folder, "appdata", "SAS", "SharedSettings", "6.1");
+            Directory.CreateDirectory(settings);
+            new XElement("Profiles", new XAttribute("Default", name),
+                new XElement("Profile", new XElement("Name", name), new XElement("Description", "Profile " + name),
+                    new XElement("Type", "OMS"), new XElement("Hosts", new XElement("Host", new XAttribute("machine", "127.0.0.1"), new XAttribute("port", "8561"))),
+                    new XElement("UseIWA", "False"), new XElement("SaveLogin", "True"), new XElement("User", "sasdemo")))
+                .Save(Path.Combine(settings, "Profiles.xml"));
+            File.WriteAllText(Path.Combine(settings, "credentials.xml"), "<xml FileVersion=\"6.1\"><credentials><server name=\"" + name
+                + "\" userid=\"sasdemo\" password=\"{garretra001}" + Convert.ToBase64String(Encoding.UTF8.GetBytes("pw"))
+                + "\"/><server name=\"GARRETRAApp\" userid=\"sasdemo\" password=\"{garretra001}" + Convert.ToBase64String(Encoding.UTF8.GetBytes("pw")) + "\"/></credentials></xml>");
+        }
+
+        [Fact]
+        public void ParameterValuesAreTakenByTheirType()
+        {
+            ISASEGProject project = OpenSample();
+            ISASEGProjectParameter rate = project.GetParamByName("Rate"), start = project.GetParamByName("Start");
+            ISASEGProjectParameter at = project.GetParamByName("At"), stamp = project.GetParamByName("Stamp");
+            Assert.Equal(new[] { "0.25", "", "08:30:00", "2020-01-31T08:30:00" }, new[] { rate.Value, start.Value, at.Value, stamp.Value });
+            Assert.Equal("", start.DefaultValue); // none given
+
+            rate.Value = "0.50";
+            start.Value = "2024-02-29";
+            at.Value = "17:05:00";
+            stamp.Value = "2024-02-29T17:05:00";
+            Assert.Equal(new[] { "0.5", "2024-02-29", "17:05:00", "2024-02-29T17:05:00" }, new[] { rate.Value, start.Value, at.Value, stamp.Value });
+
+            // a value not of the parameter's type is refused and the value stays
+            Assert.Throws<FormatException>(() => start.Value = "29.02.2024");
+            Assert.Throws<FormatException>(() => project.GetParamByName("Year").Value = "twenty");
+            Assert.Equal("2024-02-29", start.Value);
+            Assert.Equal("2020", project.GetParamByName("Year").Value);
+        }
+
+        [Fact]
+        public void PromptForValuesSetsWhatIsEnteredOnOkAndNothingOnCancel()
+        {
+            ISASEGProjectParameterList parameters = OpenSample().Parameters;
+            Assert.True(AnswerPrompt(parameters, "2031", true));
+            Assert.Equal("2031", parameters[0].Value);
+            Assert.False(AnswerPrompt(parameters, "1999", false));
+            Assert.Equal("2031", parameters[0].Value);
+        }
+
+        /// <summary>Shows the dialog; once it is up, types value into the first box and presses OK or Cancel.</summary>
+        private static bool AnswerPrompt(ISASEGProjectParameterList parameters, string value, bool ok)
+        {
+            string[] shown = null;
+            var answerer = new System.Threading.Thread(() =>
+            {
+                for (int i = 0; i < 300; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    System.Windows.Forms.Form form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                        .FirstOrDefault(f => f.Text == "Project Parameters");
+                    if (form == null || !form.IsHandleCreated)
+                        continue;
+                    form.BeginInvoke((Action)(() =>
+                    {
+                        var boxes = Boxes(form).ToArray();
+                        shown = boxes.Select(b => b.Text).ToArray();
+                        boxes[0].Text = value;
+                        ((System.Windows.Forms.Button)(ok ? form.AcceptButton : form.CancelButton)).PerformClick();
+                    }));
+                    return;
+                }
+            });
+            answerer.IsBackground = true;
+            answerer.Start();
+            bool result = parameters.PromptForValues(IntPtr.Zero);
+            answerer.Join();
+            Assert.Equal(parameters.Count, shown.Length); // a box per parameter, filled with its value
+            Assert.Equal(parameters[1].Value, shown[1]);
+            return result;
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Windows.Forms.TextBox> Boxes(System.Windows.Forms.Control control)
+        {
+            foreach (System.Windows.Forms.Control c in control.Controls)
+            {
+                if (c is System.Windows.Forms.TextBox)
+                    yield return (System.Windows.Forms.TextBox)c;
+                foreach (var b in Boxes(c))
+                    yield return b;
+            }
+        }
+    }
+}
