@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GARRETRA.EG.Scripting;
 
 namespace ScriptExample
@@ -43,7 +44,17 @@ namespace ScriptExample
                 foreach (string arg in args)
                     if (arg.StartsWith("run=", StringComparison.Ordinal))
                         Run(arg == "run=*" ? project : (object)(Find(project.ProjectItems, arg.Substring(4)) ?? Find(project.Tasks, arg.Substring(4))), arg.Substring(4));
-                if (args.Length > 2 && !args[2].StartsWith("run=", StringComparison.Ordinal))
+                foreach (string arg in args)
+                    if (System.Text.RegularExpressions.Regex.IsMatch(arg, "^(save|mail|validate|param|prompt|title)="))
+                        try
+                        {
+                            Console.WriteLine("{0}: {1}", arg, Act(project, arg.Substring(0, arg.IndexOf('=')), arg.Substring(arg.IndexOf('=') + 1)));
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine("{0}: failed: {1}", arg, (ex is System.Reflection.TargetInvocationException ? ex.InnerException : ex).Message);
+                        }
+                if (args.Length > 2 && !System.Text.RegularExpressions.Regex.IsMatch(args[2], "^(run|save|mail|validate|param|prompt|title)="))
                 {
                     string[] rename = args[2].Split(new[] { '=' }, 2);
                     Find(project.ProjectItems, rename[0]).Name = rename[1];
@@ -72,6 +83,49 @@ namespace ScriptExample
             item.GetType().GetMethod("Run").Invoke(item, null);
             Console.WriteLine("ran {0}", name);
             Print(item is ISASEGProject ? ((ISASEGProject)item).ContainerCollection : item, "  ");
+        }
+
+        /// <summary>
+        /// Does one action on the project: save=item[/Log|TaskCode|Results]:file, mail=item[/part]:recipient,
+        /// validate=query, param=name=value, prompt=stored process:name=value, title=publish action:title.
+        /// </summary>
+        private static string Act(ISASEGProject project, string action, string value)
+        {
+            string[] at = action == "validate" || action == "param" ? new[] { value, "" } : value.Split(new[] { ':' }, 2);
+            string[] path = at[0].Split('/');
+            object item = action == "param" ? null : (object)Find(project.ProjectItems, path[0]);
+            if (item == null && action != "param")
+                return "no item " + path[0];
+            if (path.Length > 1)
+                item = item.GetType().GetProperty(path[1]).GetValue(item, null);
+            if (item is ISASEGResults)
+                item = ((ISASEGResults)item)[0];
+            switch (action)
+            {
+                case "save":
+                    item.GetType().GetMethod("SaveAs").Invoke(item, new object[] { at[1] });
+                    return string.Format("saved {0} bytes to {1}", new System.IO.FileInfo(at[1]).Length, at[1]);
+                case "mail":
+                    item.GetType().GetMethod("SendMail").Invoke(item, new object[] { "", "", at[1].Length == 0 ? new object[0] : new object[] { at[1] }, new object[0], at[0], "sent by ScriptExample" });
+                    return string.Format("mailed to {0}, outbox has {1} message(s)", at[1], System.IO.Directory.GetDirectories(Environment.GetEnvironmentVariable("MAPI_OUTBOX")).Length);
+                case "validate":
+                    string log;
+                    bool valid = ((ISASEGQuery)item).Validate(out log);
+                    return string.Format("valid={0} log={1}", valid, log);
+                case "param":
+                    string[] nv = value.Split(new[] { '=' }, 2);
+                    ISASEGProjectParameter parameter = project.Parameters.Cast<ISASEGProjectParameter>().First(p => p.Name == nv[0]);
+                    parameter.Value = nv[1];
+                    return string.Format("{0} ({1}) value={2}", parameter.Name, parameter.Type, parameter.Value);
+                case "prompt":
+                    string[] pv = at[1].Split(new[] { '=' }, 2);
+                    ISASEGStoredProcessParameter prompt = ((ISASEGStoredProcess)item).Parameters.Cast<ISASEGStoredProcessParameter>().First(p => p.Name == pv[0]);
+                    prompt.Value = pv[1];
+                    return string.Format("{0} value={1}", prompt.Name, prompt.Value);
+                default:
+                    ((ISASEGPublishAction)item).Title = at[1];
+                    return string.Format("title={0} server={1}", ((ISASEGPublishAction)item).Title, ((ISASEGPublishAction)item).GARRETRAServer);
+            }
         }
 
         private static void Print(object item, string indent)

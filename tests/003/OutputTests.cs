@@ -35,7 +35,7 @@ namespace Tests.Scripting
     <Link ID='l5' From='p1' To='o1' Container='f1'/>
   </Links>
   <Parameters>
-    <Parameter Name='Year' Type='Integer' Label='Which year?' Required='true' Default='2020'/>
+    <Parameter Name='Year' Type='Integer' Label='Which year?' Required='true' Default='2020'><Constraints IntegerRangeMin='2000' IntegerRangeMax='2040' IntegerIncrement='1'/></Parameter>
     <Parameter Name='Rate' Type='Numeric' Label='Rate' Default='0.25'/>
     <Parameter Name='Start' Type='Date' Label='Start date'/>
     <Parameter Name='At' Type='Time' Label='At' Default='08:30:00'/>
@@ -242,6 +242,15 @@ namespace Tests.Scripting
             Assert.Throws<FormatException>(() => project.GetParamByName("Year").Value = "twenty");
             Assert.Equal("2024-02-29", start.Value);
             Assert.Equal("2020", project.GetParamByName("Year").Value);
+
+            // required and the range read back from the file; the range is not checked on setting, a value outside it is kept
+            ISASEGProjectParameter year = project.GetParamByName("Year");
+            Assert.True(year.Required);
+            Assert.False(rate.Required);
+            Assert.Equal(new[] { 2000.0, 2040.0, 1.0 }, new[] { year.Constraints.RangeMin, year.Constraints.RangeMax, year.Constraints.Increment });
+            Assert.False(year.Constraints.HasList);
+            year.Value = "2099";
+            Assert.Equal("2099", year.Value);
         }
 
         [Fact]

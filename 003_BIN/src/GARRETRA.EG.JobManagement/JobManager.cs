@@ -64,9 +64,11 @@ namespace GARRETRA.EG.JobManagement
         internal static string GetLog(GARRETRAWorkspace ws)
         {
             StringBuilder log = new StringBuilder();
-            foreach (string line in ws.GetLog().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
+            string[] lines = ws.GetLog().Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            int count = lines[lines.Length - 1].Length == 0 ? lines.Length - 1 : lines.Length;
+            for (int i = 0; i < count; i++)
             {
-                log.Append(line.Length > 2 ? line.Substring(2) : string.Empty).Append(Environment.NewLine);
+                log.Append(lines[i].Length > 2 ? lines[i].Substring(2) : string.Empty).Append(Environment.NewLine);
             }
             return log.ToString();
         }

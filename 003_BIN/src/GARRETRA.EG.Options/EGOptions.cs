@@ -96,10 +96,10 @@ namespace GARRETRA.EG.Options
         public bool InsertGARRETRACodeOnServerConnect { get; set; }
         public string OnServerConnectGARRETRACode { get; set; }
         // the custom code inserted before and after tasks and programs when the options above ask for it
-        public string CodeBeforeTaskGARRETRACode { get; set; }
-        public string CodeAfterTaskGARRETRACode { get; set; }
-        public string CodeBeforeCodeGARRETRACode { get; set; }
-        public string CodeAfterCodeGARRETRACode { get; set; }
+        internal string CodeBeforeTaskGARRETRACode { get; set; }
+        internal string CodeAfterTaskGARRETRACode { get; set; }
+        internal string CodeBeforeCodeGARRETRACode { get; set; }
+        internal string CodeAfterCodeGARRETRACode { get; set; }
 
         // queries
         public QueryOutputResultSet QueryOutputType { get; set; }

@@ -179,7 +179,7 @@ namespace GARRETRA.EG.ProjectElements
         }
 
         /// <summary>The workspace server the stored process runs on.</summary>
-        public string Server
+        internal string Server
         {
             get { return GetProperty("Server", string.Empty); }
         }

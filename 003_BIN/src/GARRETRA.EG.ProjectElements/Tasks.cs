@@ -51,7 +51,7 @@ namespace GARRETRA.EG.ProjectElements
         }
 
         /// <summary>Raised as a run of the element goes on (the job submission raises it).</summary>
-        public event SubmitJobEventHandler JobStateChanged;
+        internal event SubmitJobEventHandler JobStateChanged;
 
         internal void OnJobStateChanged(SubmitJobState state)
         {
