@@ -21,7 +21,8 @@ namespace Tests.Scripting
     [Collection("Metadata repository")] // the repository setting, the user's settings folder and the session are process-wide
     public class ApplicationTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TSTS01' Name='Foundation'>
+        // a metadata server, the workspace server GARRETRAApp and the BIP tree the Application's start needs (the other 003 tests use it too)
+        internal const string c_Repository = @"<Repository Id='A0000001.A5TSTS01' Name='Foundation'>
 <Person Id='A5TSTS01.P0000001' Name='sasdemo' UsageVersion='1000000'>
  <Logins><Login Id='A5TSTS01.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TSTS01.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
 <ServerContext Id='A5TSTS01.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TSTS01.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>

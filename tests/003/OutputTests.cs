@@ -179,7 +179,7 @@ namespace Tests.Scripting
         public void SaveAsDatasetLooksUpTheTargetLibraryThroughOleDb()
         {
             string repository = Path.Combine(m_Folder, "oms.xml");
-            File.WriteAllText(repository, RepositoryWithWorkspaceServer);
+            File.WriteAllText(repository, ApplicationTests.c_Repository);
             Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, repository);
             string profile = "Meta " + Guid.NewGuid().ToString("N").Substring(0, 8);
             WriteProfile(profile);
@@ -193,19 +193,6 @@ namespace Tests.Scripting
             ScriptingException oleDb = Refused(SASEGReturnCodes.EG_E_SAVEASDATASETFAILED, () => data.SaveAsDataset("GARRETRAApp", "SASUSER", "OUT"));
             Assert.Equal("OleDb is not implemented.", oleDb.InnerException.Message);
         }
-
-        private const string RepositoryWithWorkspaceServer = @"<Repository Id='A0000001.A5TSTS01' Name='Foundation'>
-<Person Id='A5TSTS01.P0000001' Name='sasdemo' UsageVersion='1000000'>
- <Logins><Login Id='A5TSTS01.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TSTS01.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
-<ServerContext Id='A5TSTS01.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TSTS01.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TSTS01.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TSTS01.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<ServerContext Id='A5TSTS01.W0000001' Name='GARRETRAApp' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
- <LogicalServer Id='A5TSTS01.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TSTS01.W0000003' Name='App Server'>
-  <SourceConnections><TCPIPConnection Id='A5TSTS01.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TSTS01.D0000001'/></Domain></TCPIPConnection></SourceConnections>
- </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
-<SoftwareComponent Id='A5TSTS01.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TSTS01.F0000001' Name='Shared Data' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-</Repository>";
 
         /// <summary>Profiles.xml with one profile on the repository's metadata server, and its password in credentials.xml.</summary>
         private void WriteProfile(string name)

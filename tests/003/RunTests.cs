@@ -21,19 +21,6 @@ namespace Tests.Scripting
     [Collection("Metadata repository")] // the repository setting, the user's settings folder, the session and the options are process-wide
     public class RunTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TSTR01' Name='Foundation'>
-<Person Id='A5TSTR01.P0000001' Name='sasdemo' UsageVersion='1000000'>
- <Logins><Login Id='A5TSTR01.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TSTR01.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
-<ServerContext Id='A5TSTR01.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TSTR01.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TSTR01.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TSTR01.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<ServerContext Id='A5TSTR01.W0000001' Name='GARRETRAApp' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
- <LogicalServer Id='A5TSTR01.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TSTR01.W0000003' Name='App Server'>
-  <SourceConnections><TCPIPConnection Id='A5TSTR01.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TSTR01.D0000001'/></Domain></TCPIPConnection></SourceConnections>
- </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
-<SoftwareComponent Id='A5TSTR01.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TSTR01.F0000001' Name='Shared Data' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-</Repository>";
-
         private const string c_Project = @"<EGProject Version='6.1'>
   <Elements>
     <Element Kind='Container' ID='f1' Label='Sales Flow'/>
@@ -66,7 +53,7 @@ namespace Tests.Scripting
         {
             Directory.CreateDirectory(m_Folder);
             m_Repository = Path.Combine(m_Folder, "repository.xml");
-            File.WriteAllText(m_Repository, c_Repository);
+            File.WriteAllText(m_Repository, ApplicationTests.c_Repository);
             Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Repository);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_Folder, "appdata"));
             string settings = Path.Combine(m_Folder, "appdata", "SAS", "SharedSettings", "6.1");

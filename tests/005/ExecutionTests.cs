@@ -28,7 +28,8 @@ namespace Tests.Task
     [Collection("Metadata repository")] // the repository setting and the servers' workspace pools are process-wide
     public class ExecutionTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TST005' Name='Foundation'>
+        // a metadata server, the workspace server GARRETRAApp and the BIP tree (DataAnalysisTests use it too)
+        internal const string c_Repository = @"<Repository Id='A0000001.A5TST005' Name='Foundation'>
 <Person Id='A5TST005.P0000001' Name='sasdemo' DisplayName='SAS Demo' UsageVersion='1000000'>
  <Logins><Login Id='A5TST005.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST005.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
 <ServerContext Id='A5TST005.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST005.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>

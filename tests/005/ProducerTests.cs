@@ -416,19 +416,6 @@ namespace Tests.Task
     [Collection("Metadata repository")] // the repository setting and the servers' workspace pools are process-wide
     public class DataAnalysisTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TST005' Name='Foundation'>
-<Person Id='A5TST005.P0000001' Name='sasdemo' DisplayName='SAS Demo' UsageVersion='1000000'>
- <Logins><Login Id='A5TST005.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST005.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
-<ServerContext Id='A5TST005.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST005.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TST005.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TST005.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<ServerContext Id='A5TST005.W0000001' Name='GARRETRAApp' Desc='App server' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
- <LogicalServer Id='A5TST005.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TST005.W0000003' Name='App Server'>
-  <SourceConnections><TCPIPConnection Id='A5TST005.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TST005.D0000001'/></Domain></TCPIPConnection></SourceConnections>
- </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
-<SoftwareComponent Id='A5TST005.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST005.F0000001' Name='Shared Data' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-</Repository>";
-
         private readonly string m_Repository = Path.Combine(Path.GetTempPath(), "oms-" + Guid.NewGuid().ToString("N") + ".xml");
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "sales-" + Guid.NewGuid().ToString("N"));
         private readonly Broker m_Broker;
@@ -437,7 +424,7 @@ namespace Tests.Task
 
         public DataAnalysisTests()
         {
-            File.WriteAllText(m_Repository, c_Repository);
+            File.WriteAllText(m_Repository, ExecutionTests.c_Repository);
             Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Repository);
             Directory.CreateDirectory(m_Folder);
             var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
