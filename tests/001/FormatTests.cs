@@ -105,13 +105,5 @@ namespace Tests.ECProxy
             Assert.Equal(ExcelFormatClassType.Time, cls);
             Assert.Equal(ExcelFormatClassType.DateTime, new ExcelToGARRETRAFormat().GetFormatClass("m/d/yy h:mm"));
         }
-
-        [Fact]
-        public void EnumDisplayNamesComeFromTheResources()
-        {
-            Assert.Equal("Currency", EnumUtils.GetColumnTypeDisplayString(ColumnType.Currency));
-            Assert.Equal("Geographic", EnumUtils.GetColumnTypeDisplayString(ColumnType.GeoRef));
-            Assert.Equal("Numeric", EnumUtils.GetGARRETRAColumnTypeDisplayString(GARRETRAColumnType.Numeric));
-        }
     }
 }

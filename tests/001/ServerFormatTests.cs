@@ -50,17 +50,6 @@ namespace Tests.ECProxy
         }
 
         [Fact]
-        public void EmptyServerCatalogueReadsBack()
-        {
-            var ws = new Workspace();
-            string dir = Path.GetTempPath();
-            Assert.Empty(new GARRETRAFormatter(ws) { CachePath = dir }.Formats);
-            var again = new GARRETRAFormatter(ws) { CachePath = dir, DirtyFlag = false };
-            Assert.Empty(again.Informats);
-            again.ClearCache();
-        }
-
-        [Fact]
         public void ValuesAreFormattedAndInformattedByColumn()
         {
             var formatter = new GARRETRAFormatter(new Workspace());

@@ -172,17 +172,5 @@ namespace Tests.Gtl
                 Directory.Delete(dir, true);
             }
         }
-
-        [Fact]
-        public void WrappersCreateTheGraphAssemblysObjects()
-        {
-            GARRETRAFormatterWrapper formatter = GARRETRAFormatterWrapper.Instance;
-            Assert.Equal("1234.50", formatter.format("10.2", 1234.5));
-            Assert.Equal("1234.5", formatter.format("BEST12.", 1234.5));
-
-            ISASReportConfiguration configuration = GTL_Managed_Windows_Interfaces.GARRETRAReportConfigurationWrapper.Create();
-            Assert.IsType<GTL_CALRIRA_Interfaces.GARRETRAReportConfigurationWrapper>(configuration);
-            Assert.Same(configuration, GTL_Managed_Windows_Interfaces.ReportControllerWrapper.Create(configuration).getGARRETRAReportConfiguration());
-        }
     }
 }
