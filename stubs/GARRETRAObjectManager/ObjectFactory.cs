@@ -134,7 +134,7 @@ namespace GARRETRAObjectManager
                 {
                     throw new COMException("No metadata repository configured (" + SASOMI.MetadataServer.RepositorySetting + ")", c_ServerUnavailable);
                 }
-                omi = new SASOMI.Connection(new SASOMI.Repository(path), Environment.UserName, null);
+                omi = new SASOMI.Connection(SASOMI.Repository.Open(path), Environment.UserName, null);
             }
             string objects;
             omi.GetMetadataObjects(String.Empty, "LogicalServer", out objects, "SAS", c_Flags, c_Templates);

@@ -1,6 +1,7 @@
 // Stand-in for the SASOMI type library (the metadata server's IOMI, ISecurity_1_1 and IServer interfaces).
 // The metadata server can't be had: MetadataServer.Connect opens a small working repository instead,
-// loaded from the XML file that the SASOMI_REPOSITORY environment setting names (see Repository.cs).
+// loaded from the XML file that the SASOMI_REPOSITORY environment setting names (see Repository.cs); the connections
+// of one process share it and take turns on it.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -50,19 +51,22 @@ namespace SASOMI
             {
                 throw new COMException("No metadata repository configured (" + RepositorySetting + ")", unchecked((int)0x800706BA));
             }
-            var repository = new Repository(path);
-            if (!repository.Serves(host, port))
+            Repository repository = Repository.Open(path);
+            lock (repository)
             {
-                throw new COMException(String.Format("The metadata server is unavailable at {0}:{1}", host, port), unchecked((int)0x800706BA));
+                if (!repository.Serves(host, port))
+                {
+                    throw new COMException(String.Format("The metadata server is unavailable at {0}:{1}", host, port), unchecked((int)0x800706BA));
+                }
+                bool iwa = String.IsNullOrEmpty(userid);
+                string user = iwa ? Environment.UserName : userid;
+                XElement login = repository.FindLogin(user);
+                if (!iwa && !RedeemOneTimePassword(user, password) && (login == null || (string)login.Attribute("Password") != password))
+                {
+                    throw new COMException("Logon failure: unknown user name or bad password", unchecked((int)0x8007052E));
+                }
+                return new Connection(repository, user, repository.PersonOf(login));
             }
-            bool iwa = String.IsNullOrEmpty(userid);
-            string user = iwa ? Environment.UserName : userid;
-            XElement login = repository.FindLogin(user);
-            if (!iwa && !RedeemOneTimePassword(user, password) && (login == null || (string)login.Attribute("Password") != password))
-            {
-                throw new COMException("Logon failure: unknown user name or bad password", unchecked((int)0x8007052E));
-            }
-            return new Connection(repository, user, repository.PersonOf(login));
         }
 
         internal static string IssueOneTimePassword(string user)
@@ -101,62 +105,89 @@ namespace SASOMI
 
         public int GetRepositories(out string repositories, int flags, string options)
         {
-            repositories = new XElement("Repositories", new XElement("Repository", new XAttribute("Id", m_Repository.Id),
-                new XAttribute("Name", m_Repository.Name))).ToString(SaveOptions.DisableFormatting);
-            return 0;
+            lock (m_Repository)
+            {
+                repositories = new XElement("Repositories", new XElement("Repository", new XAttribute("Id", m_Repository.Id),
+                    new XAttribute("Name", m_Repository.Name))).ToString(SaveOptions.DisableFormatting);
+                return 0;
+            }
         }
 
         public int GetMetadataObjects(string reposId, string type, out string objects, string ns, int flags, string options)
         {
-            objects = m_Repository.GetMetadataObjects(type, flags, options).ToString(SaveOptions.DisableFormatting);
-            return 0;
+            lock (m_Repository)
+            {
+                objects = m_Repository.GetMetadataObjects(type, flags, options).ToString(SaveOptions.DisableFormatting);
+                return 0;
+            }
         }
 
         public int GetMetadata(string inMetadata, out string outMetadata, string ns, int flags, string options)
         {
-            outMetadata = m_Repository.GetMetadata(XElement.Parse(inMetadata), flags, options).ToString(SaveOptions.DisableFormatting);
-            return 0;
+            lock (m_Repository)
+            {
+                outMetadata = m_Repository.GetMetadata(XElement.Parse(inMetadata), flags, options).ToString(SaveOptions.DisableFormatting);
+                return 0;
+            }
         }
 
         public int AddMetadata(string inMetadata, string reposId, out string outMetadata, string ns, int flags, string options)
         {
-            outMetadata = m_Repository.Write(XElement.Parse(inMetadata), reposId, false).ToString(SaveOptions.DisableFormatting);
-            return 0;
+            lock (m_Repository)
+            {
+                outMetadata = m_Repository.Write(XElement.Parse(inMetadata), reposId, false).ToString(SaveOptions.DisableFormatting);
+                return 0;
+            }
         }
 
         public int UpdateMetadata(string inMetadata, out string outMetadata, string ns, int flags, string options)
         {
-            outMetadata = m_Repository.Write(XElement.Parse(inMetadata), null, true).ToString(SaveOptions.DisableFormatting);
-            return 0;
+            lock (m_Repository)
+            {
+                outMetadata = m_Repository.Write(XElement.Parse(inMetadata), null, true).ToString(SaveOptions.DisableFormatting);
+                return 0;
+            }
         }
 
         public int DeleteMetadata(string inMetadata, out string outMetadata, string ns, int flags, string options)
         {
-            XElement input = XElement.Parse(inMetadata);
-            m_Repository.Delete(Repository.IdOf(input));
-            outMetadata = inMetadata;
-            return 0;
+            lock (m_Repository)
+            {
+                XElement input = XElement.Parse(inMetadata);
+                m_Repository.Delete(Repository.IdOf(input));
+                outMetadata = inMetadata;
+                return 0;
+            }
         }
 
         public int DoRequest(string inRequest, out string outResponse)
         {
-            outResponse = m_Repository.DoRequest(XElement.Parse(inRequest), m_PersonId).ToString(SaveOptions.DisableFormatting);
-            return 0;
+            lock (m_Repository)
+            {
+                outResponse = m_Repository.DoRequest(XElement.Parse(inRequest), m_PersonId).ToString(SaveOptions.DisableFormatting);
+                return 0;
+            }
         }
 
         public void IsAuthorized(string context, string objectIdentifier, string permission, out string role, out bool authorized)
         {
-            // objectIdentifier is "OMSOBJ:Class/Id"
-            string id = objectIdentifier.Substring(objectIdentifier.IndexOf('/') + 1);
-            role = String.Empty;
-            authorized = m_Repository.IsAuthorized(id, permission, m_PersonId);
+            lock (m_Repository)
+            {
+                // objectIdentifier is "OMSOBJ:Class/Id"
+                string id = objectIdentifier.Substring(objectIdentifier.IndexOf('/') + 1);
+                role = String.Empty;
+                authorized = m_Repository.IsAuthorized(id, permission, m_PersonId);
+            }
         }
 
         public int Status(string inStatus, out string outStatus, string options)
         {
-            outStatus = new XElement("Status", new XAttribute("State", "ONLINE"), new XAttribute("Repository", m_Repository.Name),
-                new XAttribute("Objects", m_Repository.Count), new XAttribute("User", m_User)).ToString(SaveOptions.DisableFormatting);
-            return 0;
+            lock (m_Repository)
+            {
+                outStatus = new XElement("Status", new XAttribute("State", "ONLINE"), new XAttribute("Repository", m_Repository.Name),
+                    new XAttribute("Objects", m_Repository.Count), new XAttribute("User", m_User)).ToString(SaveOptions.DisableFormatting);
+                return 0;
+            }
         }
 
         public void GetNewID(string userid, out string newUserID, out string newEncodedPassword)

@@ -1,7 +1,8 @@
 // Stand-in for the metadata server's repository: objects and their associations kept as XML.
 // File form: <Repository Id="A0000001.XXXXXXXX" Name="Foundation"> then one element per object
 // (<Class Id="XXXXXXXX.YYYYYYYY" attr="..."><Association><Class ObjRef="..."/></Association></Class>);
-// an object may also be written inline inside an association. Writes are saved back to the file.
+// an object may also be written inline inside an association. Writes are saved back to the file. All connections of
+// the process that name one file share one repository (Open), so each sees the others' changes and no save loses them.
 // Queries answer from what is held: XMLSelect searches (evaluated as XPath over each object and
 // the objects it is associated with) and templates (attributes and associations to return per class).
 using System;
@@ -25,11 +26,26 @@ namespace SASOMI
             new[] { "SourceConnections", "Source" }, new[] { "UsingPackages", "UsedByPackages" } };
         private static readonly string[] s_Single = { "ParentTree", "AssociatedIdentity", "Domain" };
 
+        private static readonly Dictionary<string, Repository> s_Open = new Dictionary<string, Repository>();
+
         private readonly string m_Path;
         private readonly XElement m_Root;
         private readonly Dictionary<string, XElement> m_Objects = new Dictionary<string, XElement>(StringComparer.OrdinalIgnoreCase);
 
-        internal Repository(string path)
+        /// <summary>The process's repository for the file at path, loaded by the first connection that names it.</summary>
+        internal static Repository Open(string path)
+        {
+            path = System.IO.Path.GetFullPath(path);
+            lock (s_Open)
+            {
+                Repository repository;
+                if (!s_Open.TryGetValue(path, out repository))
+                    s_Open[path] = repository = new Repository(path);
+                return repository;
+            }
+        }
+
+        private Repository(string path)
         {
             m_Path = path;
             XElement file = XElement.Load(path);

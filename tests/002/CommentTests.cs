@@ -159,6 +159,15 @@ namespace Tests.ECDirectory
         }
 
         [Fact]
+        public void CommentOnAReportWithoutGuidGivesItOneForTheSession()
+        {
+            var comments = new CommentManager(Connect()) { Mode = AsyncObject.eMode.Blocking };
+            string id = comments.AddComment(c_Cost, "Costs", "Q1 costs");
+            Assert.Equal("1", (string)Counts(comments)[c_Cost].Attribute("count"));
+            Assert.Equal(id, (string)XDocument.Parse(comments.GetComments(c_Cost)).Root.Element("Comment").Attribute("id"));
+        }
+
+        [Fact]
         public void RefusedLogonLeavesNoCommentSession()
         {
             Broker broker = Connect(wipPassword: "other");

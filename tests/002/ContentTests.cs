@@ -98,17 +98,19 @@ namespace Tests.ECDirectory
         }
 
         /// <summary>
-        /// A project's content stored with the project, read back, then its folder renamed (the content follows) and
-        /// the project and folder deleted (the content goes); stored(sbip) looks into the store itself.
+        /// A project's content stored with the project, read back, the project and its folder renamed (the content follows)
+        /// and the project and folder deleted (the content goes); stored(sbip) looks into the store itself.
         /// </summary>
         private void StoreRenameAndDelete(Func<string, string> stored, Func<string, bool> folderStored)
         {
             Broker broker = Connect();
             var q1 = (OMFolder)broker.GetObject("/Team/Q1(Folder)");
             var project = (EGProject)broker.NewObject(typeof(EGProject));
-            project.Name = "Plan";
+            project.Name = "Draft";
             project.Location = q1;
             project.ContentPath = Local("plan.egp", "first draft");
+            project.Update();
+            project.Name = "Plan"; // renamed in the session that stored it
             project.Update();
             Assert.Equal("first draft", stored(c_Stored));
             Assert.Equal("first draft", Fetch(project));
@@ -119,11 +121,14 @@ namespace Tests.ECDirectory
             Assert.Equal("first draft", stored(c_Moved));
             broker.Refresh();
             var q2 = (OMFolder)broker.GetObject("/Team/Q2(Folder)");
-            var moved = (EGProject)q2.EGProjects["Plan"];
+            var moved = (EGProject)q2.EGProjects.Single(); // listed once
+            Assert.Equal("Plan", moved.Name);
+            moved.Name = "Final"; // a project read from the directory
+            moved.Update();
             Assert.Equal("first draft", Fetch(moved));
 
             broker.DeleteObject(moved);
-            Assert.Null(stored(c_Moved));
+            Assert.Null(stored("/Team/Q2/Final(Project.EG)"));
             broker.DeleteObject(q2);
             Assert.False(folderStored("/Team/Q2"));
             broker.Refresh();

@@ -272,6 +272,14 @@ namespace Tests.ECDirectory
         }
 
         [Fact]
+        public void BinaryGetOfAMissingServerFileFailsAndLeavesNoLocalFile()
+        {
+            string back = Path.Combine(m_Folder, "back.bin");
+            Assert.Throws<SDSException>(() => App().GetFile(Path.Combine(m_Folder, "missing.bin"), back, Server.eTransferMode.Binary));
+            Assert.False(System.IO.File.Exists(back));
+        }
+
+        [Fact]
         public void FileProviderKeepsObjectsAcrossSave()
         {
             var provider = new FileProvider();

@@ -151,7 +151,9 @@ namespace GARRETRA.EC.Directory.Model
                 throw new InvalidOperationException("Location must be specified before calling Update");
 
             // create ID for the doc before we post update - server doesn't ;)
-            m_ID = NameToID(Name); 
+            if (m_ID == null && m_OriginalName != null)     // saved before in this session: the folder lists it now
+                ((OMFolder)m_Parent).Refresh();
+            m_ID = NameToID(m_OriginalName ?? Name); 
 
             bool fIsNewDoc = false;
             if (m_OriginalName == null)     // first update call for doc?
@@ -172,6 +174,7 @@ namespace GARRETRA.EC.Directory.Model
                 s_Logger.Info(String.Format(CultureInfo.InvariantCulture, "Renaming DAV content: DAV path = {0}, new name = {1}", originalSBIP, newTitle));
 
                 // rename DAV object to match
+                InitContentService();
                 m_ContentService.RenameItem(originalSBIP, Name);
                 
                 // commit changes in directory

@@ -11,14 +11,22 @@ namespace GARRETRA.EC.Directory.Model
     public override void GetFile( string remotePath, string localPath, Server.eTransferMode mode )
     {
       base.GetFile( remotePath, localPath, mode );
-      if ( Pump( m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForReading ), null, m_FileStream, true ) )
-        DeleteLocalOutputFile( localPath );
+      bool delete = true;
+      try
+      {
+        delete = Pump( () => m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForReading ), null, m_FileStream, true );
+      }
+      finally
+      {
+        if ( delete )
+          DeleteLocalOutputFile( localPath );
+      }
     }
 
     public override string PutFile( string remotePath, string localPath )
     {
       base.PutFile( remotePath, localPath );
-      if ( Pump( null, m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForWriting ), m_FileStream, remotePath != null ) && remotePath != null )
+      if ( Pump( null, () => m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForWriting ), m_FileStream, remotePath != null ) && remotePath != null )
         DeleteRemoteOutputFile( remotePath );
       return m_AssignedName;
     }
@@ -28,7 +36,7 @@ namespace GARRETRA.EC.Directory.Model
       base.TransferFile( srcFS, isSrcMVS, srcPath, destPath );
       try
       {
-        if ( Pump( m_SrcFileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForReading ), m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForWriting ), null, true ) )
+        if ( Pump( () => m_SrcFileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForReading ), () => m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForWriting ), null, true ) )
           DeleteRemoteOutputFile( destPath );
       }
       finally
@@ -37,14 +45,17 @@ namespace GARRETRA.EC.Directory.Model
       }
     }
 
-    // Copies server stream -> local file, local file -> server stream or server stream -> server stream in
-    // m_BufferSize pieces, with progress events; returns true when the receiver of the events cancelled.
-    private bool Pump( IBinaryStream input, IBinaryStream output, FileStream local, bool deassign )
+    // Opens the server streams and copies server stream -> local file, local file -> server stream or server stream ->
+    // server stream in m_BufferSize pieces, with progress events; returns true when the receiver of the events cancelled.
+    private bool Pump( Func<IBinaryStream> openInput, Func<IBinaryStream> openOutput, FileStream local, bool deassign )
     {
       bool cancelFlag = false;
       bool deleteFileOnCancel = true;
+      IBinaryStream input = null, output = null;
       try
       {
+        input = openInput == null ? null : openInput();
+        output = openOutput == null ? null : openOutput();
         long totalBytes = ( input == null ? local.Length : -1 );
         long bytesSoFar = 0;
         byte[] buffer = new byte[m_BufferSize];

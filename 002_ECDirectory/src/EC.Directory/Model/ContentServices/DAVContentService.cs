@@ -43,7 +43,7 @@ namespace GARRETRA.EC.Directory.Model
 		    String davPath = PathFromSBIP( sbip );
 		    if ( DavFile.Exists( davPath, DavContext ) )
 		    {
-		        String newDavPath = PathFromSBIP( ParentSBIP(sbip) + newName );
+		        String newDavPath = PathFromSBIP( ParentSBIP(sbip) + "/" + newName + sbip.Substring( sbip.LastIndexOf( '(' ) ) );
 		        s_Logger.DebugFormat( "Attempting to renaming DAV file: DAV path = \"{0}\", new path = \"{1}\"", davPath, newDavPath );
 		        DavFile.Move( davPath, newDavPath, DavContext );
 		        s_Logger.InfoFormat( "Renamed DAV file: DAV path = \"{0}\", new path = \"{1}\"", davPath, newDavPath );

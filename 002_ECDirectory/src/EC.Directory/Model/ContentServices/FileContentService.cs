@@ -44,7 +44,7 @@ namespace GARRETRA.EC.Directory.Model
 			// If the item does exist, then create the new file path, and rename the item
 		    if ( System.IO.File.Exists( filePath ) )
 		    {
-		        String newFilePath = ParentPath( filePath ) + "\\" + newName + "." + extension;
+		        String newFilePath = ParentPath( filePath ) + System.IO.Path.DirectorySeparatorChar + newName + "(" + extension + ")";
 		        s_Logger.InfoFormat( "Renaming file: path = \"{0}\", new name = \"{1}\"", filePath, newName );
 		        System.IO.File.Move( filePath, newFilePath );
 		    }
