@@ -22,31 +22,15 @@ namespace Tests.ECDirectory
     [Collection("Metadata repository")] // the repository setting is process-wide
     public class CommentTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TST004' Name='Foundation'>
-<Person Id='A5TST004.P0000001' Name='sasdemo' UsageVersion='1000000'>
- <Logins><Login Id='A5TST004.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST004.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
-<ServerContext Id='A5TST004.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST004.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TST004.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TST004.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<SoftwareComponent Id='A5TST004.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST004.F0000001' Name='Shared Data' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-<Tree Id='A5TST004.F0000002' Name='Reports' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST004.F0000001'/></ParentTree><Members>
- <Transformation Id='A5TST004.R0000001' Name='Sales Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'>
-  <ExternalIdentities><ExternalIdentity Id='A5TST004.X0000001' Name='GUID' Identifier='6f1c2a4e-93d2-4c1b-8a55-0d3e1f7b9c21'/></ExternalIdentities></Transformation>
- <Transformation Id='A5TST004.R0000002' Name='Cost Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></Members></Tree>
-<SoftwareComponent Id='A5TST004.J0000001' Name='Web Infra Platfrm Soap Svcs'><DeployedComponents><DeployedComponent Id='A5TST004.J0000002' Name='Registered GARRETRA Application'>
- <SourceConnections><TCPIPConnection Id='A5TST004.J0000003' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/soap'/></SourceConnections></DeployedComponent></DeployedComponents></SoftwareComponent>
-<SoftwareComponent Id='A5TST004.J0000004' Name='Web Infra Platfrm ClntAccss'><DeployedComponents><DeployedComponent Id='A5TST004.J0000005' Name='Registered GARRETRA Application'>
- <SourceConnections><TCPIPConnection Id='A5TST004.J0000006' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/SASWIPClientAccess'/></SourceConnections></DeployedComponent></DeployedComponents></SoftwareComponent>
-<SoftwareComponent Id='A5TST004.J0000007' Name='WIP' ClassIdentifier='webinfpltfm'><Notes><TextStore Id='A5TST004.J0000008' Name='Public Configuration Properties'
+        private const string c_Objects = @"<Tree Id='A5TST000.F0000002' Name='Reports' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000001'/></ParentTree><Members>
+ <Transformation Id='A5TST000.R0000001' Name='Sales Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'>
+  <ExternalIdentities><ExternalIdentity Id='A5TST000.X0000001' Name='GUID' Identifier='6f1c2a4e-93d2-4c1b-8a55-0d3e1f7b9c21'/></ExternalIdentities></Transformation>
+ <Transformation Id='A5TST000.R0000002' Name='Cost Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></Members></Tree>
+<SoftwareComponent Id='A5TST000.J0000004' Name='Web Infra Platfrm ClntAccss'><DeployedComponents><DeployedComponent Id='A5TST000.J0000005' Name='Registered GARRETRA Application'>
+ <SourceConnections><TCPIPConnection Id='A5TST000.J0000006' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/SASWIPClientAccess'/></SourceConnections></DeployedComponent></DeployedComponents></SoftwareComponent>
+<SoftwareComponent Id='A5TST000.J0000007' Name='WIP' ClassIdentifier='webinfpltfm'><Notes><TextStore Id='A5TST000.J0000008' Name='Public Configuration Properties'
  StoredText='webinfpltfm.configobj.version=9.4'/></Notes></SoftwareComponent>
-<ServiceComponent Id='A5TST004.H0000001' Name='EG_AMO_Access'>
- <PropertySets><PropertySet Id='A5TST004.H0000002' Name='Directive'><SetProperties><Property Id='A5TST004.H0000003' Name='uri' DefaultValue='/services/ReportRepositoryWebService'/></SetProperties></PropertySet></PropertySets>
- <Trees><Tree Id='A5TST004.H0000004' Name='Report Studio'><SoftwareComponents><SoftwareComponent Id='A5TST004.H0000005' Name='Web Report Studio'><DeployedComponents>
-  <DeployedComponent Id='A5TST004.H0000006' Name='Registered GARRETRA Application'><SourceConnections><TCPIPConnection Id='A5TST004.H0000007' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/SASWebReportStudio'/></SourceConnections></DeployedComponent>
- </DeployedComponents></SoftwareComponent></SoftwareComponents></Tree></Trees></ServiceComponent>
-<SoftwareComponent Id='A5TST004.K0000001' Name='GARRETRA Application Infrastructure'><PropertySets><PropertySet Id='A5TST004.K0000002' Name='Application Configuration'>
- <SetProperties><Property Id='A5TST004.K0000003' Name='WebApp.AuthDomain' DefaultValue='DefaultAuth'/></SetProperties></PropertySet></PropertySets></SoftwareComponent>
-</Repository>";
+" + Repository.WebServices;
         private const string c_Wip = @"<wip>
   <user><userid>sasdemo</userid><password>{0}</password></user>
   <objectTypes><type><id>0</id><name>Report</name></type></objectTypes>
@@ -55,11 +39,10 @@ namespace Tests.ECDirectory
 </wip>";
         private const string c_Sales = "/Shared Data/Reports/Sales Report(Report)", c_Cost = "/Shared Data/Reports/Cost Report(Report)";
 
-        private readonly string m_Repository = Path.Combine(Path.GetTempPath(), "oms-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly Repository m_Repository = new Repository();
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "comments-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> m_Refreshed = new List<string>();
         private WipServer m_Wip;
-        private Broker m_Broker;
 
         public CommentTests()
         {
@@ -70,11 +53,9 @@ namespace Tests.ECDirectory
         public void Dispose()
         {
             CommentManager.RefreshNeeded -= OnRefreshNeeded;
-            if (m_Broker != null)
-                m_Broker.Dispose();
+            m_Repository.Dispose();
             if (m_Wip != null)
                 m_Wip.Dispose();
-            File.Delete(m_Repository);
             Directory.Delete(m_Folder, true);
         }
 
@@ -89,13 +70,8 @@ namespace Tests.ECDirectory
         {
             m_Wip = new WipServer(XElement.Parse(string.Format(c_Wip, wipPassword)));
             WrsService.Register(m_Wip, "/SASWebReportStudio", 4.4f, "127.0.0.1", 8561);
-            File.WriteAllText(m_Repository, string.Format(c_Repository, new Uri(m_Wip.BaseUrl).Port));
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Repository);
-            var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
-            provider.ProviderName = "comments-" + Guid.NewGuid().ToString("N"); // a profile of its own: a comment session of its own
-            provider.Connect();
-            m_Broker = new Broker(provider);
-            return m_Broker;
+            m_Repository.Write(string.Format(c_Objects, new Uri(m_Wip.BaseUrl).Port));
+            return m_Repository.Connect("comments-" + Guid.NewGuid().ToString("N")); // a profile of its own: a comment session of its own
         }
 
         /// <summary>The comment counts of the two reports, by SBIP.</summary>

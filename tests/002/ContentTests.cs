@@ -28,58 +28,30 @@ namespace Tests.ECDirectory
     [Collection("Metadata repository")] // the repository setting and the content settings are process-wide
     public class ContentTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TST003' Name='Foundation'>
-<Person Id='A5TST003.P0000001' Name='sasdemo' UsageVersion='1000000'>
- <Logins><Login Id='A5TST003.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST003.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
-<ServerContext Id='A5TST003.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST003.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TST003.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TST003.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<SoftwareComponent Id='A5TST003.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST003.F0000001' Name='Team' Desc='Root Folder' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-<Tree Id='A5TST003.F0000002' Name='Q1' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST003.F0000001'/></ParentTree></Tree>
-<Tree Id='A5TST003.F0000003' Name='Reports' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST003.F0000001'/></ParentTree><Members>
- <Transformation Id='A5TST003.R0000001' Name='Sales Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></Members></Tree>
-<SoftwareComponent Id='A5TST003.J0000001' Name='Web Infra Platfrm Soap Svcs'><DeployedComponents><DeployedComponent Id='A5TST003.J0000002' Name='Registered GARRETRA Application'>
- <SourceConnections><TCPIPConnection Id='A5TST003.J0000003' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/soap'/></SourceConnections></DeployedComponent></DeployedComponents></SoftwareComponent>
-<ServiceComponent Id='A5TST003.H0000001' Name='EG_AMO_Access'>
- <PropertySets><PropertySet Id='A5TST003.H0000002' Name='Directive'><SetProperties><Property Id='A5TST003.H0000003' Name='uri' DefaultValue='/services/ReportRepositoryWebService'/></SetProperties></PropertySet></PropertySets>
- <Trees><Tree Id='A5TST003.H0000004' Name='Report Studio'><SoftwareComponents><SoftwareComponent Id='A5TST003.H0000005' Name='Web Report Studio'><DeployedComponents>
-  <DeployedComponent Id='A5TST003.H0000006' Name='Registered GARRETRA Application'><SourceConnections><TCPIPConnection Id='A5TST003.H0000007' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/SASWebReportStudio'/></SourceConnections></DeployedComponent>
- </DeployedComponents></SoftwareComponent></SoftwareComponents></Tree></Trees></ServiceComponent>
-<SoftwareComponent Id='A5TST003.K0000001' Name='GARRETRA Application Infrastructure'><PropertySets><PropertySet Id='A5TST003.K0000002' Name='Application Configuration'>
- <SetProperties><Property Id='A5TST003.K0000003' Name='WebApp.AuthDomain' DefaultValue='DefaultAuth'/></SetProperties></PropertySet></PropertySets></SoftwareComponent>
-</Repository>";
+        private const string c_Objects = @"<Tree Id='A5TST000.F0000002' Name='Q1' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000001'/></ParentTree></Tree>
+<Tree Id='A5TST000.F0000003' Name='Reports' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000001'/></ParentTree><Members>
+ <Transformation Id='A5TST000.R0000001' Name='Sales Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></Members></Tree>
+" + Repository.WebServices;
         private const string c_Stored = "/Team/Q1/Plan(Project.EG)", c_Moved = "/Team/Q2/Plan(Project.EG)";
 
-        private readonly string m_Repository = Path.Combine(Path.GetTempPath(), "oms-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly Repository m_Repository = new Repository();
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
         private readonly WipServer m_Wip = new WipServer(null);
-        private Broker m_Broker;
 
         public ContentTests()
         {
-            System.IO.File.WriteAllText(m_Repository, String.Format(c_Repository, new Uri(m_Wip.BaseUrl).Port));
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Repository);
+            m_Repository.Write(String.Format(c_Objects, new Uri(m_Wip.BaseUrl).Port), "Team");
             System.IO.Directory.CreateDirectory(m_Folder);
         }
 
         public void Dispose()
         {
-            if (m_Broker != null)
-                m_Broker.Dispose();
+            m_Repository.Dispose();
             m_Wip.Dispose();
             SystemSettings.Reset("Directory.ContentService");
             SystemSettings.Reset("Directory.FileURI");
             SystemSettings.Reset("Directory.DAVURI");
-            System.IO.File.Delete(m_Repository);
             System.IO.Directory.Delete(m_Folder, true);
-        }
-
-        private Broker Connect()
-        {
-            var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
-            provider.Connect();
-            m_Broker = new Broker(provider);
-            return m_Broker;
         }
 
         private string Local(string name, string text)
@@ -103,7 +75,7 @@ namespace Tests.ECDirectory
         /// </summary>
         private void StoreRenameAndDelete(Func<string, string> stored, Func<string, bool> folderStored)
         {
-            Broker broker = Connect();
+            Broker broker = m_Repository.Connect();
             var q1 = (OMFolder)broker.GetObject("/Team/Q1(Folder)");
             var project = (EGProject)broker.NewObject(typeof(EGProject));
             project.Name = "Draft";
@@ -171,7 +143,7 @@ namespace Tests.ECDirectory
         {
             SoapServices.Register(m_Wip);
             SystemSettings.Set("Directory.ContentService", "WIP");
-            Broker broker = Connect();
+            Broker broker = m_Repository.Connect();
             var q1 = (OMFolder)broker.GetObject("/Team/Q1(Folder)");
             var project = (EGProject)broker.NewObject(typeof(EGProject));
             project.Name = "Plan";
@@ -216,7 +188,7 @@ namespace Tests.ECDirectory
                     + "</itemExistsDAVServiceInterfaceResponse></soap:Body></soap:Envelope>");
                 ctx.Response.OutputStream.Write(reply, 0, reply.Length);
             });
-            Broker broker = Connect();
+            Broker broker = m_Repository.Connect();
             var proxy = new DAVServiceProxy { Url = m_Wip.BaseUrl + "record" };
             var policy = new Policy();
             policy.Assertions.Add(new CustomPolicyAssertion());
@@ -245,7 +217,7 @@ namespace Tests.ECDirectory
         public void GuidProxyAsksTheRenderingServiceForVersionAndObjectGuids()
         {
             WrsService.Register(m_Wip, "/SASWebReportStudio", 4.4f, "127.0.0.1", 8561);
-            Broker broker = Connect();
+            Broker broker = m_Repository.Connect();
 
             Assert.Equal(4.4, GUIDProxy.GetVersion(broker), 3);
 
@@ -253,8 +225,8 @@ namespace Tests.ECDirectory
             Guid parsed;
             Assert.True(Guid.TryParse(guid, out parsed));
             Assert.Equal(guid, GUIDProxy.GetGUID(broker, "/Team/Reports/Sales Report(Report)"));
-            Assert.Contains(guid, System.IO.File.ReadAllText(m_Repository));
-            Assert.Equal(guid, ((OMBase)Connect().GetObject("/Team/Reports/Sales Report(Report)")).GUID);
+            Assert.Contains(guid, System.IO.File.ReadAllText(m_Repository.Path));
+            Assert.Equal(guid, ((OMBase)m_Repository.Connect().GetObject("/Team/Reports/Sales Report(Report)")).GUID);
 
             var missing = Assert.Throws<SDSException>(() => GUIDProxy.GetGUID(broker, "/Team/Reports/Missing(Report)"));
             Assert.Contains("Missing", missing.InnerException.Message);

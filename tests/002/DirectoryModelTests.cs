@@ -20,58 +20,34 @@ namespace Tests.ECDirectory
     [Collection("Metadata repository")] // the repository setting and the servers' workspace pools are process-wide
     public class DirectoryModelTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TST002' Name='Foundation'>
-<Person Id='A5TST002.P0000001' Name='sasdemo' DisplayName='SAS Demo' UsageVersion='1000000'>
- <Logins><Login Id='A5TST002.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST002.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
-<ServerContext Id='A5TST002.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST002.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TST002.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TST002.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<ServerContext Id='A5TST002.W0000001' Name='GARRETRAApp' Desc='App server' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
- <LogicalServer Id='A5TST002.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TST002.W0000003' Name='App Server'>
-  <SourceConnections><TCPIPConnection Id='A5TST002.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TST002.D0000001'/></Domain></TCPIPConnection></SourceConnections>
- </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
-<SoftwareComponent Id='A5TST002.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST002.F0000001' Name='Shared Data' Desc='Root Folder' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-<Tree Id='A5TST002.F0000002' Name='Reports' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST002.F0000001'/></ParentTree><Members>
- <ClassifierMap Id='A5TST002.R0000001' Name='Sales SP' PublicType='StoredProcess' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='2000000'><ComputeLocations><ServerContext ObjRef='A5TST002.W0000001'/></ComputeLocations></ClassifierMap>
- <ClassifierMap Id='A5TST002.R0000002' Name='Sales Project' PublicType='Project.EG' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' TransformRole='Project' UsageVersion='1000000'/>
- <Transformation Id='A5TST002.R0000003' Name='Sales Map' PublicType='InformationMap.Relational' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/>
- <Transformation Id='A5TST002.R0000008' Name='Sales Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/>
- <Transformation Id='A5TST002.R0000009' Name='Sales Board' PublicType='Report.Component' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/>
+        private const string c_Objects = @"<Tree Id='A5TST000.F0000002' Name='Reports' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000001'/></ParentTree><Members>
+ <ClassifierMap Id='A5TST000.R0000001' Name='Sales SP' PublicType='StoredProcess' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='2000000'><ComputeLocations><ServerContext ObjRef='A5TST000.W0000001'/></ComputeLocations></ClassifierMap>
+ <ClassifierMap Id='A5TST000.R0000002' Name='Sales Project' PublicType='Project.EG' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' TransformRole='Project' UsageVersion='1000000'/>
+ <Transformation Id='A5TST000.R0000003' Name='Sales Map' PublicType='InformationMap.Relational' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/>
+ <Transformation Id='A5TST000.R0000008' Name='Sales Report' PublicType='Report' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/>
+ <Transformation Id='A5TST000.R0000009' Name='Sales Board' PublicType='Report.Component' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='02Feb2024:11:30:00' UsageVersion='1000000'/>
 </Members></Tree>
-<SoftwareComponent Id='A5TST002.E0000001' Name='Enterprise Guide'><SoftwareTrees><Tree Id='A5TST002.E0000002' Name='ApplicationActions'>
- <Members><ApplicationAction Id='A5TST002.E0000003' Name='Export' ActionIdentifier='ExportData' ActionType='Feature'/></Members></Tree></SoftwareTrees></SoftwareComponent>
-</Repository>";
+<SoftwareComponent Id='A5TST000.E0000001' Name='Enterprise Guide'><SoftwareTrees><Tree Id='A5TST000.E0000002' Name='ApplicationActions'>
+ <Members><ApplicationAction Id='A5TST000.E0000003' Name='Export' ActionIdentifier='ExportData' ActionType='Feature'/></Members></Tree></SoftwareTrees></SoftwareComponent>";
 
-        private readonly string m_Repository = Path.Combine(Path.GetTempPath(), "oms-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly Repository m_Repository = new Repository();
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "ecdir-" + Guid.NewGuid().ToString("N"));
-        private Broker m_Broker;
 
         public DirectoryModelTests()
         {
-            System.IO.File.WriteAllText(m_Repository, c_Repository);
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Repository);
+            m_Repository.Write(c_Objects);
             System.IO.Directory.CreateDirectory(m_Folder);
         }
 
         public void Dispose()
         {
-            if (m_Broker != null)
-                m_Broker.Dispose();
-            System.IO.File.Delete(m_Repository);
+            m_Repository.Dispose();
             System.IO.Directory.Delete(m_Folder, true);
-        }
-
-        private Broker Connect()
-        {
-            var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
-            provider.Connect();
-            m_Broker = new Broker(provider);
-            return m_Broker;
         }
 
         private Server App()
         {
-            return (Server)Connect().Root.Servers["GARRETRAApp"];
+            return (Server)m_Repository.Connect().Root.Servers["GARRETRAApp"];
         }
 
         private string Local(string name, string text)
@@ -89,7 +65,7 @@ namespace Tests.ECDirectory
             SystemSettings.Set("Directory.FileURI", content);
             try
             {
-                Broker broker = Connect();
+                Broker broker = m_Repository.Connect();
 
                 Assert.True(broker.Root.Servers.Contains("GARRETRAApp"));
                 Assert.True(broker.Root.Servers.Contains("local"));
@@ -152,9 +128,9 @@ namespace Tests.ECDirectory
             Assert.Throws<SDSException>(() => server.AssignLibrary("MYLIB", "BASE", m_Folder, ""));
             ws.DataService.DeassignLibref("MYLIB");
 
-            using (var binding = new ServerBinding("GARRETRAApp", m_Broker))
+            using (var binding = new ServerBinding("GARRETRAApp", m_Repository.Broker))
                 Assert.True(binding.Server.IsConnected);
-            Assert.Throws<ArgumentException>(() => new ServerBinding("Nowhere", m_Broker));
+            Assert.Throws<ArgumentException>(() => new ServerBinding("Nowhere", m_Repository.Broker));
 
             server.Disconnect();
             Assert.False(server.IsConnected);
@@ -179,9 +155,9 @@ namespace Tests.ECDirectory
             file.Name = "renamed.sas";
             file.Update();
             Assert.True(System.IO.File.Exists(Path.Combine(m_Folder, "sub", "renamed.sas")));
-            m_Broker.DeleteObject(file);
+            m_Repository.Broker.DeleteObject(file);
             Assert.False(System.IO.File.Exists(Path.Combine(m_Folder, "sub", "renamed.sas")));
-            m_Broker.DeleteObject(subFolder);
+            m_Repository.Broker.DeleteObject(subFolder);
             Assert.False(System.IO.Directory.Exists(Path.Combine(m_Folder, "sub")));
 
             GARRETRAWorkspace ws = server.GetWorkspace();
@@ -339,7 +315,7 @@ namespace Tests.ECDirectory
             Assert.True(ModelFile.IsValidName("readme.TXT", server));
             Assert.False(ModelFile.IsValidName("a:b", server));
 
-            Func<string, string, GARRETRA.EC.ColumnType> type = (t, f) => new Column("X", m_Broker.Root, t, "8", f, "", "", 0, 0).DataType;
+            Func<string, string, GARRETRA.EC.ColumnType> type = (t, f) => new Column("X", m_Repository.Broker.Root, t, "8", f, "", "", 0, 0).DataType;
             Assert.Equal(GARRETRA.EC.ColumnType.Date, type("num", "DATE9."));
             Assert.Equal(GARRETRA.EC.ColumnType.Numeric, type("num", "BEST12."));
             Assert.Equal(GARRETRA.EC.ColumnType.Character, type("char", "$20."));
@@ -348,7 +324,7 @@ namespace Tests.ECDirectory
         [Fact]
         public void ActionAuthorizationMapRefusesOnlyTheActionsMarkedUnauthorized()
         {
-            Broker broker = Connect();
+            Broker broker = m_Repository.Connect();
             try
             {
                 new GARRETRA.EC.Directory.Model.Action("<Action><Name>Export</Name><ProgID>ExportData</ProgID><Type>Feature</Type><Authorized>False</Authorized></Action>", broker.Root);

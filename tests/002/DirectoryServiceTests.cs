@@ -21,68 +21,44 @@ namespace Tests.ECDirectory
     [Collection("Metadata repository")] // the repository setting and the servers' workspace pools are process-wide
     public class DirectoryServiceTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TST003' Name='Foundation'>
-<Person Id='A5TST003.P0000001' Name='sasdemo' DisplayName='SAS Demo' UsageVersion='1000000'>
- <Logins><Login Id='A5TST003.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST003.D0000001' Name='DefaultAuth'/></Domain></Login></Logins></Person>
-<ServerContext Id='A5TST003.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST003.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TST003.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TST003.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<ServerContext Id='A5TST003.W0000001' Name='GARRETRAApp' Desc='App server' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
- <LogicalServer Id='A5TST003.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TST003.W0000003' Name='App Server'>
-  <SourceConnections><TCPIPConnection Id='A5TST003.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TST003.D0000001'/></Domain></TCPIPConnection></SourceConnections>
- </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
-<SoftwareComponent Id='A5TST003.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST003.F0000001' Name='Shared Data' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-<Tree Id='A5TST003.F0000002' Name='Sales' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST003.F0000001'/></ParentTree><Members>
- <ClassifierMap Id='A5TST003.R0000001' Name='Sales Summary' PublicType='StoredProcess' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='2000000'/>
- <ClassifierMap Id='A5TST003.R0000002' Name='Sales Project' PublicType='Project.EG' TransformRole='Project' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'/>
- <Transformation Id='A5TST003.R0000003' Name='Sales Map' PublicType='InformationMap.Relational' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'/>
+        private const string c_Objects = @"<Tree Id='A5TST000.F0000002' Name='Sales' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000001'/></ParentTree><Members>
+ <ClassifierMap Id='A5TST000.R0000001' Name='Sales Summary' PublicType='StoredProcess' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='2000000'/>
+ <ClassifierMap Id='A5TST000.R0000002' Name='Sales Project' PublicType='Project.EG' TransformRole='Project' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'/>
+ <Transformation Id='A5TST000.R0000003' Name='Sales Map' PublicType='InformationMap.Relational' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'/>
 </Members></Tree>
-<Tree Id='A5TST003.F0000003' Name='Archive' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2020:10:00:00' MetadataUpdated='01Jan2020:10:00:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST003.F0000002'/></ParentTree><Members>
- <ClassifierMap Id='A5TST003.R0000004' Name='Old Sales' PublicType='StoredProcess' MetadataCreated='15Jun2020:10:00:00' MetadataUpdated='15Jun2020:10:00:00' UsageVersion='2000000'/>
+<Tree Id='A5TST000.F0000003' Name='Archive' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2020:10:00:00' MetadataUpdated='01Jan2020:10:00:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000002'/></ParentTree><Members>
+ <ClassifierMap Id='A5TST000.R0000004' Name='Old Sales' PublicType='StoredProcess' MetadataCreated='15Jun2020:10:00:00' MetadataUpdated='15Jun2020:10:00:00' UsageVersion='2000000'/>
 </Members></Tree>
-<Tree Id='A5TST003.F0000004' Name='Marketing' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST003.F0000001'/></ParentTree><Members>
- <ClassifierMap Id='A5TST003.R0000005' Name='Campaign' Desc='Sales push' PublicType='StoredProcess' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='2000000'/>
-</Members></Tree>
-</Repository>";
+<Tree Id='A5TST000.F0000004' Name='Marketing' TreeType='BIP Folder' PublicType='Folder' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000001'/></ParentTree><Members>
+ <ClassifierMap Id='A5TST000.R0000005' Name='Campaign' Desc='Sales push' PublicType='StoredProcess' MetadataCreated='01Jan2024:10:00:00' MetadataUpdated='01Jan2024:10:00:00' UsageVersion='2000000'/>
+</Members></Tree>";
 
         private const string c_Types = "<Types><Type>GARRETRA.EC.Directory.Model.OMFolder</Type><Type>GARRETRA.EC.Directory.Model.StoredProcess</Type>"
                                        + "<Type>GARRETRA.EC.Directory.Model.EGProject</Type></Types>";
 
-        private readonly string m_Repository = Path.Combine(Path.GetTempPath(), "oms-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly Repository m_Repository = new Repository();
         private readonly string m_AppData = Path.Combine(Path.GetTempPath(), "appdata-" + Guid.NewGuid().ToString("N"));
         private readonly string m_OldAppData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private Broker m_Broker;
         private DirectoryService m_Service;
 
         public DirectoryServiceTests()
         {
-            System.IO.File.WriteAllText(m_Repository, c_Repository);
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Repository);
+            m_Repository.Write(c_Objects);
             // the user's application data folder (Mono takes it from XDG_CONFIG_HOME)
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_AppData);
         }
 
         public void Dispose()
         {
-            if (m_Broker != null)
-                m_Broker.Dispose();
+            m_Repository.Dispose();
             if (m_Service != null)
             {
                 m_Service.Dispose();
                 GARRETRA.EC.Utilities.Util.CurrentSession.AddCachedObject(typeof(DirectoryService).FullName, null);
             }
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_OldAppData);
-            System.IO.File.Delete(m_Repository);
             if (System.IO.Directory.Exists(m_AppData))
                 System.IO.Directory.Delete(m_AppData, true);
-        }
-
-        private Broker Connect()
-        {
-            var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
-            provider.Connect();
-            m_Broker = new Broker(provider);
-            return m_Broker;
         }
 
         /// <summary>An RMP call of the session's DirectoryService, as the remote side sends it.</summary>
@@ -138,10 +114,10 @@ namespace Tests.ECDirectory
         [Fact]
         public void SearchRulesNarrowTheResults()
         {
-            Connect();
+            m_Repository.Connect();
             Func<string, int, List<string>> run = (xml, expected) =>
             {
-                using (var search = new Search(m_Broker))
+                using (var search = new Search(m_Repository.Broker))
                     return Run(h => search.SearchResultsReady += h, () => search.StartSearch(xml, false), expected);
             };
 
@@ -163,7 +139,7 @@ namespace Tests.ECDirectory
         [Fact]
         public void SavedSearchesAreWrittenUnderApplicationDataAndReadBack()
         {
-            using (var search = new Search(Connect()))
+            using (var search = new Search(m_Repository.Connect()))
             {
                 Assert.Empty(search.SavedSearches); // none saved yet
 
@@ -175,7 +151,7 @@ namespace Tests.ECDirectory
                 search.SaveSearches(searches);
 
                 Assert.True(System.IO.File.Exists(Path.Combine(m_AppData, "SAS", "SharedSettings", "6.1", "Search.xml")));
-                using (var again = new Search(m_Broker))
+                using (var again = new Search(m_Repository.Broker))
                     Assert.Equal(searches.OrderBy(p => p.Key), again.SavedSearches.OrderBy(p => p.Key));
             }
         }

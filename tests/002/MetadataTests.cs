@@ -18,63 +18,48 @@ namespace Tests.ECDirectory
     [Collection("Metadata repository")] // the repository setting is process-wide
     public class MetadataTests : IDisposable
     {
-        private const string c_Repository = @"<Repository Id='A0000001.A5TST001' Name='Foundation'>
-<Person Id='A5TST001.P0000001' Name='sasdemo' DisplayName='SAS Demo' UsageVersion='1000000'>
- <Logins><Login Id='A5TST001.L0000001' UserID='sasdemo' Password='pw'><Domain><AuthenticationDomain Id='A5TST001.D0000001' Name='DefaultAuth'/></Domain></Login></Logins>
- <IdentityGroups><IdentityGroup Id='A5TST001.G0000001' Name='Analysts' DisplayName='Analysts' UsageVersion='1000000'>
-  <Logins><Login Id='A5TST001.L0000002' UserID='dbuser' Password='dbpw'><Domain><AuthenticationDomain Id='A5TST001.D0000002' Name='OracleAuth'/></Domain></Login></Logins>
- </IdentityGroup></IdentityGroups></Person>
-<Person Id='A5TST001.P0000002' Name='guest' UsageVersion='1000000'/>
-<IdentityGroup Id='A5TST001.G0000002' Name='Admins' GroupType='ROLE' UsageVersion='1000000'/>
-<ServerContext Id='A5TST001.M0000001' Name='GARRETRAMeta'><UsingComponents><LogicalServer Id='A5TST001.M0000002' Name='Meta Logical' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'>
- <UsingComponents><ServerComponent Id='A5TST001.M0000003' Name='Meta Server'><SourceConnections><TCPIPConnection Id='A5TST001.M0000004' HostName='127.0.0.1' Port='8561'/></SourceConnections></ServerComponent></UsingComponents>
-</LogicalServer></UsingComponents></ServerContext>
-<ServerContext Id='A5TST001.W0000001' Name='GARRETRAApp' Desc='App server' ClassIdentifier='GARRETRA Application Server' UsageVersion='1000000'><UsingComponents>
- <LogicalServer Id='A5TST001.W0000002' Name='App Workspace' ClassIdentifier='440196D4-90F0-11D0-9F41-00A024BB830C'><UsingComponents><ServerComponent Id='A5TST001.W0000003' Name='App Server'>
-  <SourceConnections><TCPIPConnection Id='A5TST001.W0000004' HostName='127.0.0.1' Port='8591'><Domain><AuthenticationDomain ObjRef='A5TST001.D0000001'/></Domain></TCPIPConnection></SourceConnections>
- </ServerComponent></UsingComponents></LogicalServer></UsingComponents></ServerContext>
-<GARRETRALibrary Id='A5TST001.B0000001' Name='Sales Lib' Libref='SALES' Engine='BASE' IsDBMSLibname='0' IsPreassigned='0' UsageVersion='1000000'>
- <DeployedComponents><ServerContext ObjRef='A5TST001.W0000001'/></DeployedComponents>
- <UsingPackages><Directory Id='A5TST001.B0000002' Name='Sales Dir' DirectoryName='/data/sales'/></UsingPackages>
- <Properties><Property Id='A5TST001.B0000003' Name='ACCESS' PropertyName='ACCESS' Delimiter='=' DefaultValue='READONLY'/></Properties></GARRETRALibrary>
-<SoftwareComponent Id='A5TST001.C0000001' Name='BIP Service'><SoftwareTrees><Tree Id='A5TST001.F0000001' Name='Shared Data' Desc='Root Folder' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'/></SoftwareTrees></SoftwareComponent>
-<Tree Id='A5TST001.F0000002' Name='Reports' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST001.F0000001'/></ParentTree><Members>
- <ClassifierMap Id='A5TST001.R0000001' Name='Sales SP' PublicType='StoredProcess' UsageVersion='2000000'><ComputeLocations><ServerContext ObjRef='A5TST001.W0000001'/></ComputeLocations></ClassifierMap>
- <ClassifierMap Id='A5TST001.R0000002' Name='Sales Project' PublicType='Project.EG' TransformRole='Project' UsageVersion='1000000'><TransformationSources><PhysicalTable ObjRef='A5TST001.R0000004'/></TransformationSources></ClassifierMap>
- <Transformation Id='A5TST001.R0000003' Name='Sales Map' PublicType='InformationMap.Relational' UsageVersion='1000000'><TransformationSources><PhysicalTable ObjRef='A5TST001.R0000004'/></TransformationSources></Transformation>
- <PhysicalTable Id='A5TST001.R0000004' Name='CLASS' GARRETRATableName='CLASS' PublicType='Table' UsageVersion='1000000'><TablePackage><GARRETRALibrary ObjRef='A5TST001.B0000001'/></TablePackage></PhysicalTable>
- <Cube Id='A5TST001.R0000005' Name='Sales Cube' PublicType='Cube' UsageVersion='5000000'><AssociatedOLAPSchema><OLAPSchema Id='A5TST001.R0000006' Name='Sales Schema'><DeployedComponents><ServerContext Id='A5TST001.R0000007' Name='OLAP App'/></DeployedComponents></OLAPSchema></AssociatedOLAPSchema></Cube>
- <Transformation Id='A5TST001.R0000008' Name='Sales Report' PublicType='Report' UsageVersion='1000000'/>
- <Prompt Id='A5TST001.R0000009' Name='Region' PublicType='Prompt' UsageVersion='1000000'/>
+        private const string c_Groups = @"
+ <IdentityGroups><IdentityGroup Id='A5TST000.G0000001' Name='Analysts' DisplayName='Analysts' UsageVersion='1000000'>
+  <Logins><Login Id='A5TST000.L0000002' UserID='dbuser' Password='dbpw'><Domain><AuthenticationDomain Id='A5TST000.D0000002' Name='OracleAuth'/></Domain></Login></Logins>
+ </IdentityGroup></IdentityGroups>";
+        private const string c_Objects = @"<Person Id='A5TST000.P0000002' Name='guest' UsageVersion='1000000'/>
+<IdentityGroup Id='A5TST000.G0000002' Name='Admins' GroupType='ROLE' UsageVersion='1000000'/>
+<GARRETRALibrary Id='A5TST000.B0000001' Name='Sales Lib' Libref='SALES' Engine='BASE' IsDBMSLibname='0' IsPreassigned='0' UsageVersion='1000000'>
+ <DeployedComponents><ServerContext ObjRef='A5TST000.W0000001'/></DeployedComponents>
+ <UsingPackages><Directory Id='A5TST000.B0000002' Name='Sales Dir' DirectoryName='/data/sales'/></UsingPackages>
+ <Properties><Property Id='A5TST000.B0000003' Name='ACCESS' PropertyName='ACCESS' Delimiter='=' DefaultValue='READONLY'/></Properties></GARRETRALibrary>
+<Tree Id='A5TST000.F0000002' Name='Reports' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000001'/></ParentTree><Members>
+ <ClassifierMap Id='A5TST000.R0000001' Name='Sales SP' PublicType='StoredProcess' UsageVersion='2000000'><ComputeLocations><ServerContext ObjRef='A5TST000.W0000001'/></ComputeLocations></ClassifierMap>
+ <ClassifierMap Id='A5TST000.R0000002' Name='Sales Project' PublicType='Project.EG' TransformRole='Project' UsageVersion='1000000'><TransformationSources><PhysicalTable ObjRef='A5TST000.R0000004'/></TransformationSources></ClassifierMap>
+ <Transformation Id='A5TST000.R0000003' Name='Sales Map' PublicType='InformationMap.Relational' UsageVersion='1000000'><TransformationSources><PhysicalTable ObjRef='A5TST000.R0000004'/></TransformationSources></Transformation>
+ <PhysicalTable Id='A5TST000.R0000004' Name='CLASS' GARRETRATableName='CLASS' PublicType='Table' UsageVersion='1000000'><TablePackage><GARRETRALibrary ObjRef='A5TST000.B0000001'/></TablePackage></PhysicalTable>
+ <Cube Id='A5TST000.R0000005' Name='Sales Cube' PublicType='Cube' UsageVersion='5000000'><AssociatedOLAPSchema><OLAPSchema Id='A5TST000.R0000006' Name='Sales Schema'><DeployedComponents><ServerContext Id='A5TST000.R0000007' Name='OLAP App'/></DeployedComponents></OLAPSchema></AssociatedOLAPSchema></Cube>
+ <Transformation Id='A5TST000.R0000008' Name='Sales Report' PublicType='Report' UsageVersion='1000000'/>
+ <Prompt Id='A5TST000.R0000009' Name='Region' PublicType='Prompt' UsageVersion='1000000'/>
 </Members></Tree>
-<Tree Id='A5TST001.F0000003' Name='Archive' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST001.F0000002'/></ParentTree></Tree>
-<SoftwareComponent Id='A5TST001.E0000001' Name='Enterprise Guide'><SoftwareTrees><Tree Id='A5TST001.E0000002' Name='ApplicationActions'>
- <Members><ApplicationAction Id='A5TST001.E0000003' Name='Export' ActionIdentifier='ExportData' ActionType='Feature'/></Members></Tree></SoftwareTrees></SoftwareComponent>
-<ServiceComponent Id='A5TST001.H0000001' Name='DisplayDashboard'>
- <PropertySets><PropertySet Id='A5TST001.H0000002' Name='Directive'><SetProperties><Property Id='A5TST001.H0000003' Name='uri' DefaultValue='/show.do'/></SetProperties></PropertySet></PropertySets>
- <Trees><Tree Id='A5TST001.H0000004' Name='Dashboards'><SoftwareComponents><SoftwareComponent Id='A5TST001.H0000005' Name='BI Dashboard'><DeployedComponents>
-  <DeployedComponent Id='A5TST001.H0000006' Name='Registered GARRETRA Application'><SourceConnections><TCPIPConnection Id='A5TST001.H0000007' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='8080' Service='/Dashboard'/></SourceConnections></DeployedComponent>
+<Tree Id='A5TST000.F0000003' Name='Archive' TreeType='BIP Folder' PublicType='Folder' UsageVersion='1000000'><ParentTree><Tree ObjRef='A5TST000.F0000002'/></ParentTree></Tree>
+<SoftwareComponent Id='A5TST000.E0000001' Name='Enterprise Guide'><SoftwareTrees><Tree Id='A5TST000.E0000002' Name='ApplicationActions'>
+ <Members><ApplicationAction Id='A5TST000.E0000003' Name='Export' ActionIdentifier='ExportData' ActionType='Feature'/></Members></Tree></SoftwareTrees></SoftwareComponent>
+<ServiceComponent Id='A5TST000.H0000001' Name='DisplayDashboard'>
+ <PropertySets><PropertySet Id='A5TST000.H0000002' Name='Directive'><SetProperties><Property Id='A5TST000.H0000003' Name='uri' DefaultValue='/show.do'/></SetProperties></PropertySet></PropertySets>
+ <Trees><Tree Id='A5TST000.H0000004' Name='Dashboards'><SoftwareComponents><SoftwareComponent Id='A5TST000.H0000005' Name='BI Dashboard'><DeployedComponents>
+  <DeployedComponent Id='A5TST000.H0000006' Name='Registered GARRETRA Application'><SourceConnections><TCPIPConnection Id='A5TST000.H0000007' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='8080' Service='/Dashboard'/></SourceConnections></DeployedComponent>
  </DeployedComponents></SoftwareComponent></SoftwareComponents></Tree></Trees></ServiceComponent>
-<SoftwareComponent Id='A5TST001.J0000001' Name='Web Infra Platfrm Soap Svcs'><DeployedComponents><DeployedComponent Id='A5TST001.J0000002' Name='Registered GARRETRA Application'>
- <SourceConnections><TCPIPConnection Id='A5TST001.J0000003' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='{0}' Service='/soap'/></SourceConnections></DeployedComponent></DeployedComponents></SoftwareComponent>
-<SoftwareComponent Id='A5TST001.J0000004' Name='WIP' ClassIdentifier='webinfpltfm'><Notes><TextStore Id='A5TST001.J0000005' Name='Public Configuration Properties'
+<SoftwareComponent Id='A5TST000.J0000004' Name='WIP' ClassIdentifier='webinfpltfm'><Notes><TextStore Id='A5TST000.J0000005' Name='Public Configuration Properties'
  StoredText='theme=dark&#10;logon.url=http://127.0.0.1/logon?app=eg'/></Notes></SoftwareComponent>
-</Repository>";
+" + Repository.WebServices;
 
-        private readonly string m_Path = Path.Combine(Path.GetTempPath(), "oms-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly Repository m_Repository = new Repository();
 
         private void WriteRepository(int wipPort)
         {
-            File.WriteAllText(m_Path, string.Format(c_Repository, wipPort));
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Path);
+            m_Repository.Write(string.Format(c_Objects, wipPort), user: c_Groups);
         }
 
         private OMSProvider Connect(int wipPort = 1)
         {
             WriteRepository(wipPort);
-            var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
-            provider.Connect();
-            return provider;
+            return m_Repository.Provider();
         }
 
         private static XElement Single(List<string> xml, string name)
@@ -84,7 +69,7 @@ namespace Tests.ECDirectory
 
         public void Dispose()
         {
-            File.Delete(m_Path);
+            m_Repository.Dispose();
         }
 
         [Fact]
@@ -144,15 +129,15 @@ namespace Tests.ECDirectory
             Assert.Equal("/Shared Data", (string)Single(root, "Shared Data").Element("RootPath"));
             Assert.Equal("/sasdemo/My Folder", (string)Single(root, "My Folder").Element("RootPath"));
 
-            string[] reports = { "OMFolder", "Reports", "A5TST001.F0000002", "/Shared Data/Reports" };
+            string[] reports = { "OMFolder", "Reports", "A5TST000.F0000002", "/Shared Data/Reports" };
             Assert.Equal("Archive", (string)XElement.Parse(provider.GetObjects("OMFolder", reports).Single()).Element("Name"));
             Assert.Equal("GARRETRAApp", (string)Single(provider.GetObjects("StoredProcess", reports), "Sales SP").Element("Server"));
             Assert.Equal("GARRETRAApp/Sales Lib/CLASS", (string)Single(provider.GetObjects("EGProject", reports), "Sales Project").Element("Sources").Element("Dataset"));
             Assert.Equal("Relational", (string)Single(provider.GetObjects("InformationMap", reports), "Sales Map").Element("DataType"));
             Assert.Equal("Sales Lib", (string)Single(provider.GetObjects("OMDataset", reports), "CLASS").Element("Library"));
             Assert.Equal("OLAP App", (string)Single(provider.GetObjects("OMCube", reports), "Sales Cube").Element("Server"));
-            Assert.Equal("A5TST001.R0000008", (string)Single(provider.GetObjects("Report", reports), "Sales Report").Element("ID"));
-            Assert.Equal("A5TST001.R0000009", (string)Single(provider.GetObjects("Prompt", reports), "Region").Element("ID"));
+            Assert.Equal("A5TST000.R0000008", (string)Single(provider.GetObjects("Report", reports), "Sales Report").Element("ID"));
+            Assert.Equal("A5TST000.R0000009", (string)Single(provider.GetObjects("Prompt", reports), "Region").Element("ID"));
         }
 
         [Fact]
@@ -183,17 +168,17 @@ namespace Tests.ECDirectory
         public void WriteAndDeleteFolderFileProjectLoginAndAction()
         {
             var provider = Connect();
-            string[] reports = { "OMFolder", "Reports", "A5TST001.F0000002", "/Shared Data/Reports" };
+            string[] reports = { "OMFolder", "Reports", "A5TST000.F0000002", "/Shared Data/Reports" };
 
-            provider.PutObject("OMFolder", "<OMFolder><Name>New</Name><ParentID>A5TST001.F0000003</ParentID>" +
-                "<AccessList><User Name='sasdemo' ID='A5TST001.P0000001' Access='R'/></AccessList></OMFolder>");
-            provider.PutObject("OMFile", "<File><Name>notes.txt</Name><ParentID>A5TST001.F0000002</ParentID></File>");
-            provider.PutObject("EGProject", "<EGProject><Name>Q1</Name><ParentID>A5TST001.F0000002</ParentID><Sources><OMDataset>A5TST001.R0000004</OMDataset></Sources></EGProject>");
+            provider.PutObject("OMFolder", "<OMFolder><Name>New</Name><ParentID>A5TST000.F0000003</ParentID>" +
+                "<AccessList><User Name='sasdemo' ID='A5TST000.P0000001' Access='R'/></AccessList></OMFolder>");
+            provider.PutObject("OMFile", "<File><Name>notes.txt</Name><ParentID>A5TST000.F0000002</ParentID></File>");
+            provider.PutObject("EGProject", "<EGProject><Name>Q1</Name><ParentID>A5TST000.F0000002</ParentID><Sources><OMDataset>A5TST000.R0000004</OMDataset></Sources></EGProject>");
             provider.PutObject("Login", "<LOGIN><AuthDomain>OracleAuth</AuthDomain><Userid>other</Userid><Password>x</Password></LOGIN>");
             provider.PutObject("Action", "<Action><Name>My Task</Name><Type>Task</Type><ProgID>MyTask</ProgID><SoftwareComponent>Enterprise Guide</SoftwareComponent></Action>");
             provider.Clear();
 
-            string[] archive = { "OMFolder", "Archive", "A5TST001.F0000003", "/Shared Data/Reports/Archive" };
+            string[] archive = { "OMFolder", "Archive", "A5TST000.F0000003", "/Shared Data/Reports/Archive" };
             XElement folder = XElement.Parse(provider.GetObjects("OMFolder", archive).Single());
             string folderId = (string)folder.Element("ID");
             XElement identity = XElement.Parse(provider.GetObjects("Identity", new[] { "OMFolder", "New", folderId }).Single());
@@ -205,7 +190,7 @@ namespace Tests.ECDirectory
             Assert.DoesNotContain("<Group>", provider.GetObject("Login", new[] { "OracleAuth" }));
             Assert.Equal("Custom Tasks", (string)Single(provider.GetObjects("Action", new[] { "Root", "", "Enterprise Guide" }), "My Task").Element("Category"));
 
-            var notEmpty = Assert.Throws<MetadataException>(() => provider.DeleteObject("OMFolder", new[] { "A5TST001.F0000003" }));
+            var notEmpty = Assert.Throws<MetadataException>(() => provider.DeleteObject("OMFolder", new[] { "A5TST000.F0000003" }));
             Assert.Equal(eErrorCode.FolderNotEmpty, notEmpty.ErrorCode);
             provider.DeleteObject("OMFolder", new[] { folderId });
             provider.DeleteObject("EGProject", new[] { projectId });
@@ -224,15 +209,15 @@ namespace Tests.ECDirectory
         public void PermissionChecksFollowAccessControlsAndParentFolders()
         {
             var provider = Connect();
-            Assert.True(provider.CheckWriteContentsAccess("A5TST001.F0000003"));
-            provider.PutObject("OMFolder", "<OMFolder><Name>Reports</Name><ID>A5TST001.F0000002</ID><ParentID>A5TST001.F0000001</ParentID>" +
-                "<AccessList><Group Name='Analysts' ID='A5TST001.G0000001' Access='R'/></AccessList></OMFolder>");
+            Assert.True(provider.CheckWriteContentsAccess("A5TST000.F0000003"));
+            provider.PutObject("OMFolder", "<OMFolder><Name>Reports</Name><ID>A5TST000.F0000002</ID><ParentID>A5TST000.F0000001</ParentID>" +
+                "<AccessList><Group Name='Analysts' ID='A5TST000.G0000001' Access='R'/></AccessList></OMFolder>");
 
-            Assert.True(provider.CheckReadAccess("Tree", "A5TST001.F0000003"));
-            Assert.False(provider.CheckWriteAccess("Tree", "A5TST001.F0000003"));
-            Assert.False(provider.CheckWriteAccess("ClassifierMap", "A5TST001.R0000001"));
-            Assert.True(provider.CheckWriteAccess("Tree", "A5TST001.F0000001"));
-            Assert.False(provider.CheckAuthorization("Read", "Tree", "A5TST001.NOSUCH01"));
+            Assert.True(provider.CheckReadAccess("Tree", "A5TST000.F0000003"));
+            Assert.False(provider.CheckWriteAccess("Tree", "A5TST000.F0000003"));
+            Assert.False(provider.CheckWriteAccess("ClassifierMap", "A5TST000.R0000001"));
+            Assert.True(provider.CheckWriteAccess("Tree", "A5TST000.F0000001"));
+            Assert.False(provider.CheckAuthorization("Read", "Tree", "A5TST000.NOSUCH01"));
         }
 
         [Fact]
