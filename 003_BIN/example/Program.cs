@@ -18,6 +18,7 @@ namespace ScriptExample
             try
             {
                 Console.WriteLine("{0} {1}", app.Name, app.Version);
+                app.PromptForCredentials = false; // a server missing from credentials.xml fails the run instead of waiting on a dialog
 
                 ISASEGProfiles profiles = app.Profiles();
                 for (int i = 0; i < profiles.Count; i++)

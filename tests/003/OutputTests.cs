@@ -25,7 +25,10 @@ namespace Tests.Scripting
     <Element Kind='Result' ID='r2' Container='f1' Label='Listing - Print' ResultType='Listing' FileName='{1}'/>
     <Element Kind='Code' ID='k1' Container='f1' Label='Code for Print'><Text>ods html; proc print; run;</Text></Element>
     <Element Kind='Data' ID='o1' Container='f1' Label='WORK.OUT' Server='GARRETRAApp' FileName='/work/out.sas7bdat' Libref='WORK.OUT'/>
-    <Element Kind='Report' ID='rp1' Container='f1' Label='Class report'/>
+    <Element Kind='Report' ID='rp1' Container='f1' Label='Class report'><Text>&lt;Report/&gt;</Text></Element>
+    <Element Kind='ReportSnapshot' ID='rs1' Container='f1' Label='Class snapshot'><Text>&lt;Report at='noon'/&gt;</Text></Element>
+    <Element Kind='DocBuilder' ID='b1' Container='f1' Label='Class document'><Text>&lt;html&gt;class&lt;/html&gt;</Text></Element>
+    <Element Kind='File' ID='x1' Container='f1' Label='print.html' Server='Local' FileName='{0}'/>
   </Elements>
   <Links>
     <Link ID='l1' From='p1' To='g1' Container='f1'/>
@@ -107,6 +110,7 @@ namespace Tests.Scripting
             Assert.Equal("Meadow", html.Style);
 
             ISASEGReport report = (ISASEGReport)project.ContainerCollection[0].Items.Cast<ISASEGItem>().Single(i => i.Name == "Class report");
+            Assert.Equal("", report.Style); // none set
             report.Style = "Harbour";
             Assert.Equal("Harbour", report.Style);
             Refused(SASEGReturnCodes.EG_E_INVALID_STYLE, () => report.Style = "Sunset");
@@ -156,6 +160,34 @@ namespace Tests.Scripting
                 "Profile: Outlook\nTo: ann@example.com\nCc: \nSubject: The program\nAttachment: Print class.sas\n\n" }, messages);
             string first = Directory.GetDirectories(outbox).OrderBy(d => d, StringComparer.Ordinal).First();
             Assert.Equal("NOTE: PROCEDURE PRINT used", File.ReadAllText(Path.Combine(first, "Log.log")));
+        }
+
+        [Fact]
+        public void ReportSnapshotAndDocumentAreSavedAndReportDocumentFileAndProjectMailed()
+        {
+            string outbox = Path.Combine(m_Folder, "outbox");
+            Directory.CreateDirectory(outbox);
+            Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, outbox);
+            ISASEGProject project = OpenSample();
+            ISASEGItem[] items = project.ContainerCollection[0].Items.Cast<ISASEGItem>().ToArray();
+            var report = (ISASEGReport)items.Single(i => i.Name == "Class report");
+            var document = (ISASEGDocumentBuilder)items.Single(i => i.Name == "Class document");
+            report.SaveAs(Path.Combine(m_Folder, "report.srx"));
+            ((ISASEGReport)items.Single(i => i.Name == "Class snapshot")).SaveAs(Path.Combine(m_Folder, "snapshot.srx"));
+            document.SaveAs(Path.Combine(m_Folder, "document.htm"));
+            Assert.Equal(new[] { "<Report/>", "<Report at='noon'/>", "<html>class</html>" },
+                new[] { "report.srx", "snapshot.srx", "document.htm" }.Select(f => File.ReadAllText(Path.Combine(m_Folder, f))));
+
+            object[] to = { "ann@example.com" }, none = new object[0];
+            report.SendMail("", "", to, none, "s", "");
+            document.SendMail("", "", to, none, "s", "");
+            ((ISASEGFile)items.Single(i => i.Name == "print.html")).SendMail("", "", to, none, "s", "");
+            project.SendMail("", "", to, none, "s", "");
+            var sent = Directory.GetFiles(outbox, "*", SearchOption.AllDirectories).Where(f => Path.GetFileName(f) != "message.txt")
+                .ToDictionary(f => Path.GetFileName(f), f => File.ReadAllText(f));
+            Assert.Equal(new[] { "Class document.htm", "Class report.srx", "out.egp", "print.html" }, sent.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            Assert.Equal("<html><body>Alfred</body></html>", sent["print.html"]);
+            Assert.Contains("Label=\"Class snapshot\"", sent["out.egp"]);
         }
 
         [Fact]

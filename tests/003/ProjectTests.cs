@@ -76,7 +76,7 @@ namespace Tests.Scripting
 
         public void Dispose()
         {
-            m_App.Quit(); // closes the open project
+            m_App.Quit(); // the open project's thread is a background one: Quit does not close the project
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_OldAppData);
             Directory.Delete(m_Folder, true);
         }

@@ -39,6 +39,7 @@ namespace Tests.Scripting
     <Link ID='l2' From='t1' To='k1' Container='f2'/>
     <Link ID='l3' From='q1' To='a1' Container='f2'/>
   </Links>
+  <Parameters><Parameter Name='Year' Type='Integer' Default='2020'/><Parameter Name='Region' Type='String' Default='West'/></Parameters>
 </EGProject>";
 
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "egrun-" + Guid.NewGuid().ToString("N"));
@@ -79,8 +80,8 @@ namespace Tests.Scripting
         public void Dispose()
         {
             EGOptions options = EGOptions.Instance;
-            options.InsertGARRETRACodeOnServerConnect = options.InsertGARRETRACodeBeforeCode = options.InsertGARRETRACodeAfterCode = false;
-            options.OnServerConnectGARRETRACode = options.CodeBeforeCodeGARRETRACode = options.CodeAfterCodeGARRETRACode = string.Empty;
+            options.InsertGARRETRACodeBeforeCode = options.InsertGARRETRACodeAfterCode = options.ShowOutput = options.GarretraReportGenerate = false;
+            options.GraphDevice = GarretraGraphDevice.PNG;
             AppServer.Disconnect();
             m_App.Quit();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_OldAppData);
@@ -120,11 +121,10 @@ namespace Tests.Scripting
         [Fact]
         public void CodeRunsWithInitialisationAndCustomCodeAndBringsBackLogCodeAndResults()
         {
-            EGOptions.Instance.InsertGARRETRACodeOnServerConnect = true;
-            EGOptions.Instance.OnServerConnectGARRETRACode = "options nodate;";
+            // the connect and custom code come from the options file in the settings folder
+            File.WriteAllText(Path.Combine(m_Folder, "appdata", "SAS", "SharedSettings", "6.1", "Options.xml"), "<Options><OnServerConnect>options nodate;"
+                + "</OnServerConnect><BeforeCode>%let before=1;</BeforeCode><AfterCode>%let after=1;</AfterCode></Options>");
             m_App.CodeCustomCodeBefore = m_App.CodeCustomCodeAfter = true;
-            EGOptions.Instance.CodeBeforeCodeGARRETRACode = "%let before=1;";
-            EGOptions.Instance.CodeAfterCodeGARRETRACode = "%let after=1;";
             PutInWork("html_p1.htm", "<html><body>sorted</body></html>");
             ISASEGCode code = Item<ISASEGCode>(m_Project.CodeCollection, "Sort");
 
@@ -199,8 +199,55 @@ namespace Tests.Scripting
         {
             ISASEGTask task = m_Project.Tasks[0];
             task.Run();
+            string first = task.TaskCode.Text;
             Assert.Contains("%macro m; %put hello; %mend; %m", task.Log.Text);
-            Assert.Contains("%macro m; %put hello; %mend; %m", task.TaskCode.Text);
+            Assert.Contains("%macro m; %put hello; %mend; %m", first);
+            // a second run submits the same code: the task's own code is kept as it was
+            task.Run();
+            Assert.Equal(first, task.TaskCode.Text);
+            Assert.Equal("%macro m; %put hello; %mend; %m", Children<GARRETRA.EG.ProjectElements.Code>(task).First().Text);
+        }
+
+        [Fact]
+        public void ProjectParametersAreSubmittedBeforeTheCode()
+        {
+            m_Project.GetParamByName("Year").Value = "2024";
+            ISASEGCode code = Item<ISASEGCode>(m_Project.CodeCollection, "Sort");
+            code.Run();
+            Assert.Contains("%LET Year=2024;\n%LET Region=West;\nproc sort", code.TaskCode.Text.Replace("\r\n", "\n"));
+        }
+
+        [Fact]
+        public void ListingReportGraphAndFootnoteOptionsReachATaskRun()
+        {
+            m_App.GenListing = m_App.GenGarretraReport = true;
+            m_App.GraphImageFormat = "activeximage";
+            m_App.TaskDefaultFootnote = "By \"me\"";
+            ISASEGTask task = m_Project.Tasks[0];
+            task.Run();
+            string[] code = task.TaskCode.Text.Replace("\r\n", "\n").Split('\n');
+            Assert.Contains("ODS LISTING;", code);
+            Assert.Contains(code, line => line.StartsWith("ODS TAGSETS.SASREPORT12(ID=EGSR) PATH=WORK FILE=\"srx_t1.srx\" STYLE=", StringComparison.Ordinal));
+            Assert.Contains("GOPTIONS DEVICE=ACTXIMG;", code);
+            Assert.Contains("FOOTNOTE1 \"By \"\"me\"\"\";", code);
+        }
+
+        [Fact]
+        public void OutputDataIsSavedAndMailedAsItsDataSetFileAndOtherFileTypesRefused()
+        {
+            ISASEGQuery query = m_Project.QueryCollection[0];
+            query.Run();
+            PutInWork("big.sas7bdat", "rows of BIG");
+            ISASEGOutputData data = query.OutputDatasets[0];
+            data.SaveAs(Path.Combine(m_Folder, "big.sas7bdat"));
+            Assert.Equal("rows of BIG", File.ReadAllText(Path.Combine(m_Folder, "big.sas7bdat")));
+            var refused = Assert.Throws<ScriptingException>(() => data.SaveAs(Path.Combine(m_Folder, "big.csv")));
+            Assert.Equal((int)SASEGReturnCodes.EG_E_SAVEASFAILED, refused.HResult & 0xFFFF);
+
+            Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, m_Folder);
+            data.SendMail("", "", new object[] { "ann@example.com" }, new object[0], "Big ones", "");
+            Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, null);
+            Assert.Equal("rows of BIG", File.ReadAllText(Directory.GetFiles(m_Folder, "WORK.BIG.sas7bdat", SearchOption.AllDirectories).Single()));
         }
 
         [Fact]

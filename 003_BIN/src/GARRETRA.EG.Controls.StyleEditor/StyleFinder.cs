@@ -78,12 +78,13 @@ namespace GARRETRA.EG.Controls.StyleEditor
             throw new ArgumentOutOfRangeException("name", name, "No style of this name was found.");
         }
 
+        /// <summary>The style of the style sheet url; an empty style when url names none.</summary>
         /// <exception cref="ArgumentOutOfRangeException">No style has that style sheet.</exception>
         public StyleInfo FindStyleByUrl(string url)
         {
             if (string.IsNullOrEmpty(url))
             {
-                throw new ArgumentOutOfRangeException("url", url, "No style sheet is named.");
+                return new StyleInfo(string.Empty, StyleCategory.BuiltIn);
             }
             foreach (StyleInfo style in m_Styles)
             {

@@ -162,11 +162,29 @@ namespace GARRETRA.EG.JobManagement
             {
                 text.AppendLine("ODS PDF(ID=EGPDF) PATH=WORK FILE=\"pdf_" + se.ID + ".pdf\" STYLE=" + (app ? options.PdfStyle : Or(se.PDFODSStyle, options.PdfStyle)) + ";");
             }
-            if (!app && se.GenListing)
+            if (app ? options.ShowOutput : se.GenListing)
             {
                 text.AppendLine("ODS LISTING;");
             }
+            if (app ? options.GarretraReportGenerate : se.GenGarretraReport)
+            {
+                text.AppendLine("ODS TAGSETS.SASREPORT12(ID=EGSR) PATH=WORK FILE=\"srx_" + se.ID + ".srx\" STYLE=" + (app ? options.GarretraReportStyleName : Or(se.GarretraReportStyle, options.GarretraReportStyleName)) + ";");
+            }
+            text.AppendLine("GOPTIONS DEVICE=" + Device(app ? options.GraphDevice.ToString() : se.GraphImageFormat) + ";");
+            bool footnote = !se.IsProgram && !string.IsNullOrEmpty(options.TaskDefaultFootnote);
+            if (footnote)
+            {
+                text.AppendLine("FOOTNOTE1 \"" + options.TaskDefaultFootnote.Replace("\"", "\"\"") + "\";");
+            }
+            foreach (GARRETRA.Shared.Parameters.ParameterWrapper p in se.Project.Parameters.ParametersCollection)
+            {
+                text.AppendLine("%LET " + p.Name + "=" + (p.Value == null ? (string)p.DefaultValue : p.GetValueAsString()) + ";");
+            }
             text.AppendLine(code.TrimEnd());
+            if (footnote)
+            {
+                text.AppendLine("FOOTNOTE;");
+            }
             text.AppendLine("ODS _ALL_ CLOSE;");
             if (after)
             {
@@ -178,6 +196,18 @@ namespace GARRETRA.EG.JobManagement
         private static string Or(string value, string otherwise)
         {
             return string.IsNullOrEmpty(value) ? otherwise : value;
+        }
+
+        /// <summary>The SAS graph device of a graph image format (an option's or a task's name for it).</summary>
+        private static string Device(string format)
+        {
+            switch (format.Replace("_", string.Empty))
+            {
+                case "ACTIVEXIMAGE": return "ACTXIMG";
+                case "JAVAIMAGE": return "JAVAIMG";
+                case "GARRETRAEMF": return "SASEMF";
+                default: return format;
+            }
         }
 
         /// <summary>
@@ -196,7 +226,7 @@ namespace GARRETRA.EG.JobManagement
                 GetOrAddChild<Log>(pc, element, "Log - " + label).Text = initLog + JobManager.GetLog(ws);
                 if (element is SubmitableElement)
                 {
-                    GetOrAddChild<Code>(pc, element, "Code - " + label).Text = code;
+                    GetOrAddChild<Code>(pc, element, "Code - " + label, element is EGTask ? ((EGTask)element).OwnCode : null).Text = code;
                 }
                 foreach (Element child in pc.GetChildren(element))
                 {
@@ -284,12 +314,12 @@ namespace GARRETRA.EG.JobManagement
             return path.Substring(0, path.LastIndexOfAny(new[] { '/', '\\' }));
         }
 
-        /// <summary>The child of kind T linked from parent, made (in parent's container) when there is none.</summary>
-        internal static T GetOrAddChild<T>(ProjectCollection pc, Element parent, string label) where T : Element, new()
+        /// <summary>The child of kind T linked from parent (other than except), made (in parent's container) when there is none.</summary>
+        internal static T GetOrAddChild<T>(ProjectCollection pc, Element parent, string label, Element except = null) where T : Element, new()
         {
             foreach (Element child in pc.GetChildren(parent))
             {
-                if (child is T)
+                if (child is T && child != except)
                 {
                     return (T)child;
                 }

@@ -64,8 +64,8 @@ namespace GARRETRA.EG.ProjectElements
         public override ElementType Type { get { return ElementType.Schedule; } }
     }
 
-    /// <summary>A document built from results; Style is the ODS style it is rendered with.</summary>
-    public class DocBuilderElement : Element
+    /// <summary>A document built from results; Style is the ODS style it is rendered with; exported as its text.</summary>
+    public class DocBuilderElement : Element, IExportable
     {
         internal override string Kind { get { return "DocBuilder"; } }
         public override ElementType Type { get { return ElementType.DocBuilder; } }
@@ -83,9 +83,15 @@ namespace GARRETRA.EG.ProjectElements
                 SetProperty("StyleCategory", value.Category.ToString());
             }
         }
+
+        public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
+        {
+            WriteText(path.fileInfo.FullName, GetProperty("Text", string.Empty));
+        }
     }
 
-    public abstract class ReportElement : Element, IClientStyleCommands
+    /// <summary>A report or report snapshot; exported as its text.</summary>
+    public abstract class ReportElement : Element, IClientStyleCommands, IExportable
     {
         public override ElementType Type { get { return ElementType.Report; } }
 
@@ -98,6 +104,11 @@ namespace GARRETRA.EG.ProjectElements
         {
             get { return GetProperty("StyleReference", string.Empty); }
             set { SetProperty("StyleReference", value); }
+        }
+
+        public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
+        {
+            WriteText(path.fileInfo.FullName, GetProperty("Text", string.Empty));
         }
     }
 

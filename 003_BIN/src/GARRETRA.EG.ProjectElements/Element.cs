@@ -98,7 +98,10 @@ namespace GARRETRA.EG.ProjectElements
             }
         }
 
-        /// <summary>The extension of the file the element is mailed as: .log, .sas for code, or that of the result's file.</summary>
+        /// <summary>
+        /// The extension of the file the element is mailed as: .log, .sas for code, .srx for a report, .htm for a document,
+        /// .egp for a project, or that of the result's or referred file (none when the label ends with it).
+        /// </summary>
         private string AttachmentExtension
         {
             get
@@ -107,11 +110,15 @@ namespace GARRETRA.EG.ProjectElements
                 {
                     return ".log";
                 }
-                if (this is ODSResult)
+                if (this is ODSResult || this is ShortCutToElement)
                 {
-                    return System.IO.Path.GetExtension(((ODSResult)this).FileName);
+                    string extension = System.IO.Path.GetExtension(GetProperty("FileName", string.Empty));
+                    return Label.EndsWith(extension, StringComparison.OrdinalIgnoreCase) ? string.Empty : extension;
                 }
-                return (this is Code || this is CodeTask) ? ".sas" : string.Empty;
+                return (this is Code || this is CodeTask) ? ".sas"
+                    : this is ReportElement ? ".srx"
+                    : this is DocBuilderElement ? ".htm"
+                    : this is ProjectCollection ? ".egp" : string.Empty;
             }
         }
 

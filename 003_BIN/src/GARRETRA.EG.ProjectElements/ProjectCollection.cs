@@ -12,7 +12,7 @@ namespace GARRETRA.EG.ProjectElements
     /// A project: its elements (process flows and what is on them), the links between them and the
     /// project parameters, opened from and saved to one project file (see <see cref="ProjectFile"/>).
     /// </summary>
-    public class ProjectCollection : Element, IDisposable
+    public class ProjectCollection : Element, IDisposable, IExportable
     {
         private static GARRETRA.Shared.AddIns.Management.AddInRegistry _addInReg;
         private static ISynchronizeInvoke _synchronizingObject;
@@ -121,6 +121,12 @@ namespace GARRETRA.EG.ProjectElements
             _decoder = decoder;
             Properties["Label"] = Path.GetFileNameWithoutExtension(path.fileInfo.Name);
             _dirty = false;
+        }
+
+        /// <summary>Writes the project as a project file to path, leaving its own file as it is.</summary>
+        public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
+        {
+            ProjectFile.Write(this, path.fileInfo.FullName);
         }
         #endregion
 

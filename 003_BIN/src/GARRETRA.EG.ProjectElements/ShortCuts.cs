@@ -18,6 +18,20 @@ namespace GARRETRA.EG.ProjectElements
         {
             get { return GetProperty("FileName", string.Empty); }
         }
+
+        /// <summary>The server the referred item is on, among the workspace servers of the metadata.</summary>
+        internal GARRETRA.EC.Directory.Model.Server SourceServer
+        {
+            get
+            {
+                GARRETRA.EC.Directory.Model.Server source = GARRETRA.EC.Directory.Model.Broker.Instance.Root.Servers[Server] as GARRETRA.EC.Directory.Model.Server;
+                if (source == null)
+                {
+                    throw new ElementException(ElementExceptionType.InvalidServer, "There is no server \"" + Server + "\".");
+                }
+                return source;
+            }
+        }
     }
 
     /// <summary>A data set (or data file) on a server, named LIBREF.MEMBER.</summary>
@@ -56,18 +70,21 @@ namespace GARRETRA.EG.ProjectElements
             {
                 throw new ElementException(ElementExceptionType.General, "The server \"" + server + "\" has no library \"" + libref + "\".");
             }
-            GARRETRA.EC.Directory.Model.Server source = GARRETRA.EC.Directory.Model.Broker.Instance.Root.Servers[Server] as GARRETRA.EC.Directory.Model.Server;
-            if (source == null)
-            {
-                throw new ElementException(ElementExceptionType.InvalidServer, "There is no server \"" + Server + "\".");
-            }
             string path = library.Path.TrimEnd(target.PathDelimiter) + target.PathDelimiter + member.ToLowerInvariant() + ".sas7bdat";
-            target.TransferFile(path, source, FileName, GARRETRA.EC.Directory.Model.Server.eTransferMode.Binary);
+            target.TransferFile(path, SourceServer, FileName, GARRETRA.EC.Directory.Model.Server.eTransferMode.Binary);
         }
 
+        /// <summary>
+        /// Copies the data set's file from its server to a .sas7bdat file; other file types would need the rows, read
+        /// through OLE DB, and are refused.
+        /// </summary>
         public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
         {
-            throw new NotImplementedException("Exporting \"" + LibrefString + "\" is not available yet.");
+            if (!string.Equals(path.fileInfo.Extension, ".sas7bdat", StringComparison.OrdinalIgnoreCase))
+            {
+                throw new NotSupportedException("\"" + LibrefString + "\" can be saved only as its data set file (.sas7bdat): other file types need its rows, read through OLE DB.");
+            }
+            SourceServer.GetFile(FileName, path.fileInfo.FullName, GARRETRA.EC.Directory.Model.Server.eTransferMode.Binary);
         }
     }
 
@@ -82,8 +99,8 @@ namespace GARRETRA.EG.ProjectElements
         }
     }
 
-    /// <summary>A file on a server or on this machine.</summary>
-    public class ShortCutToFile : ShortCutToElement
+    /// <summary>A file on a server or on this machine (server "Local").</summary>
+    public class ShortCutToFile : ShortCutToElement, IExportable
     {
         internal override string Kind { get { return "File"; } }
 
@@ -95,6 +112,19 @@ namespace GARRETRA.EG.ProjectElements
         public string FriendlyFilepath
         {
             get { return FileName; }
+        }
+
+        /// <summary>Copies the file the item refers to: from its server, or on this machine.</summary>
+        public void Export(GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath path)
+        {
+            if (string.Equals(Server, "Local", StringComparison.OrdinalIgnoreCase))
+            {
+                System.IO.File.Copy(FileName, path.fileInfo.FullName, true);
+            }
+            else
+            {
+                SourceServer.GetFile(FileName, path.fileInfo.FullName, GARRETRA.EC.Directory.Model.Server.eTransferMode.Binary);
+            }
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace GARRETRA.EG.ProjectElements
 {
@@ -199,17 +200,15 @@ namespace GARRETRA.EG.ProjectElements
             get { return GetProperty("TaskClass", string.Empty); }
         }
 
-        /// <summary>The code the task's add-in made, kept with the project as the task's code.</summary>
+        /// <summary>The code the task's add-in made, kept with the project as the task's first code child (a run keeps the code it submitted in another).</summary>
+        internal Code OwnCode
+        {
+            get { return Project.GetChildren(this).OfType<Code>().FirstOrDefault(); }
+        }
+
         internal override string GetSubmitString()
         {
-            foreach (Element child in Project.GetChildren(this))
-            {
-                if (child is Code)
-                {
-                    return ((Code)child).Text;
-                }
-            }
-            return null;
+            return OwnCode == null ? null : OwnCode.Text;
         }
 
         public override bool HasSubmitString
