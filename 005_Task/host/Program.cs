@@ -36,17 +36,18 @@ namespace GARRETRA.EC.TaskHost
             foreach (var name in new[] { "PHOENIX_SYSTEM_FOLDER", "CAMTEST_BUOYDATA_URL" })   // environment settings the tasks read
                 Environment.SetEnvironmentVariable(name, Environment.GetEnvironmentVariable(name) ?? Environment.ExpandEnvironmentVariables(settings[name]));
 
-            var profile = new XmlDocument();
-            profile.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, settings["MetadataProfile"]));
-            var directory = (DirectoryService)Util.CurrentSession.GetService(typeof(DirectoryService).Name);
-            var user = directory.LoginWith(new OMSProvider(profile.DocumentElement));
-            Util.CurrentSession.AddCachedObject(typeof(DirectoryService).FullName, directory);
-            Util.CurrentSession.GetService(typeof(UserWorkspace).Name);
-            var session = new RemoteSession(user);
-            Util.CurrentSession = session;
-            var execution = new ExecutionService(session);
+            RemoteSession session = null;
             try
             {
+                var profile = new XmlDocument();
+                profile.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, settings["MetadataProfile"]));
+                var directory = (DirectoryService)Util.CurrentSession.GetService(typeof(DirectoryService).Name);
+                var user = directory.LoginWith(new OMSProvider(profile.DocumentElement));
+                Util.CurrentSession.AddCachedObject(typeof(DirectoryService).FullName, directory);
+                Util.CurrentSession.GetService(typeof(UserWorkspace).Name);
+                session = new RemoteSession(user);
+                Util.CurrentSession = session;
+                var execution = new ExecutionService(session);
                 switch (args[0])
                 {
                 case "producer":
@@ -74,7 +75,8 @@ namespace GARRETRA.EC.TaskHost
             }
             finally
             {
-                session.Dispose();
+                if (session != null)
+                    session.Dispose();
                 LocalSession.Instance.Cleanup();
             }
         }

@@ -124,20 +124,21 @@ namespace Tests.Task
             Assert.Contains(string.Format("out={0}.air;", App.UserLibrary.Name), invoice.Output["log"]);
         }
 
-        [Fact]
-        public void GARRETRATestCodeFillsItsTemplate()
+        [Theory]
+        [InlineData("Code", "Code.garretra", "<Code>proc sgplot data=sashelp.class; scatter x=height y=weight; run;</Code>", "proc sgplot")]
+        [InlineData("TaskExplorerTask", "TE2.garretra", "<TaskNumber>2</TaskNumber><DataSet>SASHELP.CLASS</DataSet>", "SASHELP.CLASS")]
+        public void GARRETRATestJobsFillTheirTemplates(string job, string name, string request, string line)
         {
-            var template = Path.Combine(Path.GetTempPath(), "Code.garretra");
+            var template = Path.Combine(Path.GetTempPath(), name);
             var kept = System.IO.File.Exists(template) ? System.IO.File.ReadAllText(template) : null;
             System.IO.File.WriteAllText(template, "{0}\nods graphics / imagename=\"{1}\";\n{3}\n{2}");
             try
             {
-                var invoice = Run("Task,GARRETRA.EC.Task.Producers.GARRETRATest,Code",
-                    "<Request><Index>3</Index><Code>proc sgplot data=sashelp.class; scatter x=height y=weight; run;</Code></Request>").Single();
+                var invoice = Run("Task,GARRETRA.EC.Task.Producers.GARRETRATest," + job, "<Request><Index>3</Index>" + request + "</Request>").Single();
 
                 Assert.Equal(eJobResult.Success, invoice.JobResult);
                 Assert.Equal("3", invoice.Output["ReturnData"]);
-                Assert.Matches("ods graphics / imagename=\"img_[A-Za-z0-9]{8}\";\r\n.{13}proc sgplot", invoice.Output["log"]);
+                Assert.Matches("ods graphics / imagename=\"img_[A-Za-z0-9]{8}\";\r\n.{13}" + line, invoice.Output["log"]);
             }
             finally
             {
@@ -148,17 +149,22 @@ namespace Tests.Task
             }
         }
 
-        [Fact]
-        public void OutputFilesOfTheJobFolderComeBackThroughTheSessionFolder()
+        /// <summary>The workspace's WORK folder, where the ODS statements write (the stand-in runs no SAS: tests put the output there).</summary>
+        private string WorkFolder()
         {
-            // the stand-in runs no SAS: put the ODS output where the workspace's ODS statements write (its WORK folder)
             var ws = App.GetWorkspace();
             string fileref, path;
             ws.Workspace.FileService.AssignFileref("", "TEMP", null, "", out fileref);
             ws.Workspace.FileService.FindFileref(fileref, out path);
             ws.Workspace.FileService.DeassignFileref(fileref);
             App.ReturnWorkspace(ws);
-            var work = Path.GetDirectoryName(path);
+            return Path.GetDirectoryName(path);
+        }
+
+        [Fact]
+        public void OutputFilesOfTheJobFolderComeBackThroughTheSessionFolder()
+        {
+            var work = WorkFolder();
             System.IO.File.WriteAllText(Path.Combine(work, "htm_test.htm"), "<html><body><table><tbody><tr><td>WORK</td></tr></tbody></table></body></html>");
 
             var invoice = Run("Task,GARRETRA.EC.Task.Producers.PhoenixV1,GARRETRACode",
@@ -168,6 +174,28 @@ namespace Tests.Task
             Assert.Equal(m_Session.TempFolderPath, invoice.Output["rootpath"]);
             Assert.Contains("<td>WORK</td>", System.IO.File.ReadAllText(Path.Combine(invoice.Output["rootpath"], "htm_test.htm")));
             Assert.False(System.IO.File.Exists(Path.Combine(work, "htm_test.htm")));
+        }
+
+        [Theory]
+        [InlineData("PrepareFrequencies", "Sex")]
+        [InlineData("PrepareDistinctValues", "Sex")]
+        [InlineData("PrepareTop25DistinctValues", "Sex", "Sex")]
+        [InlineData("PrepareFrequency", "Sex", "", false)]
+        [InlineData("PrepareDistribution", "Height", false)]
+        public void DataAnalysisJobOutputReachesItsPostMethod(string prepare, params object[] args)
+        {
+            var work = WorkFolder();    // connected: the server has its user library
+            var info = new GARRETRA.EC.Task.Producers.DataInfo(new Dataset("CLASS", App.UserLibrary), "d1");
+            var analysis = Util.ClassLoader("Task", "GARRETRA.EC.Task.Producers.DataAnalysis", null);
+            var jobs = new Collection<NameValueCollection>(((IEnumerable<NameValueCollection>)analysis.InvokeMember(prepare, c_Method, null, null,
+                new object[] { "r1", info }.Concat(args).ToArray(), CultureInfo.InvariantCulture)).ToList());
+            // what the job's ODS XML statement writes
+            System.IO.File.WriteAllText(Path.Combine(work, System.Text.RegularExpressions.Regex.Match(jobs[0]["Code"], "ODS XML FILE='(.*?)'").Groups[1].Value), ProducerTests.c_OdsXml);
+
+            var invoice = m_Execution.Execute(analysis, jobs).Single();
+
+            Assert.Equal(eJobResult.Success, invoice.JobResult);
+            Assert.Equal(new[] { "Sex=F", "Frequency=9", "Percent=47.37" }, XElement.Parse(invoice.Output["result"]).Elements().Select(e => e.Name + "=" + e.Value));
         }
 
         [Fact]
@@ -251,6 +279,17 @@ namespace Tests.Task
         }
 
         [Fact]
+        public void FlowStepPostMethodRunsOnItsOwnProducer()
+        {
+            var invoice = Run("Task,GARRETRA.EC.Task.Producers.PhoenixV1,ProcessFlow", @"<Request><ProcessFlow id='f'>
+  <Step id='means'><Producer>Task,GARRETRA.EC.Task.Producers.GARRETRAProcess,Execute</Producer>
+    <Parameters><Garretra Server='GARRETRAApp' Name='means'>proc means data=sashelp.class; run;</Garretra></Parameters></Step></ProcessFlow></Request>").Single();
+
+            Assert.Equal(eJobResult.Success, invoice.JobResult);    // GARRETRAProcess.PostExecute and PostSubmit ran
+            Assert.Contains("proc means data=sashelp.class; run;", invoice.Output["log"]);
+        }
+
+        [Fact]
         public void StoredProcessFlowIsReadFromTheUserWorkspace()
         {
             var data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
@@ -269,6 +308,34 @@ namespace Tests.Task
             finally
             {
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            }
+        }
+
+        [Fact]
+        public void BuoyDataFetchesUploadsImportsAndPlotsFromTheUsersTemplates()
+        {
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects");
+            var names = new[] { "Buoydata", "LinePlot", "Radar", "LinePlot2", "SummaryStats" };
+            bool made = !System.IO.Directory.Exists(folder);
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                foreach (var name in names)
+                    System.IO.File.WriteAllText(Path.Combine(folder, name + ".garretra"), "{0}|{1}");   // library|file, or prologue|ODS
+
+                var invoices = WithBuoyServer(() => Run("Task,GARRETRA.EC.Task.Producers.CAMTest,BuoyData", "<Request><ID>41002</ID><Interval>10</Interval><Delay>0</Delay></Request>"));
+
+                Assert.Equal(12, invoices.Count);
+                Assert.All(invoices, i => Assert.Equal(eJobResult.Success, i.JobResult));
+                Assert.Equal(Path.Combine(Util.CurrentSession.TempFolderPath, "BuoyData_41002.txt"), invoices[0].Output["FilePath"]);
+                Assert.Contains(App.UserLibrary.Name + "|" + invoices[1].Output["RemotePath"], invoices[2].Output["log"]);
+            }
+            finally
+            {
+                foreach (var name in names)
+                    System.IO.File.Delete(Path.Combine(folder, name + ".garretra"));
+                if (made)
+                    System.IO.Directory.Delete(folder);
             }
         }
 

@@ -193,7 +193,7 @@ namespace Tests.Task
 
         // ---- post methods: ODS XML output into result XML ----
 
-        private const string c_OdsXml = @"<?xml version='1.0' encoding='utf-8'?>
+        internal const string c_OdsXml = @"<?xml version='1.0' encoding='utf-8'?>
 <odsxml><head><meta operator='sasdemo'/></head><body>
  <proc name='Freq'><label>The FREQ Procedure</label><output><output-head><title>Sex</title></output-head>
   <output-body><row><data name='Sex' type='string'>F</data><data name='Frequency' type='double'>9</data></row>
@@ -305,6 +305,44 @@ namespace Tests.Task
         }
 
         [Fact]
+        public void AssignmentsAreTurnedInAndListed()
+        {
+            const string cls = "GARRETRA.EC.Task.Responders.SodaForEG";
+            string student = Path.Combine(m_Folder, "users", "student1");
+            Directory.CreateDirectory(Path.Combine(student, "week1"));
+            File.WriteAllText(Path.Combine(student, "week1.garretra"), "proc print; run;");
+
+            Respond(cls, "TurnInAssignment", "<TurnInAssignment><user>student1</user><program>week1</program><professor>prof1</professor></TurnInAssignment>");
+            Assert.True(File.Exists(Path.Combine(m_Folder, "users", "prof1", "student1", "week1.garretra")));
+            Assert.True(Directory.Exists(Path.Combine(m_Folder, "users", "prof1", "student1", "week1")));
+
+            string list = XElement.Parse(Respond(cls, "UpdateAssignmentsList", "prof1")).Element("payload").Value;
+            Assert.Equal(new[] { "week1" }, XElement.Load(list).Elements("program").Select(p => p.Element("name").Value));
+            Assert.Equal("untitled1", XElement.Parse(Respond(cls, "NewProgram", "student1")).Element("payload").Value);
+
+            File.WriteAllText(Path.Combine(m_Folder, "users", "shared.garretra"), "");
+            Respond(cls, "SodaDirectRequest", "");
+            Assert.Equal("shared", (string)XElement.Load(Path.Combine(m_Folder, "users", "programs.xml")).Element("Program").Attribute("name"));
+        }
+
+        [Fact]
+        public void ProcedureModelsGetTheirSyntaxAndRoles()
+        {
+            string procs = Path.Combine(m_Folder, "users", "sampleuser", "CreateProcs");
+            Directory.CreateDirectory(procs);
+            Directory.CreateDirectory(Path.Combine(m_Folder, "CreateProcFiles"));
+            File.WriteAllText(Path.Combine(m_Folder, "CreateProcFiles", "RolesXElement.xml"), "<Roles><Role/></Roles>");
+            File.WriteAllText(Path.Combine(procs, "gchart.xml"), "<Procedure><ProcedureOptions><Option><ProcedureOptionName>DATA=|input</ProcedureOptionName>"
+                + "<ProcedureOptionType>DV</ProcedureOptionType></Option></ProcedureOptions><ProcedureStatements/></Procedure>");
+
+            Respond("GARRETRA.EC.Task.Responders.ClientTaskUtilities", "CreateModelXML", "");
+
+            XElement model = XElement.Load(Path.Combine(procs, "gchart.xml"));
+            Assert.Equal("DATA={0}", model.Element("Procedure").Element("ProcedureOptions").Element("Option").Element("ProcedureOptionSyntax").Value);
+            Assert.NotNull(model.Element("Roles").Element("Role"));
+        }
+
+        [Fact]
         public void NewTasksAreListed()
         {
             const string cls = "GARRETRA.EC.Task.Responders.ClientTaskUtilities";
@@ -317,10 +355,12 @@ namespace Tests.Task
             Assert.Equal(Path.Combine(m_Folder, "users", "sasdemo", "Tasks", "Task0.xml"), created.Element("Payload").Value);
             Assert.Equal("<ProcedureWrapper/>", File.ReadAllText(created.Element("Payload").Value));
 
+            // the list is of the user's Log folder, where AddLogEntry writes; the answer is relative to the server's root
+            Respond(cls, "AddLogEntry", "<AddLogEntry><user>sasdemo</user><sessionTimeStamp>10:00</sessionTimeStamp><logEntry>opened</logEntry><actionTimeStamp>10:01</actionTimeStamp></AddLogEntry>");
+            Assert.Equal("opened", XElement.Load(Path.Combine(m_Folder, "users", "sasdemo", "Log", "LOG-10-00.txt")).Element("LoggedAction").Element("Action").Value);
             XElement listed = XElement.Parse(Respond(cls, "GetTaskList", "<GetTaskList><user>sasdemo</user></GetTaskList>"));
-            Assert.Equal("Success", listed.Element("Status").Value);
-            Assert.Equal(Path.Combine(m_Folder, "users", "sasdemo", "Tasks", "LOG.xml"), listed.Element("Payload").Value);
-            Assert.Contains("<TaskName>Task0.xml</TaskName>", File.ReadAllText(listed.Element("Payload").Value));
+            Assert.Equal(Path.Combine("system", "users", "sasdemo", "Log", "Log.xml"), listed.Element("Payload").Value);
+            Assert.Contains("<TaskName>LOG-10-00.txt</TaskName>", File.ReadAllText(Path.Combine(m_Folder, "users", "sasdemo", "Log", "LOG.xml")));
 
             XElement outside = XElement.Parse(Respond(cls, "CreateNewTask", "<CreateNewTask><user>../../x</user></CreateNewTask>"));
             Assert.Equal("Failure", outside.Element("Status").Value);
@@ -335,16 +375,17 @@ namespace Tests.Task
     </ProcedureOptions>
     <ProcedureStatements>
       <ProcedureStatement><StatementName>VBAR</StatementName><StatementOptions>
-        <StatementOption><StatementOptionName>TYPE=</StatementOptionName><StatementOptionSyntax>TYPE={0}</StatementOptionSyntax><StatementOptionCurrentValue>MEAN</StatementOptionCurrentValue></StatementOption>
-        <StatementOption><StatementOptionName>MISSING</StatementOptionName><StatementOptionSyntax>MISSING</StatementOptionSyntax><StatementOptionCurrentValue></StatementOptionCurrentValue></StatementOption>
+        <StatementOption><StatementOptionName>TYPE=</StatementOptionName><StatementOptionSyntax>TYPE={0}</StatementOptionSyntax><StatementOptionCurrentValue>MEAN</StatementOptionCurrentValue><StatementOptionDefaultValue>FREQ</StatementOptionDefaultValue></StatementOption>
+        <StatementOption><StatementOptionName>SUMVAR=</StatementOptionName><StatementOptionSyntax>SUMVAR={0}</StatementOptionSyntax><StatementOptionCurrentValue></StatementOptionCurrentValue><StatementOptionDefaultValue></StatementOptionDefaultValue></StatementOption>
       </StatementOptions></ProcedureStatement>
     </ProcedureStatements>
   </Procedure>
   <Roles>
     <Role><RoleName>Chart Variable(s)</RoleName><RoleValues><RoleValue>Age</RoleValue></RoleValues></Role>
+    <Role><RoleName>Sum of</RoleName><RoleValues><RoleValue/></RoleValues></Role>
     <Role><RoleName>'By' Grouping</RoleName><RoleValue>Sex</RoleValue></Role>
   </Roles>
-  <CachedCode></CachedCode>
+  <CachedCode></CachedCode><CurrentLibrary>SASHELP</CurrentLibrary><CurrentDataSet>CLASS</CurrentDataSet>
 </ProcedureWrapper>";
 
         [Fact]
@@ -364,6 +405,26 @@ namespace Tests.Task
             // the user's working copy of the model keeps the code
             string working = Path.Combine(m_Folder, "users", "sasdemo", "ProcGCHART", "GCHART.xml");
             Assert.Equal(expected, XElement.Load(working).Element("CachedCode").Value);
+        }
+
+        [Fact]
+        public void GChartDesignerStateFollowsItsChanges()
+        {
+            string defaults = Path.Combine(m_Folder, "DefaultProcXML", "ProcGCHART");
+            Directory.CreateDirectory(defaults);
+            File.WriteAllText(Path.Combine(defaults, "DefaultProc.xml"), c_GChartModel);
+            Func<string, string, string> respond = (method, more) => XElement.Parse(Respond("GARRETRA.EC.Task.Responders.ProcGCHART", method, string.Format(
+                "<{0}><user>sasdemo</user><procName>GCHART</procName><statementName>VBAR</statementName>{1}</{0}>", method, more))).Element("Payload").Value;
+
+            Assert.Equal("system/users/sasdemo/ProcGCHART/GCHARTStatementOptions.xml", respond("GetPropertiesState", ""));
+            respond("UpdateProcProperty", "<propertyName>TYPE=</propertyName><propertyValue>Percentage</propertyValue>");
+            respond("UpdateRoleProperty", "<roleName>Sum of</roleName><roleValue>Weight</roleValue><action>Add</action>");
+            Assert.Equal("system/users/sasdemo/ProcGCHART/OptionDeltas.xml", respond("GetPropertiesStatementDeltas", ""));
+
+            string working = Path.Combine(m_Folder, "users", "sasdemo", "ProcGCHART");
+            Assert.Equal(2, XElement.Load(Path.Combine(working, "GCHARTStatementOptions.xml")).Elements().Count());
+            Assert.Equal(new[] { "TYPE=PERCENT", "SUMVAR=Weight" }, XElement.Load(Path.Combine(working, "OptionDeltas.xml")).Elements()
+                .Select(o => o.Element("StatementOptionName").Value + o.Element("StatementOptionCurrentValue").Value));
         }
 
         [Fact]

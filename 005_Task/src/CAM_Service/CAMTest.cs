@@ -23,7 +23,7 @@ namespace GARRETRA.EC.Task.Producers
 
             Collection<NameValueCollection> processInvocations = new Collection<NameValueCollection>();
 
-            string fileExportPath = string.Format("{0}\\BuoyData_{1}.txt", Util.CurrentSession.TempFolderPath, buoyId);
+            string fileExportPath = Path.Combine(Util.CurrentSession.TempFolderPath, string.Format("BuoyData_{0}.txt", buoyId));
 
             TaskAPI api = new TaskAPI("GARRETRAApp");
 
@@ -34,7 +34,7 @@ namespace GARRETRA.EC.Task.Producers
             processArgs["Jobname"] = string.Format("{0} Data Acquisition", buoyId);
             processArgs["Processor"] = "HTTPGet";
             processArgs["QueueType"] = "Net";
-            processArgs["URL"] = string.Format("http://www.ndbc.noaa.gov/data/realtime2/{0}.txt", buoyId);
+            processArgs["URL"] = string.Format(Environment.GetEnvironmentVariable("CAMTEST_BUOYDATA_URL"), buoyId);
             processArgs["FilePath"] = fileExportPath;
             processArgs["Delay"] = delay;
 
@@ -56,7 +56,7 @@ namespace GARRETRA.EC.Task.Producers
             // Import data into GARRETRA
             string libName = api.UserLibraryName;
 
-            string code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\Buoydata.garretra");
+            string code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "Buoydata.garretra"));
             string code2 = string.Format(code, libName, filePathAtServer, interval, delay);
 
             // Wrap code
@@ -76,7 +76,7 @@ namespace GARRETRA.EC.Task.Producers
             // Produce plots
             string[] vars = new string[] { "WindSpeed", "WindGust", "WaveHeight", "WavePeriod", "AirTemp", "WaterTemp" };
             string[] titles = new string[] { "Wind Speed", "Wind Gust", "Wave Height", "Wave Period", "Air Temperature", "Water Temperature" };
-            code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\LinePlot.garretra");
+            code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "LinePlot.garretra"));
             for (int i = 0; i < vars.Length; i++)
             {
                 code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
@@ -94,7 +94,7 @@ namespace GARRETRA.EC.Task.Producers
             }
 
             // Other plots
-            code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\Radar.garretra");
+            code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "Radar.garretra"));
             code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
                 libName, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), delay);
 
@@ -108,7 +108,7 @@ namespace GARRETRA.EC.Task.Producers
 
             processInvocations.Add(processArgs);
 
-            code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\LinePlot2.garretra");
+            code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "LinePlot2.garretra"));
             code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
                 libName, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), delay);
 
@@ -123,7 +123,7 @@ namespace GARRETRA.EC.Task.Producers
             processInvocations.Add(processArgs);
 
             // Summary production
-            code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\SummaryStats.garretra");
+            code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "SummaryStats.garretra"));
             code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
                 libName, TaskUtilities.GetEpilogCode(), delay);
 
@@ -207,8 +207,8 @@ namespace GARRETRA.EC.Task.Producers
 
             if (datasetVar.StartsWith("$", StringComparison.OrdinalIgnoreCase))
             {
-                datasetVar = string.Format("{0}\\BuoyData_{1}.txt",
-                Util.CurrentSession.TempFolderPath, Util.GetUniqueKey(8, false));
+                datasetVar = Path.Combine(Util.CurrentSession.TempFolderPath,
+                string.Format("BuoyData_{0}.txt", Util.GetUniqueKey(8, false)));
             }
 
             NameValueCollection processArgs = new NameValueCollection();
@@ -270,7 +270,7 @@ namespace GARRETRA.EC.Task.Producers
                 datasetVar = string.Format("{0}.BuoyData", api.UserLibraryName);
             }
 
-            string code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\Buoydata2.garretra");
+            string code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "Buoydata2.garretra"));
             string code2 = string.Format(code, api.UserLibraryName, inFile, interval, datasetVar);
 
             // Wrap code
@@ -303,7 +303,7 @@ namespace GARRETRA.EC.Task.Producers
 
             TaskAPI api = new TaskAPI(server);
 
-            string code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\LinePlot3.garretra");
+            string code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "LinePlot3.garretra"));
             string code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
                 dataset, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), varname, title);
 
@@ -330,7 +330,7 @@ namespace GARRETRA.EC.Task.Producers
 
             TaskAPI api = new TaskAPI(server);
 
-            string code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\Radar2.garretra");
+            string code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "Radar2.garretra"));
             string code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
                 dataset, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), title);
 
@@ -357,7 +357,7 @@ namespace GARRETRA.EC.Task.Producers
 
             TaskAPI api = new TaskAPI(server);
 
-            string code = File.ReadAllText(@"C:\Users\taskuser\Documents\EG Projects\SummaryStats2.garretra");
+            string code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "SummaryStats2.garretra"));
             string code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
                 dataset, TaskUtilities.GetEpilogCode());
 

@@ -20,8 +20,9 @@ namespace GARRETRA.EC.Execution
     /// each by its Processor: GARRETRACode (the default) submits Code on a workspace of Server with its Libraries
     /// assigned and collects the log and the output files of the job's folder (the session's WORK folder, where the ODS
     /// statements write) into the session's temporary folder; Email sends through SMTP; HTTPGet fetches URL to FilePath;
-    /// GARRETRAFileUpload puts LocalPath on Server at RemotePath. Then it calls the producer's PostMethod with the job
-    /// output and PostExecGARRETRA ("Assembly,Class,Method") with the Manifest, and raises JobCompleted with the Invoice.
+    /// GARRETRAFileUpload puts LocalPath on Server at RemotePath. Then it calls the PostMethod of the job's Producer
+    /// (a flow step's "Assembly,Class,Method"; else the producer given) with the job output and PostExecGARRETRA
+    /// ("Assembly,Class,Method") with the Manifest, and raises JobCompleted with the Invoice.
     /// A job whose dependency failed is not run and fails.
     /// </summary>
     public class ExecutionService
@@ -155,13 +156,14 @@ namespace GARRETRA.EC.Execution
                     foreach (var key in job["AddToInvoice"].Split(c_Comma, StringSplitOptions.RemoveEmptyEntries))
                         output[key.Trim()] = job[key.Trim()];
 
-                if (!string.IsNullOrEmpty(job["PostMethod"]))
-                    producer.InvokeMember(job["PostMethod"], c_Method, null, null, new object[] { output }, CultureInfo.InvariantCulture);
+                if (!string.IsNullOrEmpty(job["PostMethod"]))     // on the job's own producer (a flow step's), else the one given
+                    (job["Producer"] != null ? Load(job["Producer"]) : producer).InvokeMember(
+                        job["PostMethod"], c_Method, null, null, new object[] { output }, CultureInfo.InvariantCulture);
 
                 if (!string.IsNullOrEmpty(job["PostExecGARRETRA"]))
                 {
                     var parameters = job["PostExecGARRETRA"].Split(c_Comma, StringSplitOptions.RemoveEmptyEntries);
-                    Util.ClassLoader(parameters[0].Trim(), parameters[1].Trim(), null).InvokeMember(
+                    Load(job["PostExecGARRETRA"]).InvokeMember(
                         parameters[2].Trim(), c_Method, null, null, new object[] { manifest }, CultureInfo.InvariantCulture);
                 }
             }
@@ -178,6 +180,13 @@ namespace GARRETRA.EC.Execution
                     server.ReturnWorkspace(ws);
             }
             return new Invoice(Util.GetUniqueKey(8), result, output);
+        }
+
+        /// <summary>The class of an "Assembly,Class,Method" spec.</summary>
+        private static Type Load(string spec)
+        {
+            var parts = spec.Split(c_Comma, StringSplitOptions.RemoveEmptyEntries);
+            return Util.ClassLoader(parts[0].Trim(), parts[1].Trim(), null);
         }
 
         private Server GetServer(string name)

@@ -31,7 +31,7 @@ namespace GARRETRA.EC.Task.Producers
             try { XmlNodeList xnlIndex = xdDoc.GetElementsByTagName("Index"); strIndex = xnlIndex[0].FirstChild.Value; }
             catch { strIndex = "-1"; }
 
-            nvcData.Add(GraphBuilder("Surface Chart", @"c:\temp\Hat.garretra"));
+            nvcData.Add(GraphBuilder("Surface Chart", Path.Combine(Path.GetTempPath(), "Hat.garretra")));
             nvcData[0]["ReturnData"] = strIndex;
             nvcData[0]["KeepCodeLog"] = Boolean.TrueString;
 
@@ -115,7 +115,7 @@ namespace GARRETRA.EC.Task.Producers
                     string strSG =
                         strS != String.Empty ? "SUBGROUP=" + strS + "\n" : String.Empty;
 
-                    nvcData.Add(GraphBuilderBarPreview1("Bar Chart", @"c:\temp\BarChartPreview1.garretra", strDS, strData,
+                    nvcData.Add(GraphBuilderBarPreview1("Bar Chart", Path.Combine(Path.GetTempPath(), "BarChartPreview1.garretra"), strDS, strData,
                         strGL, strSG, strShape, strBarType, strDiscrete, strOrder, strSumVar, strType));
                     nvcData[0]["ReturnData"] = strIndex;
                     nvcData[0]["KeepCodeLog"] = Boolean.TrueString;
@@ -151,7 +151,7 @@ namespace GARRETRA.EC.Task.Producers
                 foreach (XmlNode xnIter in xnlVarList)
                     strBi = strBi + xnIter.FirstChild.Value + " ";
 
-                nvcData.Add(GraphBuilderBarPreview1("Kernel Density Estimator", @"c:\temp\KdePreview.garretra", strDS, strUni,
+                nvcData.Add(GraphBuilderBarPreview1("Kernel Density Estimator", Path.Combine(Path.GetTempPath(), "KdePreview.garretra"), strDS, strUni,
                     "", "", "", "", "", "", "", ""));
                 nvcData[0]["ReturnData"] = strIndex;
                 nvcData[0]["KeepCodeLog"] = Boolean.TrueString;
@@ -181,7 +181,7 @@ namespace GARRETRA.EC.Task.Producers
                 strData = strData + xnNode.FirstChild.Value + " ";
 
             nvcData.Add(GraphBuilder2("Corr Matrix",
-                @"c:\temp\CorrMatrixPreview.garretra", strDS, strData, strIndex));
+                Path.Combine(Path.GetTempPath(), "CorrMatrixPreview.garretra"), strDS, strData, strIndex));
             nvcData[0]["ReturnData"] = strIndex;
             nvcData[0]["KeepCodeLog"] = Boolean.TrueString;
 
@@ -257,7 +257,7 @@ namespace GARRETRA.EC.Task.Producers
                         strFreq != String.Empty ? "BY " + strFreq + ";\n" : String.Empty;
 
                     NameValueCollection nvcTemp = new NameValueCollection();
-                    nvcTemp = GraphBuilder3("Correlations", @"c:\temp\CorrMatrixRun.garretra", strDS, strData,
+                    nvcTemp = GraphBuilder3("Correlations", Path.Combine(Path.GetTempPath(), "CorrMatrixRun.garretra"), strDS, strData,
                         strW, strB, strPearson, strHoeffding, strKendall, strSpearman, strIndex);
                     nvcTemp["ReturnData"] = strIndex;
                     nvcTemp["KeepCodeLog"] = Boolean.TrueString;
@@ -305,7 +305,7 @@ namespace GARRETRA.EC.Task.Producers
             }
             xmlText.WriteEndElement();
             nvcData.Add(GraphBuilder2("Column Histogram",
-                @"c:\temp\ColumnHistogram.garretra", @"SASHELP.CLASS", "AGE", "-1"));
+                Path.Combine(Path.GetTempPath(), "ColumnHistogram.garretra"), @"SASHELP.CLASS", "AGE", "-1"));
             nvcData[0]["ReturnData"] = sw.ToString();
 
             return nvcData;
@@ -327,7 +327,7 @@ namespace GARRETRA.EC.Task.Producers
             catch { strColumn = "Unknown"; }
 
             nvcData.Add(GraphBuilder2b("Column One Way Frequency Table",
-                @"c:\temp\ColumnHistogram.garretra", strDS, strColumn, strIndex));
+                Path.Combine(Path.GetTempPath(), "ColumnHistogram.garretra"), strDS, strColumn, strIndex));
 
             return nvcData;
         }
@@ -351,7 +351,7 @@ namespace GARRETRA.EC.Task.Producers
 
             NameValueCollection nvcCollection = new NameValueCollection();
             nvcCollection = TaskBuilder1("Task Explorer Task",
-               @"c:\temp\TE" + strNum + ".garretra", strDS, strColumn, strIndex);
+               Path.Combine(Path.GetTempPath(), "TE" + strNum + ".garretra"), strDS, strColumn, strIndex);
             nvcCollection["KeepCodeLog"] = Boolean.TrueString;
 
             nvcData.Add(nvcCollection);
@@ -375,7 +375,7 @@ namespace GARRETRA.EC.Task.Producers
             catch { strColumn = "Unknown"; }
 
             nvcData.Add(GraphBuilder2b("Column One Way Frequency Table",
-                @"c:\temp\ColumnOneWayFreq.garretra", strDS, strColumn, strIndex));
+                Path.Combine(Path.GetTempPath(), "ColumnOneWayFreq.garretra"), strDS, strColumn, strIndex));
 
             return nvcData;
         }
@@ -396,7 +396,7 @@ namespace GARRETRA.EC.Task.Producers
             catch { strColumn = "Unknown"; }
 
             nvcData.Add(GraphBuilder2b("Column One Way Frequency Table",
-                @"c:\temp\ColumnOneWayFreqTable.garretra", strDS, strColumn, strIndex));
+                Path.Combine(Path.GetTempPath(), "ColumnOneWayFreqTable.garretra"), strDS, strColumn, strIndex));
 
             return nvcData;
         }
@@ -422,7 +422,7 @@ namespace GARRETRA.EC.Task.Producers
             catch { strCols = "Unknown"; }
 
             nvcData.Add(GraphBuilder2("Scatter Matrix",
-                @"c:\temp\CorrMatrixPreview.garretra", strDS, strCols, strIndex));
+                Path.Combine(Path.GetTempPath(), "CorrMatrixPreview.garretra"), strDS, strCols, strIndex));
 
             return nvcData;
         }
@@ -443,7 +443,7 @@ namespace GARRETRA.EC.Task.Producers
             catch { strCol = "Unknown"; }
 
             nvcData.Add(StatBuilder("Column Summary Statistics",
-                @"c:\temp\ColumnSumStats.garretra", strDS, strCol));
+                Path.Combine(Path.GetTempPath(), "ColumnSumStats.garretra"), strDS, strCol));
             nvcData[0]["ReturnData"] = strIndex;
             nvcData[0]["KeepCodeLog"] = Boolean.TrueString;
 
@@ -458,17 +458,17 @@ namespace GARRETRA.EC.Task.Producers
             for (int iiter = 0; iiter < intNumber; iiter++)
             {
                 nvcData.Add(GraphBuilder("Bar Chart",
-                    @"c:\temp\GraphTest.garretra"));
+                    Path.Combine(Path.GetTempPath(), "GraphTest.garretra")));
                 nvcData.Add(GraphBuilder("Block Chart",
-                    @"c:\temp\GraphTest2.garretra"));
+                    Path.Combine(Path.GetTempPath(), "GraphTest2.garretra")));
                 nvcData.Add(GraphBuilder("Pie Chart",
-                    @"c:\temp\GraphTest3.garretra"));
+                    Path.Combine(Path.GetTempPath(), "GraphTest3.garretra")));
                 nvcData.Add(GraphBuilder("Radar Chart",
-                    @"c:\temp\Radar.garretra"));
+                    Path.Combine(Path.GetTempPath(), "Radar.garretra")));
                 nvcData.Add(GraphBuilder("Area Chart",
-                    @"c:\temp\Area.garretra"));
+                    Path.Combine(Path.GetTempPath(), "Area.garretra")));
                 nvcData.Add(GraphBuilder("Surface Chart",
-                    @"c:\temp\Hat.garretra"));
+                    Path.Combine(Path.GetTempPath(), "Hat.garretra")));
             }
 
             return nvcData;
@@ -480,7 +480,7 @@ namespace GARRETRA.EC.Task.Producers
 
             Collection<NameValueCollection> nvcData = new Collection<NameValueCollection>();
 
-            string strCode = File.ReadAllText(@"c:\temp\SummaryStat.garretra");
+            string strCode = File.ReadAllText(Path.Combine(Path.GetTempPath(), "SummaryStat.garretra"));
 
             for (int iiter = 0; iiter < intNumber; iiter++)
             {
@@ -506,7 +506,7 @@ namespace GARRETRA.EC.Task.Producers
 
             Collection<NameValueCollection> nvcData = new Collection<NameValueCollection>();
 
-            string strCode = File.ReadAllText(@"c:\temp\Dist.garretra");
+            string strCode = File.ReadAllText(Path.Combine(Path.GetTempPath(), "Dist.garretra"));
 
             for (int iiter = 0; iiter < intNumber; iiter++)
             {
@@ -533,7 +533,7 @@ namespace GARRETRA.EC.Task.Producers
             for (int iiter = 0; iiter < intNumber; iiter++)
             {
                     nvcData.Add(GraphBuilder("Surface Chart",
-                        @"c:\temp\Hat.garretra"));
+                        Path.Combine(Path.GetTempPath(), "Hat.garretra")));
             }
 
             return nvcData;
@@ -543,7 +543,7 @@ namespace GARRETRA.EC.Task.Producers
         {
             Collection<NameValueCollection> nvcData = new Collection<NameValueCollection>();
                 nvcData.Add(GraphBuilder("Surface Chart",
-                    @"c:\temp\Hat.garretra"));
+                    Path.Combine(Path.GetTempPath(), "Hat.garretra")));
                 nvcData[0]["ReturnData"] = "-1";
             return nvcData;
         }
@@ -556,7 +556,7 @@ namespace GARRETRA.EC.Task.Producers
             for (int iiter = 0; iiter < intNumber; iiter++)
             {
                     nvcData.Add(GraphBuilder("Radar Chart",
-                        @"c:\temp\Radar.garretra"));
+                        Path.Combine(Path.GetTempPath(), "Radar.garretra")));
             }
 
             return nvcData;
@@ -570,7 +570,7 @@ namespace GARRETRA.EC.Task.Producers
             for (int iiter = 0; iiter < intNumber; iiter++)
             {
                     nvcData.Add(GraphBuilder("Area Chart",
-                        @"c:\temp\Area.garretra"));
+                        Path.Combine(Path.GetTempPath(), "Area.garretra")));
             }
 
             return nvcData;

@@ -255,6 +255,7 @@ namespace GARRETRA.EC.Task.Producers
                     null, null, new object[] { nstate.ToString() }, CultureInfo.InvariantCulture))[0];
                 task["ReturnData"] = sid;
                 task["QueueType"] = "net";
+                task["Producer"] = producer;
 
                 if (step.Element("Dependencies") != null)
                 {

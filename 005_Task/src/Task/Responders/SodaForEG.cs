@@ -44,10 +44,10 @@ namespace GARRETRA.EC.Task.Responders
                 sProfessor = varRecordRequest.Element("professor").Value;
             }
 
-            String strPathFrom = @"C:\garretra\Phoenix\dev\system\users\" + sUser + @"\";
-            String strPathTo = @"C:\garretra\Phoenix\dev\system\users\" + sProfessor + @"\";
+            String strPathFrom = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sUser) + Path.DirectorySeparatorChar;
+            String strPathTo = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sProfessor) + Path.DirectorySeparatorChar;
 
-            String strPathFile = @"C:\garretra\Phoenix\dev\system\users\" + sProfessor + @"\" + sUser + @"\";
+            String strPathFile = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sProfessor, sUser) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(strPathTo)) { Directory.CreateDirectory(strPathTo); }
             if (!Directory.Exists(strPathFile)) { Directory.CreateDirectory(strPathFile); }
 
@@ -360,7 +360,7 @@ namespace GARRETRA.EC.Task.Responders
         {
             s_Logger.DebugFormat("UpdateAssignmentsList Entered. request={0}", strProf);
 
-            String strPath = @"C:\garretra\Phoenix\dev\system\users\" + strProf + @"\";
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", strProf) + Path.DirectorySeparatorChar;
 
             var builderOutputFile = new StringBuilder(10000); // initial size of 10000
             builderOutputFile.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
@@ -400,7 +400,7 @@ namespace GARRETRA.EC.Task.Responders
         {
             s_Logger.DebugFormat("NewProgram Entered. request={0}", strUser);
 
-            String strPath = @"C:\garretra\Phoenix\dev\system\users\" + strUser + @"\";
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", strUser) + Path.DirectorySeparatorChar;
 
             s_Logger.Debug("NewProgram Exited");
 
@@ -536,14 +536,14 @@ namespace GARRETRA.EC.Task.Responders
         {
             s_Logger.DebugFormat("SodaDirectRequest Entered. request={0}", request);
 
-            String strPath = @"C:\garretra\Phoenix\dev\system\users\";
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users") + Path.DirectorySeparatorChar;
             String[] arrFiles = Directory.GetFiles(strPath, "*.garretra");
 
             XElement programs = new XElement("Programs",
                                     from str in arrFiles
                                     select new XElement("Program",
                                         new XAttribute("name",Path.GetFileNameWithoutExtension(str)) ));
-            programs.Save(@"C:\garretra\Phoenix\dev\system\users\programs.xml");
+            programs.Save(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", "programs.xml"));
 
             s_Logger.Debug("SodaDirectRequest Exited");
             return "untitled96";

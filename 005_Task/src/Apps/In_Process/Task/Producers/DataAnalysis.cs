@@ -1422,7 +1422,7 @@ namespace GARRETRA.EC.Task.Producers
             var taskcode = new StringBuilder();
 
             taskcode.AppendLine(TaskUtilities.GetPrologueCode());
-            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report, eODSOptions.None));
+            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report | eODSDestinations.XML, eODSOptions.None));
 
             var szcolumnname = UtilityFunctions.GARRETRAValidLiteral(column);
             var code = TaskUtilities.GetLibraryAssignement(datainfo.dataset);
@@ -1467,7 +1467,7 @@ namespace GARRETRA.EC.Task.Producers
             var taskcode = new StringBuilder();
 
             taskcode.AppendLine(TaskUtilities.GetPrologueCode());
-            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report, eODSOptions.None));
+            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report | eODSDestinations.XML, eODSOptions.None));
 
             var szcolumnname = UtilityFunctions.GARRETRAValidLiteral(column);
             var code = TaskUtilities.GetLibraryAssignement(datainfo.dataset);
@@ -1512,7 +1512,7 @@ namespace GARRETRA.EC.Task.Producers
             var taskcode = new StringBuilder();
 
             taskcode.AppendLine(TaskUtilities.GetPrologueCode());
-            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None));
+            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.HTML | eODSDestinations.XML, eODSOptions.None));
 
             var szcolumnname = UtilityFunctions.GARRETRAValidLiteral(column);
             var code = TaskUtilities.GetLibraryAssignement(datainfo.dataset);
@@ -1595,7 +1595,7 @@ namespace GARRETRA.EC.Task.Producers
             var sasprocedure = string.Empty;
             if (!svg)
             {
-                taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report, eODSOptions.None));
+                taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report | eODSDestinations.XML, eODSOptions.None));
                 sasprocedure = TaskUtilities.GetGARRETRACode(eGARRETRATaskCodeTypes.Frequency);
             }
             else
@@ -1647,7 +1647,7 @@ namespace GARRETRA.EC.Task.Producers
             var sasprocedure = string.Empty;
             if (!svg)
             {
-                taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report, eODSOptions.None));
+                taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.Report | eODSDestinations.XML, eODSOptions.None));
                 sasprocedure = TaskUtilities.GetGARRETRACode( eGARRETRATaskCodeTypes.Distribution);
             }
             else
@@ -1679,7 +1679,7 @@ namespace GARRETRA.EC.Task.Producers
             if (!string.IsNullOrEmpty(code))
                 taskcode.AppendLine(code);
 
-            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None));
+            taskcode.AppendLine(TaskUtilities.GetODSCode(eODSDestinations.HTML | eODSDestinations.XML, eODSOptions.None));
                                                
             string szcollist = string.Empty;
             for (var c = 0; c < columnlist.Count(); c++)

@@ -123,9 +123,9 @@ namespace GARRETRA.EC.Task.Responders
                     strPanelID = docRoot.Element("panelID").Value;
                 }
 
-                string strWorkingDir = CombineWithinBase(@"C:\garretra\Phoenix\dev\system\users", strUserName + @"\Proc" + strProcName);
-                string strWorkingXMLPath = strWorkingDir + @"\GCHART.xml";
-                string strOutputXMLPath = strWorkingDir + @"\OptionDeltas.xml";
+                string strWorkingDir = CombineWithinBase(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), Path.Combine(strUserName, "Proc" + strProcName));
+                string strWorkingXMLPath = Path.Combine(strWorkingDir, "GCHART.xml");
+                string strOutputXMLPath = Path.Combine(strWorkingDir, "OptionDeltas.xml");
 
                 if (File.Exists(strWorkingXMLPath))
                 {
@@ -205,8 +205,8 @@ namespace GARRETRA.EC.Task.Responders
                     strPropertyValue = docRoot.Element("propertyValue").Value;
                 }
 
-                string strWorkingDir = CombineWithinBase(@"C:\garretra\Phoenix\dev\system\users", strUserName + @"\Proc" + strProcName);
-                string strWorkingXMLPath = strWorkingDir + @"\GCHART.xml";
+                string strWorkingDir = CombineWithinBase(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), Path.Combine(strUserName, "Proc" + strProcName));
+                string strWorkingXMLPath = Path.Combine(strWorkingDir, "GCHART.xml");
 
                 if (File.Exists(strWorkingXMLPath))
                 {
@@ -294,8 +294,8 @@ namespace GARRETRA.EC.Task.Responders
                 }
 
 
-                string strWorkingDir = CombineWithinBase(@"C:\garretra\Phoenix\dev\system\users", strUserName + @"\Proc" + strProcName);
-                string strWorkingXMLPath = strWorkingDir + @"\GCHART.xml";
+                string strWorkingDir = CombineWithinBase(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), Path.Combine(strUserName, "Proc" + strProcName));
+                string strWorkingXMLPath = Path.Combine(strWorkingDir, "GCHART.xml");
 
                 if (File.Exists(strWorkingXMLPath))
                 {
@@ -406,8 +406,8 @@ namespace GARRETRA.EC.Task.Responders
                     strUseDefaultModel = docRoot.Element("useDefaultModel").Value;
                 }
 
-                string strWorkingDir = CombineWithinBase(@"C:\garretra\Phoenix\dev\system\users", strUserName + @"\Proc" + strProcName);
-                string strWorkingXMLPath = strWorkingDir + @"\GCHART.xml";
+                string strWorkingDir = CombineWithinBase(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), Path.Combine(strUserName, "Proc" + strProcName));
+                string strWorkingXMLPath = Path.Combine(strWorkingDir, "GCHART.xml");
 
                 if (! Directory.Exists(strWorkingDir))
                 {
@@ -416,7 +416,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 if (!File.Exists(strWorkingXMLPath) || string.Equals(strUseDefaultModel, "true"))
                 {
-                    File.Copy(@"C:\GARRETRA\Phoenix\dev\system\DefaultProcXML\ProcGCHART\DefaultProc.xml", strWorkingXMLPath, true);
+                    File.Copy(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "DefaultProcXML", "ProcGCHART", "DefaultProc.xml"), strWorkingXMLPath, true);
                 }
 
                 string strWorkingXMLContents = File.ReadAllText(strWorkingXMLPath);

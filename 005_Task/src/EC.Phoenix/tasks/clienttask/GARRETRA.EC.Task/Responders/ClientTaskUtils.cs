@@ -52,10 +52,10 @@ namespace GARRETRA.EC.Task.Responders
             {
                 return;
             }
-            string userPath = string.Format("C:\\garretra\\Phoenix\\dev\\system\\users\\{0}\\Log\\", user);
-            string logPath = string.Format("{0}\\LOG-{1}.txt", userPath, sess.Replace(":", "-"));
+            string userPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", user, "Log");
+            string logPath = Path.Combine(userPath, string.Format("LOG-{0}.txt", sess.Replace(":", "-")));
 
-            if (!IsInsideFolder("C:\\garretra\\Phoenix\\dev\\system\\users\\", userPath) || !IsInsideFolder(userPath, logPath))
+            if (!IsInsideFolder(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), userPath) || !IsInsideFolder(userPath, logPath))
             {
                 return;
             }
@@ -162,7 +162,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 XElement taskListElement = new XElement("TaskList");
 
-                string userPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", user, "Tasks");
+                string userPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", user, "Log");
 
                 if (!IsInsideFolder(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), userPath))
                 {
@@ -196,7 +196,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 logXDoc.Save(Path.Combine(userPath, "LOG.xml"));
 
-                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", Path.Combine(userPath, "LOG.xml")));
+                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", Path.Combine("system", "users", user, "Log", "Log.xml")));
 
             }
             catch (Exception e)
@@ -211,7 +211,7 @@ namespace GARRETRA.EC.Task.Responders
         {
             try
             {
-                string baseDir = string.Format("C:\\garretra\\Phoenix\\dev\\system\\users\\sampleuser\\CreateProcs");
+                string baseDir = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", "sampleuser", "CreateProcs");
                 if (Directory.Exists(baseDir))
                 {
                     var txmlFiles = Directory.GetFiles(baseDir);
@@ -356,7 +356,7 @@ namespace GARRETRA.EC.Task.Responders
 
         private static XElement CreateNewRolesElement()
         {
-            string baseDir = string.Format("C:\\garretra\\Phoenix\\dev\\system\\CreateProcFiles\\RolesXElement.xml");
+            string baseDir = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "CreateProcFiles", "RolesXElement.xml");
             if (!File.Exists(baseDir))
             {
                 return null;
