@@ -5,8 +5,9 @@ using GARRETRA.EG.Scripting;
 namespace ScriptExample
 {
     /// <summary>
-    /// Does what a script host does with the automation object: ScriptExample project-file [profile] [item=new name].
-    /// The metadata profiles and credentials.xml are read from the user's settings (SAS/SharedSettings/6.1 under the
+    /// Does what a script host does with the automation object: ScriptExample project-file [profile] [item=new name]
+    /// [run=item|*] [save=..] [mail=..] [validate=..] [param=..] [prompt=..] [title=..] (see Act).
+    /// The metadata profiles, credentials.xml and Options.xml are read from the user's settings (SAS/SharedSettings/6.1 under the
     /// application data folder).
     /// </summary>
     internal static class Program

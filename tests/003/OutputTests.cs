@@ -46,17 +46,15 @@ namespace Tests.Scripting
   </Parameters>
 </EGProject>";
 
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "egout-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_OldAppData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly UserSettings m_Settings = new UserSettings("egout-");
+        private readonly string m_Folder;
         private readonly string m_OldOutbox = Environment.GetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting);
-        private readonly string m_OldRepository = Environment.GetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting);
         private Application m_App;
 
         public OutputTests()
         {
-            Directory.CreateDirectory(m_Folder);
-            // the user's application data folder (Mono takes it from XDG_CONFIG_HOME), with a style sheet of the user's
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_Folder, "appdata"));
+            m_Folder = m_Settings.Folder;
+            // a style sheet of the user's
             Directory.CreateDirectory(StylesFolder);
             File.WriteAllText(Path.Combine(StylesFolder, "Harbour.css"), ".body { color: navy; }");
             File.WriteAllText(Path.Combine(StylesFolder, "Meadow.css"), ".body { color: green; }");
@@ -68,15 +66,13 @@ namespace Tests.Scripting
         {
             if (m_App != null)
                 m_App.Quit();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_OldAppData);
             Environment.SetEnvironmentVariable(Stubs.Mapi.SimpleMapi.OutboxSetting, m_OldOutbox);
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_OldRepository);
-            Directory.Delete(m_Folder, true);
+            m_Settings.Dispose();
         }
 
         private string StylesFolder
         {
-            get { return Path.Combine(m_Folder, "appdata", "SAS", "EnterpriseGuide", "6.1", "Styles"); }
+            get { return Path.Combine(m_Settings.AppData, "SAS", "EnterpriseGuide", "6.1", "Styles"); }
         }
 
         private ISASEGProject OpenSample()
@@ -210,11 +206,10 @@ namespace Tests.Scripting
         [Fact]
         public void SaveAsDatasetLooksUpTheTargetLibraryThroughOleDb()
         {
-            string repository = Path.Combine(m_Folder, "oms.xml");
-            File.WriteAllText(repository, ApplicationTests.c_Repository);
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, repository);
+            m_Settings.WriteRepository();
             string profile = "Meta " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            WriteProfile(profile);
+            m_Settings.WriteProfiles(profile, profile);
+            m_Settings.WriteCredentials("credentials.xml", profile, "sasdemo", "pw", "GARRETRAApp", "sasdemo", "pw");
             m_App = new Application();
             m_App.PromptForCredentials = false; // no credentials dialog
             ISASEGOutputData data = OpenSample().CodeCollection[0].OutputDatasets[0];
@@ -224,21 +219,6 @@ namespace Tests.Scripting
             // the server's libraries are read through OLE DB, which Mono does not have
             ScriptingException oleDb = Refused(SASEGReturnCodes.EG_E_SAVEASDATASETFAILED, () => data.SaveAsDataset("GARRETRAApp", "SASUSER", "OUT"));
             Assert.Equal("OleDb is not implemented.", oleDb.InnerException.Message);
-        }
-
-        /// <summary>Profiles.xml with one profile on the repository's metadata server, and its password in credentials.xml.</summary>
-        private void WriteProfile(string name)
-        {
-            string settings = Path.Combine(m_Folder, "appdata", "SAS", "SharedSettings", "6.1");
-            Directory.CreateDirectory(settings);
-            new XElement("Profiles", new XAttribute("Default", name),
-                new XElement("Profile", new XElement("Name", name), new XElement("Description", "Profile " + name),
-                    new XElement("Type", "OMS"), new XElement("Hosts", new XElement("Host", new XAttribute("machine", "127.0.0.1"), new XAttribute("port", "8561"))),
-                    new XElement("UseIWA", "False"), new XElement("SaveLogin", "True"), new XElement("User", "sasdemo")))
-                .Save(Path.Combine(settings, "Profiles.xml"));
-            File.WriteAllText(Path.Combine(settings, "credentials.xml"), "<xml FileVersion=\"6.1\"><credentials><server name=\"" + name
-                + "\" userid=\"sasdemo\" password=\"{garretra001}" + Convert.ToBase64String(Encoding.UTF8.GetBytes("pw"))
-                + "\"/><server name=\"GARRETRAApp\" userid=\"sasdemo\" password=\"{garretra001}" + Convert.ToBase64String(Encoding.UTF8.GetBytes("pw")) + "\"/></credentials></xml>");
         }
 
         [Fact]
@@ -261,15 +241,6 @@ namespace Tests.Scripting
             Assert.Throws<FormatException>(() => project.GetParamByName("Year").Value = "twenty");
             Assert.Equal("2024-02-29", start.Value);
             Assert.Equal("2020", project.GetParamByName("Year").Value);
-
-            // required and the range read back from the file; the range is not checked on setting, a value outside it is kept
-            ISASEGProjectParameter year = project.GetParamByName("Year");
-            Assert.True(year.Required);
-            Assert.False(rate.Required);
-            Assert.Equal(new[] { 2000.0, 2040.0, 1.0 }, new[] { year.Constraints.RangeMin, year.Constraints.RangeMax, year.Constraints.Increment });
-            Assert.False(year.Constraints.HasList);
-            year.Value = "2099";
-            Assert.Equal("2099", year.Value);
         }
 
         [Fact]

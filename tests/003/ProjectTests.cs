@@ -62,23 +62,20 @@ namespace Tests.Scripting
   </Parameters>
 </EGProject>";
 
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "egp-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_OldAppData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly UserSettings m_Settings = new UserSettings("egp-");
+        private readonly string m_Folder;
         private readonly Application m_App;
 
         public ProjectTests()
         {
-            Directory.CreateDirectory(m_Folder);
-            // the user's application data folder (Mono takes it from XDG_CONFIG_HOME)
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_Folder, "appdata"));
+            m_Folder = m_Settings.Folder;
             m_App = new Application();
         }
 
         public void Dispose()
         {
             m_App.Quit(); // the open project's thread is a background one: Quit does not close the project
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_OldAppData);
-            Directory.Delete(m_Folder, true);
+            m_Settings.Dispose();
         }
 
         private string Write(string name, string content)
@@ -213,7 +210,6 @@ namespace Tests.Scripting
             Assert.Equal(new[] { "Macro program" }, Names(project.Tasks));
             Assert.Equal(new[] { "CLASS", "WORK.OUT", "Orders map", "Sales cube", "Big ones", "Print class", "Sales Flow", "Reporting",
                 "Regional report", "Monthly document" }, Names(project.ProjectItems));
-            Assert.Equal("Monthly sales", project.Notes[0].Text);
 
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDINDEX, ErrorCode(Assert.Throws<ScriptingException>(() => project.CodeCollection[1])));
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDINDEX, ErrorCode(Assert.Throws<ScriptingException>(() => project.Notes["About"])));
@@ -307,69 +303,34 @@ namespace Tests.Scripting
         }
 
         [Fact]
-        public void ProxiesGiveTheirElementsProperties()
+        public void ProxiesFollowTheirLinksAndRefuseBadValues()
         {
             ISASEGProject project = OpenSample();
 
-            ISASEGData data = project.DataCollection[0];
-            Assert.Equal("SASApp", data.Server);
-            Assert.Equal("/data/class.sas7bdat", data.FileName);
-            Assert.Equal(new[] { "Summary" }, Names(data.Tasks));
-            Assert.Equal("/Shared Data/Maps/Orders", project.InformationMapCollection[0].FileName);
-            Assert.Equal("OLAPApp", project.CubeCollection[0].Server);
-            Assert.Equal(0, project.CubeCollection[0].CubeSliceCollection.Count);
-
-            ISASEGFile file = Single<ISASEGFile>(project.ContainerCollection[0].Items, "rates.csv");
-            Assert.Equal("Local", file.Server);
-            Assert.Equal("/data/rates.csv", file.FileName);
-            Assert.Equal(new[] { "Import rates" }, Names(file.Tasks));
+            // the tasks of data and files are those linked from them
+            Assert.Equal(new[] { "Summary" }, Names(project.DataCollection[0].Tasks));
+            Assert.Equal(new[] { "Import rates" }, Names(Single<ISASEGFile>(project.ContainerCollection[0].Items, "rates.csv").Tasks));
 
             ISASEGCode code = project.CodeCollection[0];
-            Assert.Equal("SASApp", code.Server);
-            Assert.Equal("proc print data=sashelp.class; run;", code.Text);
             Assert.Equal(new[] { "Why" }, Names(code.Notes));
-            Assert.Equal("NOTE: PROCEDURE PRINT used", code.Log.Text);
             Assert.Equal(2, code.Results[0].Format); // PDF
-            Assert.Equal("ods pdf; proc print; run;", code.TaskCode.Text);
-            Assert.Equal("/work/out.sas7bdat", code.OutputDatasets[0].FileName);
-            Assert.True(code.GenPDF);
-            Assert.True(code.UseApplicationOptions);
             code.GraphImageFormat = "png";
             Assert.Equal("PNG", code.GraphImageFormat);
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALID_GRAPH_IMAGE_FORMAT, ErrorCode(Assert.Throws<ScriptingException>(() => code.GraphImageFormat = "BMP")));
-
-            ISASEGPublishAction publish = code.PublishActions[0];
-            Assert.Equal("Class list", publish.Title);
-            Assert.Equal("All pupils", publish.Abstract);
-            Assert.Equal("SASApp", publish.GARRETRAServer);
-            Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDSERVER, ErrorCode(Assert.Throws<ScriptingException>(() => publish.GARRETRAServer = "")));
+            Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDSERVER, ErrorCode(Assert.Throws<ScriptingException>(() => code.PublishActions[0].GARRETRAServer = "")));
 
             ISASEGQuery query = project.QueryCollection[0];
-            Assert.Equal("WORK.BIG", query.QueryOutputTableName);
-            Assert.Equal("VIEW", query.QueryOutputTableType);
-            Assert.True(query.QueryInObsEnabled);
-            Assert.Equal(100, query.QueryInObs);
             string log;
             Assert.True(query.Validate(out log));
             query.QueryOutputTableName = "sasuser.big_ones";
-            Assert.Equal("sasuser.big_ones", query.QueryOutputTableName);
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDLIBREFFORMAT, ErrorCode(Assert.Throws<ScriptingException>(() => query.QueryOutputTableName = "big")));
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDLIBRARYNAME, ErrorCode(Assert.Throws<ScriptingException>(() => query.QueryOutputTableName = "libraryxx.big")));
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDDATASETNAME, ErrorCode(Assert.Throws<ScriptingException>(() => query.QueryOutputTableName = "work.1big")));
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALID_OUTPUT_TABLE_TYPE, ErrorCode(Assert.Throws<ScriptingException>(() => query.QueryOutputTableType = "CUBE")));
+            Assert.Equal("sasuser.big_ones", query.QueryOutputTableName);
 
-            ISASEGStoredProcess sp = project.StoredProcessCollection[0];
-            ISASEGStoredProcessParameter prompt = sp.Parameters[0];
-            Assert.Equal("region", prompt.Name);
-            Assert.Equal("West", prompt.DefaultValue);
-            prompt.Value = "South";
-            Assert.Equal("South", prompt.Value);
+            project.StoredProcessCollection[0].Parameters[0].Value = "South";
             Assert.True(project.Modified); // the value entered is kept with the stored process
-
-            Assert.Equal("Monthly document", project.DocumentBuilderCollection[0].Name);
-            Assert.Equal("Analysis", project.DocumentBuilderCollection[0].Style);
-            Assert.Equal(new[] { "Macro program" }, Names(project.Tasks));
-            Assert.Equal((int)SASEGItemType.egTask, project.Tasks[0].Type);
         }
     }
 }

@@ -42,31 +42,18 @@ namespace Tests.Scripting
   <Parameters><Parameter Name='Year' Type='Integer' Default='2020'/><Parameter Name='Region' Type='String' Default='West'/></Parameters>
 </EGProject>";
 
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "egrun-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_Repository;
-        private readonly string m_OldAppData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private readonly string m_OldRepository = Environment.GetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting);
+        private readonly UserSettings m_Settings = new UserSettings("egrun-");
+        private readonly string m_Folder;
         private readonly string m_Profile = "Meta " + Guid.NewGuid().ToString("N").Substring(0, 8);
         private readonly Application m_App;
         private readonly ISASEGProject m_Project;
 
         public RunTests()
         {
-            Directory.CreateDirectory(m_Folder);
-            m_Repository = Path.Combine(m_Folder, "repository.xml");
-            File.WriteAllText(m_Repository, ApplicationTests.c_Repository);
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_Repository);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_Folder, "appdata"));
-            string settings = Path.Combine(m_Folder, "appdata", "SAS", "SharedSettings", "6.1");
-            Directory.CreateDirectory(settings);
-            new XElement("Profiles", new XAttribute("Default", m_Profile),
-                new XElement("Profile", new XElement("Name", m_Profile), new XElement("Description", "Profile"), new XElement("Type", "OMS"),
-                    new XElement("Hosts", new XElement("Host", new XAttribute("machine", "127.0.0.1"), new XAttribute("port", "8561"))),
-                    new XElement("UseIWA", "False"), new XElement("SaveLogin", "True"), new XElement("User", "sasdemo")))
-                .Save(Path.Combine(settings, "Profiles.xml"));
-            string password = "{garretra001}" + Convert.ToBase64String(Encoding.UTF8.GetBytes("pw"));
-            File.WriteAllText(Path.Combine(settings, "credentials.xml"), "<xml FileVersion=\"6.1\"><credentials><server name=\"" + m_Profile
-                + "\" userid=\"sasdemo\" password=\"" + password + "\"/><server name=\"Elsewhere\" userid=\"nobody\" password=\"" + password + "\"/></credentials></xml>");
+            m_Folder = m_Settings.Folder;
+            m_Settings.WriteRepository();
+            m_Settings.WriteProfiles(m_Profile, m_Profile);
+            m_Settings.WriteCredentials("credentials.xml", m_Profile, "sasdemo", "pw", "Elsewhere", "nobody", "pw");
 
             m_App = new Application();
             m_App.PromptForCredentials = false;
@@ -84,9 +71,7 @@ namespace Tests.Scripting
             options.GraphDevice = GarretraGraphDevice.PNG;
             AppServer.Disconnect();
             m_App.Quit();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_OldAppData);
-            Environment.SetEnvironmentVariable(SASOMI.MetadataServer.RepositorySetting, m_OldRepository);
-            Directory.Delete(m_Folder, true);
+            m_Settings.Dispose();
         }
 
         private static Server AppServer
@@ -122,7 +107,7 @@ namespace Tests.Scripting
         public void CodeRunsWithInitialisationAndCustomCodeAndBringsBackLogCodeAndResults()
         {
             // the connect and custom code come from the options file in the settings folder
-            File.WriteAllText(Path.Combine(m_Folder, "appdata", "SAS", "SharedSettings", "6.1", "Options.xml"), "<Options><OnServerConnect>options nodate;"
+            File.WriteAllText(Path.Combine(m_Settings.SettingsFolder, "Options.xml"), "<Options><OnServerConnect>options nodate;"
                 + "</OnServerConnect><BeforeCode>%let before=1;</BeforeCode><AfterCode>%let after=1;</AfterCode></Options>");
             m_App.CodeCustomCodeBefore = m_App.CodeCustomCodeAfter = true;
             PutInWork("html_p1.htm", "<html><body>sorted</body></html>");

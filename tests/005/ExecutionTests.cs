@@ -380,15 +380,43 @@ namespace Tests.Task
             Util.CurrentSession = m_Session;   // as the host does
             try
             {
-                var count = Util.ClassLoader("Task", "GARRETRA.EC.Task.Responders.SodaForEG", null).InvokeMember("GetUserCount", c_Method, null, null,
-                    new object[] { "" }, CultureInfo.InvariantCulture);
-                int users = m_Session.GetAllUsers().Length;
-                Assert.Equal(string.Format("{0} out of {0} users online", users), XElement.Parse((string)count).Element("payload").Value);
+                using (new RemoteSession("ann"))   // a second user signed on
+                {
+                    var count = Util.ClassLoader("Task", "GARRETRA.EC.Task.Responders.SodaForEG", null).InvokeMember("GetUserCount", c_Method, null, null,
+                        new object[] { "" }, CultureInfo.InvariantCulture);
+                    Assert.Equal("2 out of 2 users online", XElement.Parse((string)count).Element("payload").Value);
+                }
             }
             finally
             {
                 Util.CurrentSession = current;
             }
+        }
+
+        [Fact]
+        public void HostThatCannotLogInSaysWhyInOneLineAndFails()
+        {
+            // a repository without the "BIP Service" DirectoryService needs
+            string repository = Path.Combine(m_Folder, "no-bip.xml");
+            System.IO.File.WriteAllText(repository, System.Text.RegularExpressions.Regex.Replace(c_Repository, "<SoftwareComponent Id='A5TST005.C0000001'.*\n", ""));
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "TaskHost.exe rmp call.xml")
+            {
+                WorkingDirectory = HostFolder(), UseShellExecute = false, RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables[SASOMI.MetadataServer.RepositorySetting] = repository;
+            using (var host = System.Diagnostics.Process.Start(start))
+            {
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.Equal(1, host.ExitCode);
+                Assert.Equal("MetadataException: BIP Service Software Component is missing", output.Trim());
+            }
+        }
+
+        /// <summary>Where TaskHost is built (the test project references it).</summary>
+        private static string HostFolder([System.Runtime.CompilerServices.CallerFilePath] string here = null)
+        {
+            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "005_Task", "host", "bin", "Debug", "net48");
         }
 
         [Fact]
