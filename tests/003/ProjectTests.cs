@@ -214,6 +214,9 @@ namespace Tests.Scripting
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDINDEX, ErrorCode(Assert.Throws<ScriptingException>(() => project.CodeCollection[1])));
             Assert.Equal((int)SASEGReturnCodes.EG_E_INVALIDINDEX, ErrorCode(Assert.Throws<ScriptingException>(() => project.Notes["About"])));
             Assert.Equal("Big ones", project.QueryCollection[(short)0].Name);
+
+            project.Close();
+            Assert.Equal(new[] { "Orders map" }, Names(OpenSample().InformationMapCollection));
         }
 
         private static string[] Names(System.Collections.IEnumerable items)

@@ -359,7 +359,7 @@ namespace Tests.Task
             Respond(cls, "AddLogEntry", "<AddLogEntry><user>sasdemo</user><sessionTimeStamp>10:00</sessionTimeStamp><logEntry>opened</logEntry><actionTimeStamp>10:01</actionTimeStamp></AddLogEntry>");
             Assert.Equal("opened", XElement.Load(Path.Combine(m_Folder, "users", "sasdemo", "Log", "LOG-10-00.txt")).Element("LoggedAction").Element("Action").Value);
             XElement listed = XElement.Parse(Respond(cls, "GetTaskList", "<GetTaskList><user>sasdemo</user></GetTaskList>"));
-            Assert.Equal(Path.Combine("system", "users", "sasdemo", "Log", "Log.xml"), listed.Element("Payload").Value);
+            Assert.Equal(Path.Combine("system", "users", "sasdemo", "Log", "LOG.xml"), listed.Element("Payload").Value);
             Assert.Contains("<TaskName>LOG-10-00.txt</TaskName>", File.ReadAllText(Path.Combine(m_Folder, "users", "sasdemo", "Log", "LOG.xml")));
 
             XElement outside = XElement.Parse(Respond(cls, "CreateNewTask", "<CreateNewTask><user>../../x</user></CreateNewTask>"));
@@ -417,12 +417,15 @@ namespace Tests.Task
                 "<{0}><user>sasdemo</user><procName>GCHART</procName><statementName>VBAR</statementName>{1}</{0}>", method, more))).Element("Payload").Value;
 
             Assert.Equal("system/users/sasdemo/ProcGCHART/GCHARTStatementOptions.xml", respond("GetPropertiesState", ""));
-            respond("UpdateProcProperty", "<propertyName>TYPE=</propertyName><propertyValue>Percentage</propertyValue>");
+            Assert.Equal("system/users/sasdemo/ProcGCHART/GCHARTStatementOptions.xml",
+                respond("UpdateProcProperty", "<propertyName>TYPE=</propertyName><propertyValue>Percentage</propertyValue>"));
             respond("UpdateRoleProperty", "<roleName>Sum of</roleName><roleValue>Weight</roleValue><action>Add</action>");
             Assert.Equal("system/users/sasdemo/ProcGCHART/OptionDeltas.xml", respond("GetPropertiesStatementDeltas", ""));
 
             string working = Path.Combine(m_Folder, "users", "sasdemo", "ProcGCHART");
             Assert.Equal(2, XElement.Load(Path.Combine(working, "GCHARTStatementOptions.xml")).Elements().Count());
+            // the sort ahead of the chart keeps the variable just added
+            Assert.StartsWith("PROC SORT DATA=SASHELP.CLASS(KEEP= Age Weight Sex)", XElement.Load(Path.Combine(working, "GCHART.xml")).Element("PreProcedureStatements").Element("ProcSort").Value);
             Assert.Equal(new[] { "TYPE=PERCENT", "SUMVAR=Weight" }, XElement.Load(Path.Combine(working, "OptionDeltas.xml")).Elements()
                 .Select(o => o.Element("StatementOptionName").Value + o.Element("StatementOptionCurrentValue").Value));
         }

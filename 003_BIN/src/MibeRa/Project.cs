@@ -551,6 +551,7 @@ namespace GARRETRA.EG.Scripting
                  _storedProcessColl.RemoveAll();
                  _docBuilderColl.RemoveAll();
                  _cubeColl.RemoveAll();
+                 _InfoMapColl.RemoveAll();
                  _projectItemsColl.RemoveAll();
                  _parameterList.RemoveAll();
 

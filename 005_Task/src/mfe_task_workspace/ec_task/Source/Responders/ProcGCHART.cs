@@ -243,7 +243,7 @@ namespace GARRETRA.EC.Task.Responders
                     //Now Save the current model
                     ModelXML.Save(strWorkingXMLPath);
                 }
-                string relativeURL = "system/users/" + strUserName + @"/" + strProcName + @"/" + strProcName + @"StatementOptions.xml";
+                string relativeURL = "system/users/" + strUserName + @"/Proc" + strProcName + @"/" + strProcName + @"StatementOptions.xml";
                 return DirectRequestUtilities.GetSuccessReturn("UpdateProcProperty", relativeURL);
             }
             catch (Exception ex)
@@ -325,6 +325,9 @@ namespace GARRETRA.EC.Task.Responders
                             XByRole.Element("RoleValue").Value = strRoleValue;
                         }
 
+                        //Get the assoicated role element, and add the drag drop value
+                        AddRoleValue(strRoleValue, XRole);
+
                         //ProcOptions are handled different because GCHART must select the right Procedure Option when
                         //user adds or removes a By Role.
                         XElement XProcOptions = XProcedure.Element("ProcedureOptions");
@@ -358,8 +361,6 @@ namespace GARRETRA.EC.Task.Responders
                             }
                         }
 
-                        //Get the assoicated role element, and add the drag drop value
-                        AddRoleValue(strRoleValue, XRole);
 
 
                     }

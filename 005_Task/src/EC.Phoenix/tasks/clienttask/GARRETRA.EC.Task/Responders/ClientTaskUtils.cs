@@ -196,7 +196,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 logXDoc.Save(Path.Combine(userPath, "LOG.xml"));
 
-                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", Path.Combine("system", "users", user, "Log", "Log.xml")));
+                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", Path.Combine("system", "users", user, "Log", "LOG.xml")));
 
             }
             catch (Exception e)
