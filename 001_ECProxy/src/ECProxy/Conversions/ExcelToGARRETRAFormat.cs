@@ -160,10 +160,10 @@ namespace GARRETRA.EC.Format
 					width += d + 1;
 				type = ExcelFormatType.Standard;
 			}
-			else if ( excelFormat.IndexOfAny( new char[] { 'y', 'm', 'd', 'h', 's' } ) != -1 )
+			else if ( RemoveQuotedText( excelFormat ).IndexOfAny( new char[] { 'y', 'm', 'd', 'h', 's' } ) != -1 )
 			{
 				// No year or day part means a time format
-				if ( excelFormat.IndexOfAny( new char[] { 'y', 'd' } ) == -1 )
+				if ( RemoveQuotedText( excelFormat ).IndexOfAny( new char[] { 'y', 'd' } ) == -1 )
 				{
 					formatClass = ExcelFormatClassType.Time;
 					if ( excelFormat.IndexOf( "am" ) != -1 )
@@ -639,10 +639,10 @@ namespace GARRETRA.EC.Format
 					width += d + 1;
 				type = ExcelFormatType.Standard;
 			}
-			else if ( excelFormat.IndexOfAny( new char[] { 'y', 'm', 'd', 'h', 's' } ) != -1 )
+			else if ( RemoveQuotedText( excelFormat ).IndexOfAny( new char[] { 'y', 'm', 'd', 'h', 's' } ) != -1 )
 			{
 				// No year or day part means a time format
-				if ( excelFormat.IndexOfAny( new char[] { 'y', 'd' } ) == -1 )
+				if ( RemoveQuotedText( excelFormat ).IndexOfAny( new char[] { 'y', 'd' } ) == -1 )
 				{
 					formatClass = ExcelFormatClassType.Time;
 					sasinformatStr = "TIME";
@@ -771,6 +771,25 @@ namespace GARRETRA.EC.Format
 		}
 
 		/// <summary>
+		/// Return the format without its quoted literal text
+		/// </summary>
+		/// <param name="excelFormat">Excel format</param>
+		/// <returns>Format without quoted sections</returns>
+		private static string RemoveQuotedText( string excelFormat )
+		{
+			System.Text.StringBuilder result = new System.Text.StringBuilder();
+			bool quoted = false;
+			foreach ( char c in excelFormat )
+			{
+				if ( c == '"' )
+					quoted = !quoted;
+				else if ( !quoted )
+					result.Append( c );
+			}
+			return result.ToString();
+		}
+
+		/// <summary>
 		/// This method will return a FormatClass, taking the excelFormat as input
 		/// </summary>
 		/// <param name="excelFormat">The excel format string</param>
@@ -779,11 +798,11 @@ namespace GARRETRA.EC.Format
 		{
 			// Must check for the format of the date values collectively.
 			// Otherwise, it will always resolve the format to be a date type.
-			if ( excelFormat.IndexOf( '$' ) != -1 )
+			if ( excelFormat.Replace( "[$-", "[" ).IndexOf( '$' ) != -1 )
 			{
 				return ExcelFormatClassType.Currency;
 			}
-			else if ( excelFormat.IndexOfAny( new char[] { 'y', 'Y', 'm', 'M', 'd', 'D', 'h', 'H', 's', 'S' } ) != -1 )
+			else if ( RemoveQuotedText( excelFormat ).IndexOfAny( new char[] { 'y', 'Y', 'm', 'M', 'd', 'D', 'h', 'H', 's', 'S' } ) != -1 )
 			{
 				if ( excelFormat.IndexOfAny( new char[] { 'y', 'Y', 'd', 'D' } ) != -1 &&
 					excelFormat.IndexOfAny( new char[] { 'h', 'H', 's', 'S' } ) != -1 )
