@@ -52,7 +52,7 @@ namespace GARRETRA.EC
                     Pad = true;
                 }
 
-                if (!NoTrailingN && c == Quote)
+                if (c == Quote)
                 {
                     sbValidLiteral.Append(Quote.ToString() + Quote.ToString());
                 }
@@ -298,6 +298,7 @@ namespace GARRETRA.EC
 					return "";
 
 				ActualBuffer = ActualBuffer.Substring(sbToken.Length);
+				chartotal = Buffer.Length - ActualBuffer.Length;
 			}
 
 			if (NextChar != -1)
@@ -498,7 +499,8 @@ namespace GARRETRA.EC
 						ActualBuffer.Substring(MyMatch.Index, MyMatch.Length), 
 						System.Globalization.NumberStyles.AllowDecimalPoint |
 							System.Globalization.NumberStyles.AllowThousands |
-							System.Globalization.NumberStyles.AllowExponent);
+							System.Globalization.NumberStyles.AllowExponent,
+						System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch
 				{
@@ -583,6 +585,9 @@ namespace GARRETRA.EC
 					ActualBuffer = ActualBuffer.Substring(Pos + 2);
 					Pos = ActualBuffer.IndexOf(AChar);
 				}
+
+				if (Pos == -1)
+					return null;
 
 				sbToken.Append(ActualBuffer.Substring(0, Pos));
 				ActualBuffer = ActualBuffer.Substring(Pos + 1);
