@@ -682,9 +682,9 @@ namespace GARRETRA.EC
                                 return RawTypeEnum.None;
                             }
                             hasSign = true;
-                            if ((c == '-') && ((i + 1) < value.Length))
+                            if ((i + 1) < value.Length)
                             {
-                                // we can't get '-' after radix, except at end
+                                // we can't get a sign after radix, except at end
                                 return RawTypeEnum.None;
                             }
                             else if (!hasDigits && !hasNumericDigit)
@@ -728,9 +728,9 @@ namespace GARRETRA.EC
                                 return RawTypeEnum.None;
                             }
                             hasSign = true;
-                            if ((c == '-') && ((i + 1) < value.Length))
+                            if ((i + 1) < value.Length)
                             {
-                                // we can't get a trailing '-', except at end
+                                // we can't get a trailing sign, except at end
                                 return RawTypeEnum.None;
                             }
                             return rval;
