@@ -178,7 +178,9 @@ namespace GARRETRA.EC.Format
         /// </returns>
 		public override int GetHashCode()
 		{
-			return Name.GetHashCode() + (Width ^ Decimal);
+			if (IsEmpty)
+				return 0;
+			return StringComparer.CurrentCultureIgnoreCase.GetHashCode(_Name ?? String.Empty) + (Width ^ Decimal);
 		}
 
         public static bool operator ==(GARRETRAFormat left, GARRETRAFormat right)
@@ -631,7 +633,7 @@ namespace GARRETRA.EC.Format
             base.InsertItem(index, item);
             if (_ByCategory != null)
             {
-                _ByCategory[item.Category].Add(item);
+                ByCategory(item.Category).Add(item);
             }
         }
 
@@ -645,7 +647,7 @@ namespace GARRETRA.EC.Format
             base.SetItem(index, item);
             if (_ByCategory != null)
             {
-                _ByCategory[item.Category].Add(item);
+                ByCategory(item.Category).Add(item);
             }
         }
 
