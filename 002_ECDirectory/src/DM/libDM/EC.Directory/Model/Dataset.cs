@@ -90,7 +90,7 @@ namespace GARRETRA.EC.Directory.Model {
 			}
 
 			// Translate SBIP to Full Name if necessary
-			ref2 = ref2.StartsWith("/", StringComparison.OrdinalIgnoreCase) ? FullNameFromSBIP(ref2) : ref2;
+			ref2 = (ref2.StartsWith("/", StringComparison.OrdinalIgnoreCase) && (ref2.EndsWith(")", StringComparison.OrdinalIgnoreCase) || ref2.IndexOf(':') < 0)) ? FullNameFromSBIP(ref2) : ref2;
 
 			Base obj = m_Root;
 			try {
