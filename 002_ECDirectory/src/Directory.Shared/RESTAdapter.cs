@@ -515,10 +515,10 @@ namespace GARRETRA.EC.Directory {
                 foreach(XmlNode child in settingNode.ChildNodes) {
                     switch (child.Name) {
                         case "key":
-                            key = child.InnerXml;
+                            key = child.InnerText;
                             break;
                         case "value":
-                            value = child.InnerXml;
+                            value = child.InnerText;
                             break;
                     }
                 }
