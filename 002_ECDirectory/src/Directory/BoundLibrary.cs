@@ -137,6 +137,7 @@ namespace GARRETRA.EC.Directory.Model
                 {
                     // need to assign libref to get the properties
                     GARRETRAWorkspace ws = Server.GetWorkspace();
+                    lock(m_Sync)
                     try
                     {
                         GARRETRA.ILibref lib = Assign(ws);
@@ -157,6 +158,7 @@ namespace GARRETRA.EC.Directory.Model
         internal void PopulateBoundDatasets(ref Collection collection)
         {
             GARRETRAWorkspace ws = Server.GetWorkspace();
+            lock(m_Sync)
             try
             {
                 Assign(ws);
@@ -194,7 +196,7 @@ namespace GARRETRA.EC.Directory.Model
                 catch (Exception e) { throw new SDSException(eErrorCode.GARRETRAOperation, e); }
                 finally { conn.Close(); }
             }
-            finally { Deassign(ws); Server.ReturnWorkspace(ws); }
+            finally { try { Deassign(ws); } finally { Server.ReturnWorkspace(ws); } }
         }
 
         /// <summary>
