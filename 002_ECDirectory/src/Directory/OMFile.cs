@@ -182,7 +182,8 @@ namespace GARRETRA.EC.Directory.Model
 
                 // reset origname for future saves
                 m_OriginalName = Name;
-                return;
+                if (String.IsNullOrEmpty(ContentPath))
+                    return;
             }
 
             // not a name change - Update directory entry or create if new
