@@ -537,7 +537,11 @@ namespace GARRETRA.EC.Directory.Model
         }
         else
         {
-          m_searchLocations.Add(GetOMFolderByPath(m_broker.Root.OMFolders, locationsArray[i]));
+          OMFolder locationFolder = GetOMFolderByPath(m_broker.Root.OMFolders, locationsArray[i]);
+          if (locationFolder != null)
+          {
+            m_searchLocations.Add(locationFolder);
+          }
         }
       }
             
