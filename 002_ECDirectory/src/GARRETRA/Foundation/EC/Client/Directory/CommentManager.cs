@@ -392,10 +392,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 4)
                 {
                     CreateSession();
-                    return AddComment(args);
+                    return AddComment(new object[] { args[0], args[1], args[2], args[3], true });
                 }
                 return null;
             }
@@ -449,10 +449,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 4)
                 {
                     CreateSession();
-                    return UpdateComment(args);
+                    return UpdateComment(new object[] { args[0], args[1], args[2], args[3], true });
                 }
                 return null;
             }
@@ -505,10 +505,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 2)
                 {
                     CreateSession();
-                    return ReplyToComment(args);
+                    return ReplyToComment(new object[] { args[0], args[1], true });
                 }
                 return null;
             }
@@ -570,10 +570,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 1)
                 {
                     CreateSession();
-                    return GetCommentCount(args);
+                    return GetCommentCount(new object[] { args[0], true });
                 }
                 return null;
             }
@@ -617,10 +617,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 1)
                 {
                     CreateSession();
-                    return GetComments(args);
+                    return GetComments(new object[] { args[0], true });
                 }
                 return null;
             }
@@ -675,10 +675,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 3)
                 {
                     CreateSession();
-                    return AddAttachment(args);
+                    return AddAttachment(new object[] { args[0], args[1], args[2], true });
                 }
                 return null;
             }
@@ -726,10 +726,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 1)
                 {
                     CreateSession();
-                    return GetAttachment(args);
+                    return GetAttachment(new object[] { args[0], true });
                 }
                 return null;
             }
@@ -776,10 +776,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 2)
                 {
                     CreateSession();
-                    return DeleteAttachment(args);
+                    return DeleteAttachment(new object[] { args[0], args[1], true });
                 }
                 return null;
             }
@@ -822,10 +822,10 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
             }
             catch (WebException e)
             {
-                if (ProcessException(e))
+                if (ProcessException(e) && args.Length == 1)
                 {
                     CreateSession();
-                    DeleteComment(args);
+                    DeleteComment(new object[] { args[0], true });
                 }
                 return null;
             }
