@@ -246,6 +246,7 @@ namespace GARRETRA.EC.Directory
                 xtw.WriteElementString("DBServer", m_DBServer);
                 xtw.WriteElementString("DBSchema", m_DBSchema);
                 xtw.WriteElementString("IsWebDAV", m_fWebDAV.ToString());
+                xtw.WriteElementString("AssignMode", Convert.ToInt32(m_AssignMode, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
                 xtw.WriteElementString("LoginMode", Convert.ToInt32(m_LoginMode, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
                 xtw.WriteElementString("Engine", (m_Engine == "DEFAULT") ? "" : m_Engine);
 				xtw.WriteElementString("Libref", m_Libref);
@@ -489,7 +490,15 @@ namespace GARRETRA.EC.Directory
 			internal bool PopulateDatasets(Collection collection)
 			{
 				GARRETRAWorkspace ws = ((Server)m_Parent).GetWorkspace();
-                Assign(ws);
+                try
+                {
+                    Assign(ws);
+                }
+                catch
+                {
+                    ((Server)m_Parent).ReturnWorkspace(ws);
+                    throw;
+                }
 
 				OleDbConnection oconn = new OleDbConnection("Provider=garretra.iomprovider.1; GARRETRA Workspace ID=" + ws.ID);
 
