@@ -172,7 +172,7 @@ namespace GARRETRA.EC.Directory.Metadata
 		{
 			get
 			{
-				if (m_Group == null && m_AuthDomain.ToUpperInvariant() != c_DefaultAuth)
+				if (m_Group == null && (m_AuthDomain == null || m_AuthDomain.ToUpperInvariant() != c_DefaultAuth))
 					return eOperations.Create | eOperations.Update;
 				return eOperations.None;
 			}
