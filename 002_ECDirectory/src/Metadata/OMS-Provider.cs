@@ -343,8 +343,11 @@ namespace GARRETRA.EC.Directory.Metadata
 						}
 						break;
 					case "ID":
-						id = field.FirstChild.Value;
-						om.AddAttribute("ID",field.FirstChild.Value);
+						if ( field.FirstChild != null )
+						{
+							id = field.FirstChild.Value;
+							om.AddAttribute("ID",field.FirstChild.Value);
+						}
 						break;
 					case "ParentID":
 						if ( field.FirstChild != null )
