@@ -128,7 +128,8 @@ namespace GARRETRA.EC.Directory.Metadata
 					optionsSB.AppendFormat("{0} ", prop.PropertyString);
 			}
 
-			if (lib.Associations.ContainsKey("LibraryConnection"))
+			if (lib.Associations.ContainsKey("LibraryConnection")
+				&& lib.Associations["LibraryConnection"].Objects.Count > 0)
 			{
 				OMSAssociation association = lib.Associations["LibraryConnection"];
 				if (association.Objects[0].Properties != null)
