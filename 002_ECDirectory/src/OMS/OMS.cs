@@ -793,7 +793,8 @@ namespace GARRETRA.EC.Directory.Metadata
                 this.m_HostsAndPorts.Items.Clear();
                 this.m_HostsAndPorts.Items.AddRange(remoteConnections.Items);
 
-                if (this.m_HostsAndPorts.Items[0].Equals(localConnection) == false)
+                if (this.m_HostsAndPorts.Items[0].Equals(localConnection) == false
+                    && this.m_HostsAndPorts.Items.Contains(localConnection))
                 {
                     // promote to head of list (prefer original best connection, if available)
                     int localIndex = this.m_HostsAndPorts.Items.IndexOf(localConnection);
