@@ -130,6 +130,10 @@ namespace GARRETRA.EC.Directory.Metadata
 
                 foreach (OMSObject obj in objects)
                 {
+                    if (!obj.Associations.ContainsKey("Trees"))
+                    {
+                        continue;
+                    }
                     Collection<OMSObject> trees = obj.Associations["Trees"].Objects[0].Associations["SoftwareComponents"].Objects;
                     foreach (OMSObject tree in trees)
                     {
