@@ -245,7 +245,7 @@ namespace GARRETRA.EC.Directory.Metadata
                         if (!tSource.Attributes.ContainsKey("PublicType"))
                         {
                             s_Logger.WarnFormat("Skipping TransformationSource. PublicType attribute not found for TransformSource with ID = {0}, in project named {1}", attributes["Id"], attributes["Name"]);
-                            break;
+                            continue;
                         }
                         
                         string sType;
