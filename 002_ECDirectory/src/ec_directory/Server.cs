@@ -681,7 +681,7 @@ namespace GARRETRA.EC.Directory.Model
 
 		public void ReleasePool()
 		{
-			lock (m_Sync)
+			lock (s_Pools)
 			{
 				if (s_Pools.ContainsKey(this.Name))
 				{
@@ -755,13 +755,15 @@ namespace GARRETRA.EC.Directory.Model
 			}
 
 			CreatePool();
-			GARRETRAWorkspace   ws = s_Pools[m_Name].Get(priority) as GARRETRAWorkspace;
+			GARRETRA.EC.Utilities.Pool pool;
+			lock (s_Pools) pool = s_Pools[m_Name];
+			GARRETRAWorkspace   ws = pool.Get(priority) as GARRETRAWorkspace;
 
 			if (this.IsWorkspaceAlive(ws, false) == false || ((SystemSettings.Get("Directory.Version5Pooling").ToLowerInvariant().Equals("false")) && ws.ParentWorkspaceID != WS1.Workspace.UniqueIdentifier))
 			{
-				s_Pools[m_Name].Return(ws);
-				s_Pools[m_Name].Remove(ws);
-				ws = s_Pools[m_Name].Get(priority) as GARRETRAWorkspace;
+				pool.Return(ws);
+				pool.Remove(ws);
+				ws = pool.Get(priority) as GARRETRAWorkspace;
 			}
 
 			lock (m_Sync)
@@ -781,9 +783,11 @@ namespace GARRETRA.EC.Directory.Model
 		{
 			if (ws != null && ws != m_WS && ws.Priority != ePriority.Temporary)
 			{
-				if (s_Pools.ContainsKey(m_Name))
+				GARRETRA.EC.Utilities.Pool pool;
+				lock (s_Pools) s_Pools.TryGetValue(m_Name, out pool);
+				if (pool != null)
 				{
-					s_Pools[m_Name].Return(ws);
+					pool.Return(ws);
 				}
 			}
 		}
@@ -877,6 +881,10 @@ namespace GARRETRA.EC.Directory.Model
 		private GARRETRAWorkspace MakeConnection(ConnectionInfo connInfo, ePriority priority)
 		{
 			GARRETRA.IWorkspace newWS = Connect(connInfo);
+			if (newWS == null)
+			{
+				throw new SDSException(eErrorCode.UserCancel, "Canceled by user");
+			}
 
 			if (this.IsConnected == false)
 			{ //This must happen before we create the workspace object.
@@ -1105,26 +1113,20 @@ namespace GARRETRA.EC.Directory.Model
 					}
 				}
 
-				if (s_WSCache.Count > 0)
+				GARRETRAWorkspace deadWS;
+				if (s_WSCache.TryRemove(m_Name, out deadWS))
 				{
-					foreach(GARRETRAWorkspace deadWS in s_WSCache.Values)
-					{
-						deadWS.Dispose();
-					}
-					s_WSCache.Clear();
+					deadWS.Dispose();
 				}
 
 				if (m_WS != null) this.DetachWorkspace(true);
 
-				lock (m_Sync)
+				lock (s_Pools)
 				{
-					if (s_Pools.Count > 0)
-					{ //iterate through each pool and call pool.dispose
-						foreach (GARRETRA.EC.Utilities.Pool p in s_Pools.Values)
-						{
-							p.Dispose();
-						}
-						s_Pools.Clear();
+					if (s_Pools.ContainsKey(m_Name))
+					{ //dispose this server's pool
+						s_Pools[m_Name].Dispose();
+						s_Pools.Remove(m_Name);
 					}
 				}
 			}
@@ -1495,7 +1497,7 @@ namespace GARRETRA.EC.Directory.Model
 			get
 			{
 				CreatePool();
-				return s_Pools[m_Name];
+				lock (s_Pools) return s_Pools[m_Name];
 			}
 		}
 
@@ -1740,7 +1742,7 @@ namespace GARRETRA.EC.Directory.Model
 
 		private void CreatePool()
 		{
-			lock (m_Sync)
+			lock (s_Pools)
 			{
 				if (!s_Pools.ContainsKey(m_Name))
 				{
