@@ -158,13 +158,13 @@ namespace GARRETRA.EC.Directory
             var authDomain = omsProvider.AuthDomain;
             var webAppAuthDomain = omsProvider.GetGARRETRAApplicationInfrastructureProperty("WebApp.AuthDomain");
             if (string.IsNullOrEmpty(webAppAuthDomain))
-                return true;
+                return retries == 0;
             string userid;
             string password;
             if (!authDomain.Equals(webAppAuthDomain))
             {
                 var userLogin = broker.AuthenticationManager.GetLogin(webAppAuthDomain);
-                if (userLogin != null)
+                if (userLogin != null && retries == 0)
                 {
                     userid = userLogin.Userid;
                     password = userLogin.Password;
@@ -183,6 +183,8 @@ namespace GARRETRA.EC.Directory
             }
             else
             {
+                if (retries > 0)
+                    return false;
                 if (omsProvider.AuthType == OMSProvider.eAuthType.UserPassword)
                 {
                     userid = omsProvider.Userid;
