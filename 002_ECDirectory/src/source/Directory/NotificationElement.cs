@@ -48,7 +48,7 @@ namespace GARRETRA.EC.Directory
                         sourceAlertId = long.Parse(node.InnerXml, CultureInfo.InvariantCulture);
                         break;
                     case "targetUrl":
-                        targetUrl = node.InnerXml;
+                        targetUrl = Util.UnescapeXML(node.InnerXml);
                         break;
                     case "type":
                         notificationType = short.Parse(node.InnerXml, CultureInfo.InvariantCulture);
