@@ -133,7 +133,7 @@ namespace GARRETRA.EC.Directory.Metadata
                                         string[] keyAndValue = line.Split(new[] { '=' }, 2);
                                         if( m_WIPConfigurationProperties.ContainsKey(keyAndValue[0]) == false )
                                         {
-                                            m_WIPConfigurationProperties.Add(keyAndValue[ 0 ], keyAndValue[ 1 ]);
+                                            m_WIPConfigurationProperties.Add(keyAndValue[ 0 ], keyAndValue.Length > 1 ? keyAndValue[ 1 ] : string.Empty);
                                         }
                                         else
                                         {
