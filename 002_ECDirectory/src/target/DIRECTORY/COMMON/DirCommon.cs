@@ -590,11 +590,14 @@ namespace GARRETRA.EC.Directory.Metadata
             {
                 StringComparer retVal = null;
                 var currentCultureInfo = CultureInfo.CurrentCulture;
-                if (!s_keyComparers.TryGetValue(currentCultureInfo, out retVal))
+                lock (s_keyComparers)
                 {
-                    // cache comparer and return for this culture.
-                    retVal = StringComparer.CurrentCultureIgnoreCase;
-                    s_keyComparers[currentCultureInfo] = retVal;
+                    if (!s_keyComparers.TryGetValue(currentCultureInfo, out retVal))
+                    {
+                        // cache comparer and return for this culture.
+                        retVal = StringComparer.CurrentCultureIgnoreCase;
+                        s_keyComparers[currentCultureInfo] = retVal;
+                    }
                 }
 
                 return retVal;
