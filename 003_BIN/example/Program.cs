@@ -24,7 +24,8 @@ namespace ScriptExample
                 ISASEGProfiles profiles = app.Profiles();
                 for (int i = 0; i < profiles.Count; i++)
                     Console.WriteLine("profile {0}: {1} ({2}:{3})", i, profiles[i].Name, profiles[i].HostName, profiles[i].Port);
-                if (args.Length > 1)
+                int first = args.Length > 1 && args[1].IndexOf('=') < 0 ? 2 : 1;
+                if (first == 2)
                 {
                     app.SetActiveProfile(args[1]);
                     Console.WriteLine("active profile: {0}", args[1]);
@@ -56,9 +57,9 @@ namespace ScriptExample
                         {
                             Console.WriteLine("{0}: failed: {1}", arg, (ex is System.Reflection.TargetInvocationException ? ex.InnerException : ex).Message);
                         }
-                if (args.Length > 2 && !System.Text.RegularExpressions.Regex.IsMatch(args[2], "^(run|save|mail|validate|param|prompt|title)="))
+                if (args.Length > first && !System.Text.RegularExpressions.Regex.IsMatch(args[first], "^(run|save|mail|validate|param|prompt|title)="))
                 {
-                    string[] rename = args[2].Split(new[] { '=' }, 2);
+                    string[] rename = args[first].Split(new[] { '=' }, 2);
                     Find(project.ProjectItems, rename[0]).Name = rename[1];
                     Console.WriteLine("renamed {0} to {1}, modified={2}", rename[0], rename[1], project.Modified);
                 }
