@@ -650,7 +650,8 @@ namespace GARRETRA.EG.Scripting
             }
             catch (Exception err)
             {
-                MessageBox.Show(err.ToString());
+                _logger.Error("Application initialization failed.", err);
+                throw;
             }
 
             AssemblyAttributes attrs = new AssemblyAttributes(this.GetType());
@@ -1041,6 +1042,7 @@ namespace GARRETRA.EG.Scripting
                     element.SendToMailRecipient(
                         profile, password, toRecipients, ccRecipients,
                         subject, text, false);
+                    wasSent = true;
                 }
                 catch (GARRETRA.Shared.MapiException exc)
                 {
