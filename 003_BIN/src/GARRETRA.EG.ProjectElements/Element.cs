@@ -82,6 +82,15 @@ namespace GARRETRA.EG.ProjectElements
                 if (exportable != null)
                 {
                     string name = Label + AttachmentExtension;
+                    foreach (char invalid in System.IO.Path.GetInvalidFileNameChars())
+                    {
+                        name = name.Replace(invalid, '_');
+                    }
+                    name = name.Replace('/', '_').Replace('\\', '_');
+                    if (name.Trim('.', ' ').Length == 0)
+                    {
+                        name = "_" + name;
+                    }
                     System.IO.FileInfo file = new System.IO.FileInfo(System.IO.Path.Combine(folder, name));
                     exportable.Export(new GARRETRA.Shared.FileSelectionDialogs.Utilities.SaveAsPath(file));
                     message.Files.Add(new KeyValuePair<string, string>(file.FullName, name));
