@@ -345,7 +345,7 @@ namespace GARRETRA.EG.ProjectElements
             {
                 problems.Add("ERROR: The query \"" + Label + "\" has no SELECT statement.");
             }
-            if (LibrefString.IndexOf('.') <= 0)
+            if (MakesTable && LibrefString.IndexOf('.') <= 0)
             {
                 problems.Add("ERROR: The query \"" + Label + "\" names no output table.");
             }
