@@ -98,7 +98,7 @@ namespace GARRETRA.Shared.Parameters
                 case Types.Time:
                     return ((DateTime)value).ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 case Types.Numeric:
-                    return ((double)value).ToString("R", CultureInfo.InvariantCulture);
+                    return Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture);
                 default:
                     return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
