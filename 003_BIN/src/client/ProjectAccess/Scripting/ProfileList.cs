@@ -61,7 +61,7 @@ namespace GARRETRA.EG.Scripting
                 if (s != null)
                     return getProfile(s);
 
-                int i = (int)index;
+                int i = Convert.ToInt32(index);
                 return getProfile(i);
             }
         }
