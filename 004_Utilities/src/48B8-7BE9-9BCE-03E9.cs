@@ -45,6 +45,14 @@ namespace GARRETRA.EC.Utilities {
             if (!m_Patterns.ContainsKey(name))
                 throw new ArgumentException("Pattern not found.", "name");
 
+            foreach (Element element in m_Elements.Values) {
+                if (element.Links.ContainsKey(name))
+                    foreach (Element to in element.Links[name].ToList())
+                        RemoveLink(name, element, to);
+            }
+            foreach (Element element in m_Patterns[name].Links.ToList())
+                RemoveLink(name, element);
+
             StackCommand(new Command(this.GetType().GetMethod("AddPattern"), new object[] { name, m_Patterns[name].Label }));
 
             m_Patterns.Remove(name);
@@ -118,8 +126,8 @@ namespace GARRETRA.EC.Utilities {
             if (!element.Links.ContainsKey(pattern))
                 throw new ArgumentException("Pattern not found", "pattern");
 
-            foreach (Element e in element.Links[pattern])
-                RemoveLink(pattern, e, element);
+            foreach (Element e in element.Links[pattern].ToList())
+                RemoveLink(pattern, element, e);
         }
 
         public string GetLabel(Element e) {
@@ -236,6 +244,9 @@ namespace GARRETRA.EC.Utilities {
                     m_RedoStack.Push(cmd);
                     break;
                 case eTrackMode.Normal:
+                    m_RedoStack.Clear();
+                    m_UndoStack.Push(cmd);
+                    break;
                 case eTrackMode.Redo:
                     m_UndoStack.Push(cmd);
                     break;
@@ -331,6 +342,13 @@ namespace GARRETRA.EC.Utilities {
                     if (!elementsSeen.ContainsKey(element.ID))
                         elements.Enqueue(element);
                     elementsSeen[element.ID] = true;
+                }
+            }
+
+            foreach (Element element in m_Elements.Values) {
+                if (!elementsSeen.ContainsKey(element.ID)) {
+                    elementsSeen[element.ID] = true;
+                    elements.Enqueue(element);
                 }
             }
 

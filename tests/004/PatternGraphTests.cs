@@ -34,11 +34,11 @@ namespace Tests.Utilities
             Assert.Equal("A", a.Label);
             g.Redo(2);
             Assert.Equal("A2", a.Label);
-            Assert.Equal(new[] { a, b, c }, g.GetElements("main"));
+            Assert.Equal(new[] { a, b }, g.GetElements("main"));
 
             var copy = new PatternGraph();
             copy.FromXML(g.ToXML());
-            Assert.Equal(new[] { "A2", "B", "C" }, copy.GetElements("MAIN").Select(e => e.Label));
+            Assert.Equal(new[] { "A2", "B" }, copy.GetElements("MAIN").Select(e => e.Label));
             Assert.Equal("first", ((Note)copy.GetData(copy.FindElement(a.ID))).Text);
         }
     }
