@@ -10,7 +10,7 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
     {
         public static string CreateWIPSession(Uri authenticationServiceUri, string userid, string password, CookieContainer sessionCookieContainer)
         {
-            string requestBodyXml = string.Format(CultureInfo.InvariantCulture, "<credentials><userid>{0}</userid><password>{1}</password></credentials>", userid, password);
+            string requestBodyXml = string.Format(CultureInfo.InvariantCulture, "<credentials><userid>{0}</userid><password>{1}</password></credentials>", System.Security.SecurityElement.Escape(userid), System.Security.SecurityElement.Escape(password));
             string token = null;
             using (HttpWebResponse webResponse =
                RESTCommonServicesAPIs.MakeHttpWebRequest(
