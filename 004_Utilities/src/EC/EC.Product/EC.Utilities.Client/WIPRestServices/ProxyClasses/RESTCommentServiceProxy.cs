@@ -16,6 +16,11 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
 {
     public static class RESTCommentServiceProxy
     {
+        private static string EscapeCData(string value)
+        {
+            return value == null ? null : value.Replace("]]>", "]]]]><![CDATA[>");
+        }
+
         public static CommentElement CreateComment(Uri commentServiceUri, long objectTypeId, string objectId, long parentId, CommentPriority priority, string author, string subject, string commentBody, CookieContainer sessionCookieContainer)
         {
             //Substitute the object-id and object-type-id with the correct values, and if any extra url parameters to append
@@ -28,13 +33,13 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
             StringBuilder xml = new StringBuilder();
 
             xml.Append("<comments><comment>");
-            xml.AppendFormat("<author><![CDATA[{0}]]></author>", author);
+            xml.AppendFormat("<author><![CDATA[{0}]]></author>", EscapeCData(author));
             xml.AppendFormat("<objectId><![CDATA[{0}]]></objectId>", objectId.EscapeObjectIdForUrl());
             xml.AppendFormat("<objectTypeId>{0}</objectTypeId>", objectTypeId);
             xml.AppendFormat("<parentId>{0}</parentId>", parentId);
             xml.AppendFormat("<priority>{0}</priority>", ((byte)priority).ToString(CultureInfo.InvariantCulture));
-            xml.AppendFormat("<subject><![CDATA[{0}]]></subject>", subject);
-            xml.AppendFormat("<text><![CDATA[{0}]]></text>", commentBody);
+            xml.AppendFormat("<subject><![CDATA[{0}]]></subject>", EscapeCData(subject));
+            xml.AppendFormat("<text><![CDATA[{0}]]></text>", EscapeCData(commentBody));
             xml.Append("</comment></comments>");
 
             using (HttpWebResponse webResponse =
@@ -270,11 +275,11 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
 
             StringBuilder xml = new StringBuilder();
             xml.Append("<comment>");
-            xml.AppendFormat("<author><![CDATA[{0}]]></author>", author);
+            xml.AppendFormat("<author><![CDATA[{0}]]></author>", EscapeCData(author));
             xml.AppendFormat("<parentId>{0}</parentId>", parentId);
             xml.AppendFormat("<priority>{0}</priority>", ((byte)priority).ToString(CultureInfo.InvariantCulture));
-            xml.AppendFormat("<subject><![CDATA[{0}]]></subject>", subject);
-            xml.AppendFormat("<text><![CDATA[{0}]]></text>", commentBody);
+            xml.AppendFormat("<subject><![CDATA[{0}]]></subject>", EscapeCData(subject));
+            xml.AppendFormat("<text><![CDATA[{0}]]></text>", EscapeCData(commentBody));
             xml.Append("</comment>");
 
             using (HttpWebResponse webResponse =
