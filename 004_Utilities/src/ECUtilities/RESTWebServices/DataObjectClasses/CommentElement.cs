@@ -89,6 +89,8 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses
 				if (!HasAttachments)
 				{
 					RESTLinkElement addAttachmentLink = GetLinkElement("add-attachment");
+					if (addAttachmentLink == null)
+						return;
 					RESTLinkElement hasAttachmentLink = new RESTLinkElement(hasAttachmentKeyName, addAttachmentLink.Uri,
 					                                                        addAttachmentLink.RelativeUriString, true,
 					                                                        WebRequestMethod.GET);
