@@ -34,31 +34,31 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses
 				switch (xmlElement.Name.LocalName)
 				{
 					case "createdOn":
-						createdOn = Util.UnescapeXML(xmlElement.FirstNode.ToString());
+						createdOn = xmlElement.FirstNode == null ? string.Empty : Util.UnescapeXML(xmlElement.FirstNode.ToString());
 						break;
 					case "description":
-						description = Util.UnescapeXML(xmlElement.FirstNode.ToString());
+						description = xmlElement.FirstNode == null ? string.Empty : Util.UnescapeXML(xmlElement.FirstNode.ToString());
 						break;
 					case "eventName":
-						eventName = Util.UnescapeXML(xmlElement.FirstNode.ToString());
+						eventName = xmlElement.FirstNode == null ? string.Empty : Util.UnescapeXML(xmlElement.FirstNode.ToString());
 						break;
 					case "id":
 						id = long.Parse(xmlElement.FirstNode.ToString(), CultureInfo.InvariantCulture);
 						break;
 					case "name":
-						name = Util.UnescapeXML(xmlElement.FirstNode.ToString());
+						name = xmlElement.FirstNode == null ? string.Empty : Util.UnescapeXML(xmlElement.FirstNode.ToString());
 						break;
 					case "readFlag":
 						readFlag = bool.Parse(xmlElement.FirstNode.ToString());
 						break;
 					case "recipient":
-						recipient = Util.UnescapeXML(xmlElement.FirstNode.ToString());
+						recipient = xmlElement.FirstNode == null ? string.Empty : Util.UnescapeXML(xmlElement.FirstNode.ToString());
 						break;
 					case "sourceAlertId":
 						sourceAlertId = long.Parse(xmlElement.FirstNode.ToString(), CultureInfo.InvariantCulture);
 						break;
 					case "targetUrl":
-						targetUrl = xmlElement.FirstNode.ToString();
+						targetUrl = xmlElement.FirstNode == null ? string.Empty : Util.UnescapeXML(xmlElement.FirstNode.ToString());
 						break;
 					case "type":
 						notificationType = short.Parse(xmlElement.FirstNode.ToString(), CultureInfo.InvariantCulture);
