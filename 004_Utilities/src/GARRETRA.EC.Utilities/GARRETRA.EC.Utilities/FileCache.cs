@@ -38,7 +38,7 @@ namespace GARRETRA.EC.Utilities
 
 		public FileCache()
 		{
-			if (s_Folder == null)
+			if (s_Cache == null)
 			{
 				lock (s_Sync)
 				{
