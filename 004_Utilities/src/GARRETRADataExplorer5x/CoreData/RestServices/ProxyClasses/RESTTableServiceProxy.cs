@@ -195,7 +195,7 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
             foreach (var objectId in objectIds)
             {
                 tableService.Append(g);
-                tableService.AppendFormat("id={0}", objectId);
+                tableService.AppendFormat("id={0}", Uri.EscapeDataString(objectId));
                 g = '&';
             }
 
