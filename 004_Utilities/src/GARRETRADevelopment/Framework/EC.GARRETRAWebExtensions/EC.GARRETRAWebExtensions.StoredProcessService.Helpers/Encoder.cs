@@ -132,6 +132,7 @@ public static class Encoder {
 			foreach (object item in arrays) {
 				// Without this parse step, we can't add more than one!
 				result.Add(
+					item == null ? new XElement("Object") :
 					XElement.Parse( Convert(item, fFirst) )
 					);
 				fFirst = false;
