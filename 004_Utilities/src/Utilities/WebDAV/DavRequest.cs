@@ -107,7 +107,11 @@ namespace GARRETRA.EC.Utilities.WebDAV
                     // Parse the response.
                     if (sb.Length > 0) {
                         xdoc = new XmlDocument();
-                        xdoc.LoadXml(sb.ToString());
+                        try {
+                            xdoc.LoadXml(sb.ToString());
+                        } catch (XmlException) {
+                            xdoc = null;
+                        }
                     }
                 }
             } catch (WebException ex) {
