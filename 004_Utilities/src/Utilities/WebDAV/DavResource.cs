@@ -117,6 +117,7 @@ namespace GARRETRA.EC.Utilities.WebDAV
                 }
 
                 if (response.StatusCode == HttpStatusCode.NotFound) {
+                    response.Close();
                     return false;
                 }
 
