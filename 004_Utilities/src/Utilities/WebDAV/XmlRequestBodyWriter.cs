@@ -36,6 +36,7 @@ namespace GARRETRA.EC.Utilities.WebDAV
                 xw.Formatting = Formatting.Indented;
 
                 writerDelegate(xw);
+                xw.Flush();
                 byte[] byteDataArray = ms.ToArray();
                 Log.Debug(System.Text.Encoding.ASCII.GetString(byteDataArray));
 
