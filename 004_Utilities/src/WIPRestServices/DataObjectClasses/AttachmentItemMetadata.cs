@@ -24,11 +24,11 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses
                 switch (childElement.Name.LocalName)
                 {
                     case "description":
-                        description = (childElement.FirstNode).ToString();
+                        description = childElement.FirstNode == null ? string.Empty : (childElement.FirstNode).ToString();
                         description = Util.UnescapeXML(description);
                         break;
                     case "docType":
-                        documentType = (childElement.FirstNode).ToString();
+                        documentType = childElement.FirstNode == null ? string.Empty : (childElement.FirstNode).ToString();
                         documentType = Util.UnescapeXML(documentType);
                         break;
                     case "id":
@@ -39,7 +39,7 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses
                         linkElements.Add(link.Name, link);
                         break;
                     case "name":
-                        documentName = (childElement.FirstNode).ToString();
+                        documentName = childElement.FirstNode == null ? string.Empty : (childElement.FirstNode).ToString();
                         documentName = Util.UnescapeXML(documentName);
                         break;
                 }
