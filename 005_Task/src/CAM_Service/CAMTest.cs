@@ -23,11 +23,11 @@ namespace GARRETRA.EC.Task.Producers
 
             Collection<NameValueCollection> processInvocations = new Collection<NameValueCollection>();
 
-            string fileExportPath = Path.Combine(Util.CurrentSession.TempFolderPath, string.Format("BuoyData_{0}.txt", buoyId));
+            string fileExportPath = Path.Combine(Util.CurrentSession.TempFolderPath, string.Format("BuoyData_{0}.txt", Path.GetFileName(buoyId)));
 
             TaskAPI api = new TaskAPI("GARRETRAApp");
 
-            string filePathAtServer = api.MakeServerPath(string.Format("BuoyData_{0}.txt", buoyId));
+            string filePathAtServer = api.MakeServerPath(string.Format("BuoyData_{0}.txt", Path.GetFileName(buoyId)));
 
             NameValueCollection processArgs = new NameValueCollection();
 
