@@ -19,6 +19,8 @@ namespace GARRETRA.EC.Workspace
         /// <summary>The stored definition of the process flow id.</summary>
         public string GetProcessFlow(string id)
         {
+            if (Path.GetFileName(id) != id)
+                throw new System.ArgumentException("The process flow id is not a plain name.", "id");
             return File.ReadAllText(Path.Combine(Folder, "ProcessFlows", id + ".xml"));
         }
     }
