@@ -899,6 +899,13 @@ namespace GARRETRA.EC.Task.Producers
                     {
                         line = string.Format("VBar {0} / {1}{2}{3} TYPE={4};\n", x_sortColumns.Elements().ElementAt(0).Attribute("colName").Value, sumVar, x_measures.Elements().ElementAt(0).Attribute("colName").Value, subgs, chartStatistic);
                     }
+                    else //multiple measures, one bar chart per measure
+                    {
+                        for (i = 0; i < x_measures.Elements().Count(); i++)
+                        {
+                            line += string.Format("VBar {0} / {1}{2}{3} TYPE={4};\n", x_sortColumns.Elements().ElementAt(0).Attribute("colName").Value, sumVar, x_measures.Elements().ElementAt(i).Attribute("colName").Value, subgs, chartStatistic);
+                        }
+                    }
 
                     if (!byvar.Equals(""))
                     {
