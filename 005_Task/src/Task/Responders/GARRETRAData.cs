@@ -427,7 +427,7 @@ namespace GARRETRA.EC.Task.Responders
         private static string GetData(string request)
         {
             s_Logger.DebugFormat("GetData Entered. request={0}", request);
-            XDocument xResponse = null;
+            XDocument xResponse = new XDocument(new XDeclaration("1.0", "utf-8", "yes"));
             int count = -1;
 
             // Parse request           
@@ -584,7 +584,7 @@ namespace GARRETRA.EC.Task.Responders
         {
             s_Logger.DebugFormat("GetValues Entered. request={0}", request);
 
-            XDocument xResponse = null;
+            XDocument xResponse = new XDocument(new XDeclaration("1.0", "utf-8", "yes"));
 
             // Parse request
             XElement xRequest = XElement.Load(new StringReader(request));
