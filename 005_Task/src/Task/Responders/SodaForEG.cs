@@ -22,6 +22,15 @@ namespace GARRETRA.EC.Task.Responders
 
         static Func<string, XElement> programElementSelector;
 
+        private static string SafeName(string name)
+        {
+            if (name == "." || name == ".." || name.IndexOfAny(new[] { '/', '\\' }) >= 0 || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+            {
+                throw new ArgumentException("Invalid name: " + name);
+            }
+            return name;
+        }
+
         static String TurnInAssignment(String request)
         {
             s_Logger.DebugFormat("TurnInAssignment Entered. request={0}", request);
@@ -44,6 +53,9 @@ namespace GARRETRA.EC.Task.Responders
                 sProfessor = varRecordRequest.Element("professor").Value;
             }
 
+            sUser = SafeName(sUser);
+            sProgram = SafeName(sProgram);
+            sProfessor = SafeName(sProfessor);
             String strPathFrom = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sUser) + Path.DirectorySeparatorChar;
             String strPathTo = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sProfessor) + Path.DirectorySeparatorChar;
 
@@ -318,7 +330,7 @@ namespace GARRETRA.EC.Task.Responders
         {
             s_Logger.DebugFormat("UpdateProgramsList Entered. request={0}", strUser);
 
-            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", strUser) + Path.DirectorySeparatorChar;
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", SafeName(strUser)) + Path.DirectorySeparatorChar;
 
             if (!Directory.Exists(strPath))
             {
@@ -360,7 +372,7 @@ namespace GARRETRA.EC.Task.Responders
         {
             s_Logger.DebugFormat("UpdateAssignmentsList Entered. request={0}", strProf);
 
-            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", strProf) + Path.DirectorySeparatorChar;
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", SafeName(strProf)) + Path.DirectorySeparatorChar;
 
             var builderOutputFile = new StringBuilder(10000); // initial size of 10000
             builderOutputFile.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
@@ -448,7 +460,7 @@ namespace GARRETRA.EC.Task.Responders
                 sProgram = varRecordRequest.Element("program").Value;
             }
 
-            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sUser, sProgram + ".garretra");
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", SafeName(sUser), SafeName(sProgram) + ".garretra");
             
             s_Logger.Debug("LoadProgram Exited");
 
@@ -502,7 +514,7 @@ namespace GARRETRA.EC.Task.Responders
                 sCode = varRecordRequest.Element("code").Value;
             }
 
-            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", sUser, sProgram + ".garretra");   
+            String strPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", SafeName(sUser), SafeName(sProgram) + ".garretra");   
 
             s_Logger.Debug("SaveProgram Exited");
 
