@@ -80,7 +80,7 @@ namespace GARRETRA.EC.Task.ThinClientTask
 
             int firstIndexOf = originalHtmlTable.IndexOf("<tbody");
             int lastIndexOf = originalHtmlTable.IndexOf("</tbody");
-            string htmlTbodyTable = originalHtmlTable.Substring(firstIndexOf, lastIndexOf - firstIndexOf);
+            string htmlTbodyTable = (firstIndexOf != -1 && lastIndexOf > firstIndexOf) ? originalHtmlTable.Substring(firstIndexOf, lastIndexOf - firstIndexOf) : "<tbody>";
             htmlTbodyTable = string.Format("{0}{1}", htmlTbodyTable, "</tbody>");
             XElement htmlFormattedTable = XElement.Parse(htmlTbodyTable);
 
@@ -173,7 +173,7 @@ namespace GARRETRA.EC.Task.ThinClientTask
 
             int firstIndexOf = originalHtmlTable.IndexOf("<tbody");
             int lastIndexOf = originalHtmlTable.IndexOf("</tbody");
-            string htmlTbodyTable = originalHtmlTable.Substring(firstIndexOf, lastIndexOf - firstIndexOf);
+            string htmlTbodyTable = (firstIndexOf != -1 && lastIndexOf > firstIndexOf) ? originalHtmlTable.Substring(firstIndexOf, lastIndexOf - firstIndexOf) : "<tbody>";
             htmlTbodyTable = string.Format("{0}{1}", htmlTbodyTable, "</tbody>");
             XElement htmlFormattedTable = XElement.Parse(htmlTbodyTable);
 
@@ -269,7 +269,7 @@ namespace GARRETRA.EC.Task.ThinClientTask
 
             int firstIndexOf = originalHtmlTable.IndexOf("<tbody");
             int lastIndexOf = originalHtmlTable.IndexOf("</tbody");
-            string htmlTbodyTable = originalHtmlTable.Substring(firstIndexOf, lastIndexOf - firstIndexOf);
+            string htmlTbodyTable = (firstIndexOf != -1 && lastIndexOf > firstIndexOf) ? originalHtmlTable.Substring(firstIndexOf, lastIndexOf - firstIndexOf) : "<tbody>";
             htmlTbodyTable = string.Format("{0}{1}", htmlTbodyTable, "</tbody>");
             XElement htmlFormattedTable = XElement.Parse(htmlTbodyTable);
 
@@ -484,6 +484,8 @@ namespace GARRETRA.EC.Task.ThinClientTask
                             if ((lineContent.Contains(strLineWithEndCharSearch)) && (startingLineNumber == -1))
                             {
                                 int spacePos = lineContent.IndexOf(" ");
+                                if (spacePos == -1)
+                                    spacePos = lineContent.Length;
                                 string lineNumberText = lineContent.Substring(0, spacePos);
                                 int lineNumber = System.Convert.ToInt16(lineNumberText);
                                 startingLineNumber = lineNumber - 1;
@@ -494,6 +496,8 @@ namespace GARRETRA.EC.Task.ThinClientTask
                             if (startingLineNumber != -1)
                             {
                                 int spacePos = lineContent.IndexOf(" ");
+                                if (spacePos == -1)
+                                    spacePos = lineContent.Length;
                                 string lineNumberText = lineContent.Substring(0, spacePos);
                                 int currLineNumber = System.Convert.ToInt16(lineNumberText) - startingLineNumber;
                                 mouseToCodePosition = GetStartIndexFromCode(currLineNumber, originalCode);
