@@ -245,7 +245,7 @@ namespace GARRETRA.EC.Task.Producers
 
             int startIndex = fileContent.IndexOf("<tbody");
             int endIndex = fileContent.IndexOf("</tbody");
-            string tbodyString = fileContent.Substring(startIndex, endIndex - startIndex);
+            string tbodyString = (startIndex == -1 || endIndex < startIndex) ? "<tbody>" : fileContent.Substring(startIndex, endIndex - startIndex);
             // need to add closing tag to tbodyString
             tbodyString = String.Format("{0}{1}", tbodyString, "</tbody>");
             XElement xTblBody = XElement.Parse(tbodyString);
@@ -401,16 +401,16 @@ namespace GARRETRA.EC.Task.Producers
                             if (strLogMessage.Contains(firstLineOfCode) && lineLogNumberOffset == -1)
                             {
                                 int lineNoEndIndex = strLogMessage.IndexOf(" ");
-                                string strLineNumbe = strLogMessage.Substring(0, lineNoEndIndex);
-                                int nFirstLineNoInLog = Convert.ToInt16(strLineNumbe);
+                                string strLineNumbe = lineNoEndIndex == -1 ? strLogMessage : strLogMessage.Substring(0, lineNoEndIndex);
+                                int nFirstLineNoInLog = Convert.ToInt32(strLineNumbe);
                                 lineLogNumberOffset = nFirstLineNoInLog - 1;
                             }
                             if (lineLogNumberOffset != -1)
                             {
                                 int lineNoEndIndex = strLogMessage.IndexOf(" ");
-                                string strLogLineNo = strLogMessage.Substring(0, lineNoEndIndex);
+                                string strLogLineNo = lineNoEndIndex == -1 ? strLogMessage : strLogMessage.Substring(0, lineNoEndIndex);
 
-                                int lineNumber = Convert.ToInt16(strLogLineNo);
+                                int lineNumber = Convert.ToInt32(strLogLineNo);
                                 lineNumber -= lineLogNumberOffset;
                                 lineOffsets = GetStartIndexFromCode(lineNumber, originalCode);
                             }
