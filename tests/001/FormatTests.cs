@@ -100,6 +100,9 @@ namespace Tests.ECProxy
             ExcelToGARRETRAFormat.ConvertExcelFormat("[$-42F]dd.mm.yyyy hh:mm", out sas, out cls);
             Assert.Equal("MACDFDT18.", sas.ToString());
             Assert.Equal(ExcelFormatType.NotFound, ExcelToGARRETRAFormat.ConvertExcelFormat("@", out sas, out cls));
+            // the letters of a quoted label are no date or time codes
+            ExcelToGARRETRAFormat.ConvertExcelFormat("0.00\" secs\"", out sas, out cls);
+            Assert.Equal("F12.2", sas.ToString());
 
             ExcelToGARRETRAFormat.ConvertExcelInformat("h:mm AM/PM", out sas, out cls);
             Assert.Equal(ExcelFormatClassType.Time, cls);
