@@ -107,6 +107,7 @@ namespace Tests.ECProxy
             ExcelToGARRETRAFormat.ConvertExcelInformat("h:mm AM/PM", out sas, out cls);
             Assert.Equal(ExcelFormatClassType.Time, cls);
             Assert.Equal(ExcelFormatClassType.DateTime, new ExcelToGARRETRAFormat().GetFormatClass("m/d/yy h:mm"));
+            Assert.Equal(ExcelFormatClassType.Date, new ExcelToGARRETRAFormat().GetFormatClass("[$-409]m/d/yyyy"));
         }
     }
 }
