@@ -42,6 +42,7 @@ namespace Tests.ECProxy
             Assert.NotEqual(Raw.None, RawDataTypes.GetRawDataType("31DEC2023") & Raw.Date_DDMONYY);
             Assert.Equal(Raw.Time_24Hr, RawDataTypes.GetRawDataType("14:30"));
             Assert.Equal(Raw.Time_12Hr, RawDataTypes.GetRawDataType("2:30 PM"));
+            Assert.Equal(Raw.None, RawDataTypes.GetRawDataType("12+34") & Raw.Numeric);
 
             // a column starts with the type of its first value; the others are merged in
             Raw column = RawDataTypes.GetRawDataType("12/31/2023");
