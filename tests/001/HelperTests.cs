@@ -60,6 +60,7 @@ namespace Tests.ECProxy
             Assert.Equal("'my var'n", UtilityFunctions.GARRETRAValidLiteral("my var"));
             Assert.Equal("'it''s'n", UtilityFunctions.GARRETRAValidLiteral("it's"));
             Assert.Equal("\"my var\"", UtilityFunctions.GARRETRAValidLiteral("my var", true, true));
+            Assert.Equal("'it''s'", UtilityFunctions.GARRETRAValidLiteral("it's", true));
             Assert.Equal("sales", UtilityFunctions.GARRETRAValidLiteral("sales"));
             Assert.Equal("_2024_sales", UtilityFunctions.GetValidGARRETRAName("2024 sales"));
             Assert.Equal("abc", UtilityFunctions.GetValidGARRETRAName("abcdef", 3));
