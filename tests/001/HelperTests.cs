@@ -79,6 +79,8 @@ namespace Tests.ECProxy
             buffer = "\"say \"\"hi\"\"\" tail";
             Assert.Equal("say \"hi\"", UtilityFunctions.GetQuotedString(ref buffer));
             Assert.Equal(" tail", buffer);
+            buffer = "'no end";
+            Assert.Null(UtilityFunctions.GetQuotedString(ref buffer));
 
             Assert.Equal("\"a \"\"b\"\"\"", UtilityFunctions.QuoteString("a \"b\""));
             Assert.Equal("a 'b'", UtilityFunctions.UnQuoteString("'a ''b'''"));
