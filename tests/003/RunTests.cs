@@ -250,6 +250,7 @@ namespace Tests.Scripting
             query.Run();
             Assert.Contains("PROC SQL INOBS=100;\n   CREATE VIEW WORK.BIG AS", query.TaskCode.Text.Replace("\r\n", "\n"));
             query.QueryOutputTableType = "REPORT";
+            ((GARRETRA.EG.Scripting.Element)query).element.SetProperty("Output", null); // a report needs no output table
             query.Run();
             Assert.DoesNotContain("CREATE", query.TaskCode.Text);
             Assert.Equal(0, query.OutputDatasets.Count);
