@@ -68,6 +68,7 @@ namespace Tests.Scripting
             Assert.Equal(new[] { m_Profile, other }, new[] { profiles[0].Name, profiles[1].Name });
             Assert.Equal("Profile " + other, profiles[other].Description);
             Assert.Equal("127.0.0.1:8561", profiles[1].HostName + ":" + profiles[1].Port);
+            Assert.Equal(other, profiles[(short)1].Name); // a script's small integer
 
             m_App.SetActiveProfile(other);
             Assert.Equal(other, ConfigurationManager.Instance.ActiveProvider.ProviderName);
