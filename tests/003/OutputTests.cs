@@ -156,6 +156,9 @@ namespace Tests.Scripting
                 "Profile: Outlook\nTo: ann@example.com\nCc: \nSubject: The program\nAttachment: Print class.sas\n\n" }, messages);
             string first = Directory.GetDirectories(outbox).OrderBy(d => d, StringComparer.Ordinal).First();
             Assert.Equal("NOTE: PROCEDURE PRINT used", File.ReadAllText(Path.Combine(first, "Log.log")));
+            code.Name = "Print 1/2";
+            code.SendMail("Outlook", "", new object[] { "ann@example.com" }, new object[0], "The program", "");
+            Assert.Single(Directory.GetFiles(outbox, "Print 1_2.sas", SearchOption.AllDirectories));
         }
 
         [Fact]
