@@ -73,6 +73,7 @@ namespace Tests.ECDirectory
                 var reports = (OMFolder)broker.GetObject("/Shared Data/Reports(Folder)");
                 Assert.Same(reports, broker.GetObject("SBIP://METASERVER/Shared Data/Reports(Folder)"));
                 Assert.Same(reports, broker.GetObject("Root:/OMFolders/Shared Data/OMFolders/Reports"));
+                Assert.Same(reports, broker.GetObject("/Root:/OMFolders/Shared Data/OMFolders/Reports"));
                 Assert.Equal("/Shared Data/Reports(Folder)", reports.SBIP);
                 Assert.IsType<StoredProcess>(reports.StoredProcesses["Sales SP"]);
                 Assert.IsType<EGProject>(reports.EGProjects["Sales Project"]);
