@@ -98,9 +98,13 @@ namespace Tests.ECDirectory
             moved.Name = "Final"; // a project read from the directory
             moved.Update();
             Assert.Equal("first draft", Fetch(moved));
+            moved.Name = "Last";
+            moved.ContentPath = Local("last.egp", "last draft"); // renamed with new content
+            moved.Update();
+            Assert.Equal("last draft", Fetch(moved));
 
             broker.DeleteObject(moved);
-            Assert.Null(stored("/Team/Q2/Final(Project.EG)"));
+            Assert.Null(stored("/Team/Q2/Last(Project.EG)"));
             broker.DeleteObject(q2);
             Assert.False(folderStored("/Team/Q2"));
             broker.Refresh();
