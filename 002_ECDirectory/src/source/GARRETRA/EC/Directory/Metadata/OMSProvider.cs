@@ -599,6 +599,10 @@ namespace GARRETRA.EC.Directory.Metadata
                 // by meta-trees
                 foreach (OMSObject serviceComponent in lstObjects)
                 {
+                    if (!serviceComponent.Associations.ContainsKey("Trees"))
+                    {
+                        continue;
+                    }
                     Collection<OMSObject> members =
                         serviceComponent.Associations["Trees"].Objects[0].Associations["SoftwareComponents"].Objects;
                     foreach (OMSObject member in members)
