@@ -45,6 +45,7 @@ namespace Tests.ECDirectory
  <Trees><Tree Id='A5TST000.H0000004' Name='Dashboards'><SoftwareComponents><SoftwareComponent Id='A5TST000.H0000005' Name='BI Dashboard'><DeployedComponents>
   <DeployedComponent Id='A5TST000.H0000006' Name='Registered GARRETRA Application'><SourceConnections><TCPIPConnection Id='A5TST000.H0000007' Name='Connection URI' CommunicationProtocol='http' HostName='127.0.0.1' Port='8080' Service='/Dashboard'/></SourceConnections></DeployedComponent>
  </DeployedComponents></SoftwareComponent></SoftwareComponents></Tree></Trees></ServiceComponent>
+<ServiceComponent Id='A5TST000.H0000008' Name='DisplayDashboard Legacy'/>
 <SoftwareComponent Id='A5TST000.J0000004' Name='WIP' ClassIdentifier='webinfpltfm'><Notes><TextStore Id='A5TST000.J0000005' Name='Public Configuration Properties'
  StoredText='theme=dark&#10;logon.url=http://127.0.0.1/logon?app=eg'/></Notes></SoftwareComponent>
 " + Repository.WebServices;
