@@ -94,7 +94,9 @@ namespace Tests.ECDirectory
         [Fact]
         public void ConnectFailsOverToNextHostAndTakesClusterTopology()
         {
-            WriteRepository(1);
+            // a metadata server at 8562 that the cluster (GARRETRAMeta) does not list
+            m_Repository.Write(string.Format(c_Objects, 1) + "<LogicalServer Id='A5TST000.M0000005' Name='Spare' ClassIdentifier='0217E202-B560-11DB-AD91-001083FF6836'><UsingComponents><ServerComponent Id='A5TST000.M0000006' Name='Spare Server'>" +
+                "<SourceConnections><TCPIPConnection Id='A5TST000.M0000007' HostName='127.0.0.1' Port='8562'/></SourceConnections></ServerComponent></UsingComponents></LogicalServer>", user: c_Groups);
             var provider = new OMSProvider("127.0.0.1", "8561", "sasdemo", "pw", "DefaultAuth");
             provider.SetHostsAndPorts("127.0.0.1 127.0.0.1", "8560 8561");
 
@@ -106,6 +108,11 @@ namespace Tests.ECDirectory
             Assert.Contains("State=\"ONLINE\"", provider.ServerStatus);
             provider.Disconnect();
             Assert.False(provider.IsConnected);
+
+            var outside = new OMSProvider("127.0.0.1", "8562", "sasdemo", "pw", "DefaultAuth");
+            outside.SetHostsAndPorts("127.0.0.1 127.0.0.1", "8562 8561");
+            outside.Connect();
+            Assert.True(outside.IsConnected);
         }
 
         [Fact]
