@@ -40,6 +40,7 @@ namespace Tests.Utilities
             copy.FromXML(g.ToXML());
             Assert.Equal(new[] { "A2", "B" }, copy.GetElements("MAIN").Select(e => e.Label));
             Assert.Equal("first", ((Note)copy.GetData(copy.FindElement(a.ID))).Text);
+            Assert.Equal("C", copy.FindElement(c.ID).Label);
         }
     }
 }
