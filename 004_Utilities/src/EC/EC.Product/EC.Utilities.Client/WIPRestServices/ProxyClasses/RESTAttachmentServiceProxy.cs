@@ -30,8 +30,8 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
                 // build the request body that contains the meta info needed to create the attachment meta item in the comments.datastep
                 // create the attachment meta item so we can get that attachment's unique attachment id
                 xml.Append("<attachments><attachment>");
-                xml.AppendFormat("<description><![CDATA[{0}]]></description>", description);
-                xml.AppendFormat("<name><![CDATA[{0}]]></name>", Path.GetFileName(pathname));
+                xml.AppendFormat("<description><![CDATA[{0}]]></description>", RESTCommentServiceProxy.EscapeCData(description));
+                xml.AppendFormat("<name><![CDATA[{0}]]></name>", RESTCommentServiceProxy.EscapeCData(Path.GetFileName(pathname)));
                 xml.Append("</attachment></attachments>");
 
                 // make the request to the server to create the attachment item in the comments.datastep

@@ -16,7 +16,7 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
 {
     public static class RESTCommentServiceProxy
     {
-        private static string EscapeCData(string value)
+        internal static string EscapeCData(string value)
         {
             return value == null ? null : value.Replace("]]>", "]]]]><![CDATA[>");
         }
