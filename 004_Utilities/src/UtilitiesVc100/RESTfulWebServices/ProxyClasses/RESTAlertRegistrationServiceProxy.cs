@@ -74,7 +74,7 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
 			sb.Append("<contentAlerts><contentAlert>");
 			sb.AppendFormat("<deliveryType>{0}</deliveryType>", ((int) deliveryType).ToString(CultureInfo.InvariantCulture));
 			sb.AppendFormat("<eventName><![CDATA[{0}]]></eventName>", eventName);
-			sb.AppendFormat("<name><![CDATA[{0}]]></name>", alertName);
+			sb.AppendFormat("<name><![CDATA[{0}]]></name>", RESTCommentServiceProxy.EscapeCData(alertName));
 			sb.Append("</contentAlert></contentAlerts>");
 
 			using (HttpWebResponse httpWebResponse = RESTCommonServicesAPIs.MakeHttpWebRequest(new Uri(uriString.ToString()),
@@ -180,7 +180,7 @@ namespace GARRETRA.EC.Utilities.WIPRestServices.ProxyClasses
 				sb.AppendFormat("<deliveryType>{0}</deliveryType>",
 					((int) alertCreationRequest.DeliveryType).ToString(CultureInfo.InvariantCulture));
 				sb.AppendFormat("<eventName><![CDATA[{0}]]></eventName>", alertCreationRequest.EventName);
-				sb.AppendFormat("<name><![CDATA[{0}]]></name>", alertCreationRequest.AlertName);
+				sb.AppendFormat("<name><![CDATA[{0}]]></name>", RESTCommentServiceProxy.EscapeCData(alertCreationRequest.AlertName));
 				sb.Append("</contentAlert>");
 			}
 			sb.Append("</contentAlerts>");
