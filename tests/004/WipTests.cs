@@ -107,6 +107,7 @@ namespace Tests.Utilities
             var item = RESTAttachmentServiceProxy.CreateAttachmentFor(comment, path, "notes", m_Wip.Cookies);
             Assert.Equal("text/plain", item.DocumentType);
             Assert.Equal("notes", RESTAttachmentServiceProxy.RetrieveAttachmentMetadataCollection(comment, m_Wip.Cookies)[item.AttachmentId].Description);
+            Assert.Equal("", RESTAttachmentServiceProxy.CreateAttachmentFor(comment, path, "", m_Wip.Cookies).Description);
             RESTAttachmentServiceProxy.SaveAttachmentContentTo(path + ".copy", item, m_Wip.Cookies);
             Assert.Equal("attached", File.ReadAllText(path + ".copy"));
 
