@@ -487,7 +487,7 @@ namespace GARRETRA.EC.Task.ThinClientTask
                                 if (spacePos == -1)
                                     spacePos = lineContent.Length;
                                 string lineNumberText = lineContent.Substring(0, spacePos);
-                                int lineNumber = System.Convert.ToInt16(lineNumberText);
+                                int lineNumber = System.Convert.ToInt32(lineNumberText);
                                 startingLineNumber = lineNumber - 1;
                             }
 
@@ -499,7 +499,7 @@ namespace GARRETRA.EC.Task.ThinClientTask
                                 if (spacePos == -1)
                                     spacePos = lineContent.Length;
                                 string lineNumberText = lineContent.Substring(0, spacePos);
-                                int currLineNumber = System.Convert.ToInt16(lineNumberText) - startingLineNumber;
+                                int currLineNumber = System.Convert.ToInt32(lineNumberText) - startingLineNumber;
                                 mouseToCodePosition = GetStartIndexFromCode(currLineNumber, originalCode);
                             }
                         }
