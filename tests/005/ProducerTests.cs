@@ -655,6 +655,13 @@ namespace Tests.Task
                    SmartAnalytics.JobRequestType.V92M3, "r2", new DataInfo(Sales("PRDSALE"), "d1"), xparams)).Single();
             Assert.Contains("OPTIONS DEV=ActiveX;", job["Code"]);
             Assert.Contains("PROC GPLOT Data=WORK.tempSorted;\nPlot Sales * Month = Region / legend;", job["Code"]);
+
+            // the 9.2 GCHART bar chart of two measures, one bar chart each
+            xparams = XElement.Parse(@"<Params><ChartType Type='BAR_SIMPLE'/><ChartStatistic Statistic='SUM'/>
+                <SortedColumns><Column colName='Sex'/></SortedColumns><Measures><Column colName='Weight'/><Column colName='Height'/></Measures></Params>");
+            job = ((IEnumerable<NameValueCollection>)Call("GARRETRA.EC.Task.Producers.SmartAnalytics", "BuildJobRequest",
+                   SmartAnalytics.JobRequestType.V92M3, "r3", info, xparams)).Single();
+            Assert.Contains("PROC GChart Data=SALES.CLASS;\nVBar Sex / SUMVAR=Weight TYPE=SUM;\nVBar Sex / SUMVAR=Height TYPE=SUM;\n", job["Code"]);
         }
 
         [Fact]
