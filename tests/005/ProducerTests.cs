@@ -253,6 +253,13 @@ namespace Tests.Task
                     Assert.Equal("<datasets><data><name>CLASS</name><rows>19</rows><columns>5</columns></data>"
                                  + "<data><name>SHOES</name><rows>395</rows><columns>7</columns></data></datasets>",
                                  xml.ToString(SaveOptions.DisableFormatting));
+
+                // a job whose output has no table body: an empty list
+                File.WriteAllText(Path.Combine(session.TempFolderPath, "htm_EMPTY.htm"), "<html><body></body></html>");
+                manifest = new Manifest(new NameValueCollection(), new NameValueCollection { { "htm", "htm_EMPTY.htm" } });
+                manifest.Helpers["Session"] = session;
+                Call(cls, method, manifest);
+                Assert.False(XElement.Load(Path.Combine(session.TempFolderPath, manifest.Output[key])).HasElements);
             }
         }
 
