@@ -814,12 +814,12 @@ namespace GARRETRA.EC.Directory.Metadata
         {
             HostPortSet result = new HostPortSet();
 
-            string az = "<XMLSelect search=\"LogicalServer["
+            string search = "<XMLSelect search=\"LogicalServer["
                 + "@ClassIdentifier='" + c_OMRV92CLSID + "']"
                 + "[UsedByComponents/ServerContext"
                 + "[@Name = 'GARRETRAMeta']]\"/>";
 
-            string ay = "<Templates>"
+            string templates = "<Templates>"
                 + "<LogicalServer>" 
                 + "<UsingComponents/>" 
                 + "</LogicalServer>" 
@@ -830,7 +830,7 @@ namespace GARRETRA.EC.Directory.Metadata
                 + "</Templates>";
 
             IOMSObject iobj = (IOMSObject)this;
-            Collection<OMSObject> logicalServers = iobj.GetObjects("LogicalServer", az + ay);
+            Collection<OMSObject> logicalServers = iobj.GetObjects("LogicalServer", search + templates);
 
             // Skip if GARRETRAMeta/LogicalServer not found
             if (logicalServers.Count == 0)
