@@ -377,8 +377,8 @@ using CommentPriority = GARRETRA.EC.Utilities.WIPRestServices.DataObjectClasses.
                         throw new MetadataException(Metadata.eErrorCode.ProviderCall, "Comment could not be added.", e);
                     }
                 }
-                long alia = OM2CSType(omObj);
-                CommentElement cmt = s_CS.CreateComment(alia, csID, 0, CommentPriority.Normal, subject, text);
+                long objType = OM2CSType(omObj);
+                CommentElement cmt = s_CS.CreateComment(objType, csID, 0, CommentPriority.Normal, subject, text);
                 s_CommentMap[cmt.CommentId] = cmt;
                 String cmtID = cmt.CommentId.ToString(CultureInfo.InvariantCulture);
                 needsRefresh = true;
