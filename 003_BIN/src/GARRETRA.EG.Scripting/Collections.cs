@@ -160,7 +160,7 @@ namespace GARRETRA.EG.Scripting
 
         public object this[object lIndex]
         {
-            get { return (object)GetItem(lIndex); }
+            get { return GetItem(lIndex); }
         }
     }
 
