@@ -754,9 +754,7 @@ namespace GARRETRA.EC.Directory.Model
 				return m_WS;
 			}
 
-			CreatePool();
-			GARRETRA.EC.Utilities.Pool pool;
-			lock (s_Pools) pool = s_Pools[m_Name];
+			GARRETRA.EC.Utilities.Pool pool = Pool;
 			GARRETRAWorkspace   ws = pool.Get(priority) as GARRETRAWorkspace;
 
 			if (this.IsWorkspaceAlive(ws, false) == false || ((SystemSettings.Get("Directory.Version5Pooling").ToLowerInvariant().Equals("false")) && ws.ParentWorkspaceID != WS1.Workspace.UniqueIdentifier))
