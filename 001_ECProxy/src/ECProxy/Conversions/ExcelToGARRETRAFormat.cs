@@ -798,18 +798,19 @@ namespace GARRETRA.EC.Format
 		{
 			// Must check for the format of the date values collectively.
 			// Otherwise, it will always resolve the format to be a date type.
+			string unquoted = RemoveQuotedText( excelFormat );
 			if ( excelFormat.Replace( "[$-", "[" ).IndexOf( '$' ) != -1 )
 			{
 				return ExcelFormatClassType.Currency;
 			}
-			else if ( RemoveQuotedText( excelFormat ).IndexOfAny( new char[] { 'y', 'Y', 'm', 'M', 'd', 'D', 'h', 'H', 's', 'S' } ) != -1 )
+			else if ( unquoted.IndexOfAny( new char[] { 'y', 'Y', 'm', 'M', 'd', 'D', 'h', 'H', 's', 'S' } ) != -1 )
 			{
-				if ( excelFormat.IndexOfAny( new char[] { 'y', 'Y', 'd', 'D' } ) != -1 &&
-					excelFormat.IndexOfAny( new char[] { 'h', 'H', 's', 'S' } ) != -1 )
+				if ( unquoted.IndexOfAny( new char[] { 'y', 'Y', 'd', 'D' } ) != -1 &&
+					unquoted.IndexOfAny( new char[] { 'h', 'H', 's', 'S' } ) != -1 )
 				{
 					return ExcelFormatClassType.DateTime;
 				}
-				else if ( excelFormat.IndexOfAny( new char[] { 'y', 'Y', 'd', 'D' } ) != -1 )
+				else if ( unquoted.IndexOfAny( new char[] { 'y', 'Y', 'd', 'D' } ) != -1 )
 				{
 					return ExcelFormatClassType.Date;
 				}
