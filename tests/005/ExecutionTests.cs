@@ -329,9 +329,16 @@ namespace Tests.Task
                 Assert.All(invoices, i => Assert.Equal(eJobResult.Success, i.JobResult));
                 Assert.Equal(Path.Combine(Util.CurrentSession.TempFolderPath, "BuoyData_41002.txt"), invoices[0].Output["FilePath"]);
                 Assert.Contains(App.UserLibrary.Name + "|" + invoices[1].Output["RemotePath"], invoices[2].Output["log"]);
+
+                // the request's title and variable name stay a title and a name in the code
+                System.IO.File.WriteAllText(Path.Combine(folder, "LinePlot3.garretra"), "title \"{6}\"; series y={5};");
+                var plot = Run("Task,GARRETRA.EC.Task.Producers.CAMTest,BuoyGraph", "<Request><Inputs><Input>work.buoy</Input></Inputs><Server>GARRETRAApp</Server>"
+                    + "<VariableName>Wave Height</VariableName><Title>Height in \"ft\"</Title></Request>").Single();
+                Assert.Contains("title \"Height in \"\"ft\"\"\"; series y='Wave Height'n;", plot.Output["log"]);
             }
             finally
             {
+                System.IO.File.Delete(Path.Combine(folder, "LinePlot3.garretra"));
                 foreach (var name in names)
                     System.IO.File.Delete(Path.Combine(folder, name + ".garretra"));
                 if (made)

@@ -305,7 +305,7 @@ namespace GARRETRA.EC.Task.Producers
 
             string code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "LinePlot3.garretra"));
             string code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
-                dataset, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), varname, title);
+                dataset, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), varname.GARRETRAValidLiteral(), title.Replace("\"", "\"\""));
 
             NameValueCollection processArgs = new NameValueCollection();
             processArgs["Jobname"] = string.Format("{0} Plot", title);
@@ -332,7 +332,7 @@ namespace GARRETRA.EC.Task.Producers
 
             string code = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "EG Projects", "Radar2.garretra"));
             string code2 = string.Format(code, TaskUtilities.GetPrologueCode(), TaskUtilities.GetODSCode(eODSDestinations.HTML, eODSOptions.None),
-                dataset, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), title);
+                dataset, TaskUtilities.GetImageName(), TaskUtilities.GetEpilogCode(), title.Replace("\"", "\"\""));
 
             NameValueCollection processArgs = new NameValueCollection();
             processArgs["Jobname"] = "Radar Plot";
