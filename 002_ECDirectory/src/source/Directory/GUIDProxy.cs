@@ -245,8 +245,7 @@ namespace GARRETRA.EC.Directory
                     z = null;
                     z = Zone.CreateFromUrl(((HttpWebRequest)sender).RequestUri.ToString());
 
-                    if (z.SecurityZone == System.Security.SecurityZone.Intranet ||
-                        z.SecurityZone == System.Security.SecurityZone.MyComputer)
+                    if (z.SecurityZone == System.Security.SecurityZone.MyComputer)
                     {
                         //accept cert
                         return true;
