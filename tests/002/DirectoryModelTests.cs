@@ -206,6 +206,9 @@ namespace Tests.ECDirectory
             string copy = Path.Combine(m_Folder, "copy.bin");
             server.TransferFile(copy, server, remoteBinary, Server.eTransferMode.Binary);
             Assert.Equal(bytes, System.IO.File.ReadAllBytes(copy));
+            string head = server.GetTempPartialFile(remoteBinary, Server.eTransferMode.Binary, "bin", 40000);
+            Assert.Equal(bytes.Take(40000), System.IO.File.ReadAllBytes(head));
+            System.IO.File.Delete(head);
 
             string text = Local("in.txt", "line 1\r\nline 2\r\nline 3\r\n");
             string remoteText = Path.Combine(m_Folder, "remote.txt");

@@ -10,11 +10,17 @@ namespace GARRETRA.EC.Directory.Model
   {
     public override void GetFile( string remotePath, string localPath, Server.eTransferMode mode )
     {
+      GetFile( remotePath, localPath, mode, long.MaxValue );
+    }
+
+    // Downloads the first count bytes of the remote file.
+    private void GetFile( string remotePath, string localPath, Server.eTransferMode mode, long count )
+    {
       base.GetFile( remotePath, localPath, mode );
       bool delete = true;
       try
       {
-        delete = Pump( () => m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForReading ), null, m_FileStream, true );
+        delete = Pump( () => m_Fileref.OpenBinaryStream( StreamOpenMode.StreamOpenModeForReading ), null, m_FileStream, true, count );
       }
       finally
       {
@@ -46,8 +52,8 @@ namespace GARRETRA.EC.Directory.Model
     }
 
     // Opens the server streams and copies server stream -> local file, local file -> server stream or server stream ->
-    // server stream in m_BufferSize pieces, with progress events; returns true when the receiver of the events cancelled.
-    private bool Pump( Func<IBinaryStream> openInput, Func<IBinaryStream> openOutput, FileStream local, bool deassign )
+    // server stream in m_BufferSize pieces, up to limit bytes, with progress events; returns true when the receiver of the events cancelled.
+    private bool Pump( Func<IBinaryStream> openInput, Func<IBinaryStream> openOutput, FileStream local, bool deassign, long limit = long.MaxValue )
     {
       bool cancelFlag = false;
       bool deleteFileOnCancel = true;
@@ -59,13 +65,13 @@ namespace GARRETRA.EC.Directory.Model
         long totalBytes = ( input == null ? local.Length : -1 );
         long bytesSoFar = 0;
         byte[] buffer = new byte[m_BufferSize];
-        while ( !cancelFlag )
+        while ( !cancelFlag && bytesSoFar < limit )
         {
           Array bytes;
           int count;
           if ( input != null )
           {
-            input.Read( m_BufferSize, out bytes );
+            input.Read( (int)Math.Min( m_BufferSize, limit - bytesSoFar ), out bytes );
             count = bytes.Length;
           }
           else

@@ -24,7 +24,7 @@ namespace GARRETRA.EC.Directory.Model
     #region Public methods
     public override void GetPartialFile( string remotePath, string localPath, long count )
     {
-      GetFile( remotePath, localPath, Server.eTransferMode.Binary );
+      GetFile( remotePath, localPath, Server.eTransferMode.Binary, count );
     }
     #endregion
   }   // class
