@@ -94,6 +94,14 @@ namespace Tests.Utilities
             Assert.Equal(42, pad.Ask());
             Assert.Equal(Message.eType.Event, sent.MessageType);
             Assert.Equal("Tests.Utilities.Pad:Asked", sent.Sender);
+
+            // a reply that comes back before the event call returns is not lost to the wait
+            Pad quick = null;
+            quick = new Pad(m => quick.Reply("Asked", new AnswerEventArgs { Answer = 7 }));
+            quick.Subscribe("Asked", true);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Equal(7, quick.Ask());
+            Assert.True(watch.ElapsedMilliseconds < 10000, "waited for a reply that had come");
         }
     }
 }

@@ -100,11 +100,11 @@ namespace GARRETRA.EC.Utilities.RMP {
             // Message the event
             {
                 Message message = new Message(Message.eType.Event, delegatePair, ea, sb.ToString());
+                m_SyncEvent.Reset();
                 m_EventCall(message);
 
                 // Wait for a reply?
                 if (m_fWaitForReply == true) {
-                    m_SyncEvent.Reset();
                     m_SyncEvent.WaitOne(c_Timeout);
                 }
             }
