@@ -362,12 +362,12 @@ namespace Tests.Task
             Assert.Equal(Path.Combine(m_Folder, "users", "sasdemo", "Tasks", "Task0.xml"), created.Element("Payload").Value);
             Assert.Equal("<ProcedureWrapper/>", File.ReadAllText(created.Element("Payload").Value));
 
-            // the list is of the user's Log folder, where AddLogEntry writes; the answer is relative to the server's root
+            // the list is of the user's Tasks folder, not of the Log folder where AddLogEntry writes; the answer is relative to the server's root
             Respond(cls, "AddLogEntry", "<AddLogEntry><user>sasdemo</user><sessionTimeStamp>10:00</sessionTimeStamp><logEntry>opened</logEntry><actionTimeStamp>10:01</actionTimeStamp></AddLogEntry>");
             Assert.Equal("opened", XElement.Load(Path.Combine(m_Folder, "users", "sasdemo", "Log", "LOG-10-00.txt")).Element("LoggedAction").Element("Action").Value);
             XElement listed = XElement.Parse(Respond(cls, "GetTaskList", "<GetTaskList><user>sasdemo</user></GetTaskList>"));
-            Assert.Equal(Path.Combine("system", "users", "sasdemo", "Log", "LOG.xml"), listed.Element("Payload").Value);
-            Assert.Contains("<TaskName>LOG-10-00.txt</TaskName>", File.ReadAllText(Path.Combine(m_Folder, "users", "sasdemo", "Log", "LOG.xml")));
+            Assert.Equal(Path.Combine("system", "users", "sasdemo", "Tasks", "LOG.xml"), listed.Element("Payload").Value);
+            Assert.Equal(new[] { "Task0.xml" }, XElement.Load(Path.Combine(m_Folder, "users", "sasdemo", "Tasks", "LOG.xml")).Elements("Task").Select(t => t.Element("TaskName").Value));
 
             XElement outside = XElement.Parse(Respond(cls, "CreateNewTask", "<CreateNewTask><user>../../x</user></CreateNewTask>"));
             Assert.Equal("Failure", outside.Element("Status").Value);

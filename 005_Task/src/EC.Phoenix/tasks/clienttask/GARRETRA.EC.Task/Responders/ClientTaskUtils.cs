@@ -162,7 +162,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 XElement taskListElement = new XElement("TaskList");
 
-                string userPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", user, "Log");
+                string userPath = Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users", user, "Tasks");
 
                 if (!IsInsideFolder(Path.Combine(Environment.GetEnvironmentVariable("PHOENIX_SYSTEM_FOLDER"), "users"), userPath))
                 {
@@ -182,7 +182,7 @@ namespace GARRETRA.EC.Task.Responders
                 var taskFiles = Directory.GetFiles(userPath);
 
                 foreach (var file in taskFiles) {
-                    if (!file.Contains("LOG.xml")) {
+                    if (!file.Contains("LOG.xml") && !file.Contains("TaskList.xml")) {
                         var test = Path.GetFileName(file);
 
                         var newTaskElem = new XElement("Task");
@@ -196,7 +196,7 @@ namespace GARRETRA.EC.Task.Responders
 
                 logXDoc.Save(Path.Combine(userPath, "LOG.xml"));
 
-                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", Path.Combine("system", "users", user, "Log", "LOG.xml")));
+                return (DirectRequestUtilities.GetSuccessReturn("GetTaskList", Path.Combine("system", "users", user, "Tasks", "LOG.xml")));
 
             }
             catch (Exception e)
