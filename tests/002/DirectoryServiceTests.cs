@@ -109,6 +109,17 @@ namespace Tests.ECDirectory
                 () => service.Search("<Search SearchName='sales' Locations='/'>" + c_Types + "</Search>", false), 4);
 
             Assert.Equal(new[] { "EGProject:Sales Project", "OMFolder:Sales", "StoredProcess:Old Sales", "StoredProcess:Sales Summary" }, found);
+
+            // a new login, with the security options asked for, releases the old broker, and the next search runs on the new one
+            Broker old = service.Broker;
+            Assert.Equal("sasdemo", service.Login("127.0.0.1", "8561", "sasdemo", "pw", "Kerberos", "SAS/meta.example", "Kerberos"));
+            Assert.False(old.OMSProvider.IsConnected);
+            Assert.Equal(new object[] { OMSProvider.eSecurityPackage.Kerberos, "SAS/meta.example", "Kerberos" },
+                new object[] { service.Broker.OMSProvider.SecurityPackage, service.Broker.OMSProvider.ServicePrincipalName, service.Broker.OMSProvider.SecurityPackageList });
+            Assert.Equal(found, Run(h => service.SearchResultsReady += h, () => service.Search("<Search SearchName='sales' Locations='/'>" + c_Types + "</Search>", true), 4));
+            old = service.Broker;
+            Assert.Equal("sasdemo", service.LoginAs("sasdemo", "127.0.0.1", "8561", "sasdemo", "pw"));
+            Assert.False(old.OMSProvider.IsConnected);
         }
 
         [Fact]

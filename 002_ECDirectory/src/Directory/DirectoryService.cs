@@ -409,10 +409,16 @@ namespace GARRETRA.EC.Directory
            String password = args[3] as String;
 
            var provider = new Metadata.OMSProvider(host, port, user, password, null);
+           provider.SecurityPackage = (Metadata.Provider.eSecurityPackage)Enum.Parse(typeof(Metadata.Provider.eSecurityPackage), args[4] as String);
+           provider.ServicePrincipalName = args[5] as String;
+           provider.SecurityPackageList = args[6] as String;
 
-            //-- Dispose the existing broker if already logged in.
+            //-- Dispose the existing broker if already logged in, and the search that holds it.
             if (m_Broker != null)
                 m_Broker.Dispose();
+            if (m_Search != null)
+                m_Search.Dispose();
+            m_Search = null;
 
             m_Broker = new Broker(provider);
             m_Broker.AuthenticationManager.LoginRequired += OnLoginRequired;
@@ -427,9 +433,12 @@ namespace GARRETRA.EC.Directory
         {
             var provider = args[0] as Metadata.Provider;
 
-            //-- Dispose the existing broker if already logged in.
+            //-- Dispose the existing broker if already logged in, and the search that holds it.
             if (m_Broker != null)
                 m_Broker.Dispose();
+            if (m_Search != null)
+                m_Search.Dispose();
+            m_Search = null;
         
             m_Broker = new Broker(provider);
             if (m_Broker.AuthenticationManager != null)
@@ -451,6 +460,13 @@ namespace GARRETRA.EC.Directory
             
             var provider = new Metadata.OMSProvider(host, port, trustUser, trustPassword, "Web");
             provider.Impersonate(user);
+
+            //-- Dispose the existing broker if already logged in, and the search that holds it.
+            if (m_Broker != null)
+                m_Broker.Dispose();
+            if (m_Search != null)
+                m_Search.Dispose();
+            m_Search = null;
 
             m_Broker = new Broker(provider);
             m_Broker.AuthenticationManager.LoginRequired += OnLoginRequired;
