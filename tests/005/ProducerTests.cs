@@ -322,6 +322,10 @@ namespace Tests.Task
             Respond(cls, "TurnInAssignment", "<TurnInAssignment><user>student1</user><program>week1</program><professor>prof1</professor></TurnInAssignment>");
             Assert.True(File.Exists(Path.Combine(m_Folder, "users", "prof1", "student1", "week1.garretra")));
             Assert.True(Directory.Exists(Path.Combine(m_Folder, "users", "prof1", "student1", "week1")));
+            // turned in again, with no companion folder this time: the new program takes the old one's place
+            File.WriteAllText(Path.Combine(student, "week1.garretra"), "proc means; run;");
+            Respond(cls, "TurnInAssignment", "<TurnInAssignment><user>student1</user><program>week1</program><professor>prof1</professor></TurnInAssignment>");
+            Assert.Equal("proc means; run;", File.ReadAllText(Path.Combine(m_Folder, "users", "prof1", "student1", "week1.garretra")));
 
             string list = XElement.Parse(Respond(cls, "UpdateAssignmentsList", "prof1")).Element("payload").Value;
             Assert.Equal(new[] { "week1" }, XElement.Load(list).Elements("program").Select(p => p.Element("name").Value));

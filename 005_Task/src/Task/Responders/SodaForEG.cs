@@ -63,8 +63,13 @@ namespace GARRETRA.EC.Task.Responders
             if (!Directory.Exists(strPathTo)) { Directory.CreateDirectory(strPathTo); }
             if (!Directory.Exists(strPathFile)) { Directory.CreateDirectory(strPathFile); }
 
+            if (File.Exists(strPathFile + sProgram + ".garretra")) { File.Delete(strPathFile + sProgram + ".garretra"); }
             File.Move(strPathFrom + sProgram + ".garretra", strPathFile + sProgram + ".garretra");
-            Directory.Move(strPathFrom + sProgram, strPathFile + sProgram);
+            if (Directory.Exists(strPathFrom + sProgram))
+            {
+                if (Directory.Exists(strPathFile + sProgram)) { Directory.Delete(strPathFile + sProgram, true); }
+                Directory.Move(strPathFrom + sProgram, strPathFile + sProgram);
+            }
 
             // to make a message
             XElement dataDirectRequest = new XElement("directRequest");
